@@ -1,0 +1,62 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class CAsignRandomFlags : MonoBehaviour{
+	[SerializeField]
+	private GameObject[] _flags;
+
+	[SerializeField]
+	private SpriteRenderer[] _icons;
+
+	[SerializeField]
+	private SpriteRenderer[] _banners;
+	
+	/// <summary>
+	/// Hides all flags, then gives each player a different random flag, tinted and showing the
+	/// player's portrait. There must be no more players than flags, or the redraw loop never ends.
+	/// </summary>
+	public void SpawnFlags(CPlayer[] pPlayers)
+	{
+		for (int i = 0; i< _flags.Length; i++)
+		{
+			_flags[i].SetActive(false);
+		}
+		
+		int randomValue = 0;
+
+		bool _loop;
+		
+		List<int> _occupied = new List<int> ();
+		
+		for(int i = 0; i< pPlayers.Length; i++)
+		{
+			_loop = true;
+			while(_loop)
+			{
+				// The upper bound is exclusive, so this draws 0 to Length-1 and redraws while the
+				// value is already taken.
+				randomValue = Random.Range(0, _flags.Length);
+				if(_occupied.Count == 0)
+				{
+					_loop = false;
+				}
+                else
+                {
+					_loop = false;
+					for(int j = 0; j< _occupied.Count; j++)
+					{
+						if(randomValue == _occupied[j])
+						{
+							_loop = true;
+						}
+					}
+				}
+			}
+			_occupied.Add(randomValue);
+			_flags[randomValue].SetActive(true);
+			_banners[randomValue].GetComponent<SpriteRenderer>().color = pPlayers[i].GetColor();
+			_icons[randomValue].sprite = pPlayers[i].GetCharacter().portrait;
+		}
+	}
+
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// An empty internal class, visible only within its own assembly.
+/// </summary>
+internal class CInternalMarker
+{
+}
