@@ -19,6 +19,7 @@ public class CGameLogoScene : CLogoScene
         // sequence is skipped.
         if(HasArgument(_inputArgument))
         {
+			CGlobalValues.loadConfigMode = true;
 			SceneManager.LoadScene(_configScene);
 		}
 	}

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// The start: registers the scene builders, builds the boot scene and runs frames of 1/60 s. Each line
+/// on standard input is one instruction: a KeyCode name presses that key for one frame, "wait N" runs
+/// N frames, "screen" prints the texts on screen; the end of the input quits.
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] aArgs)
+	{
+		Engine.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_DIR")
+			?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arena-game");
+		Scenes.RegisterAll();
+		Engine.LoadSceneNow(Scenes.BOOT);
+		int lastScene = -1;
+		Action step = () =>
+		{
+			Engine.Step();
+			if (Engine.activeScene != lastScene)
+			{
+				lastScene = Engine.activeScene;
+				Console.WriteLine("scene " + lastScene);
+			}
+		};
+		step();
+
+		string line;
+		while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+				continue;
+
+			KeyCode key;
+			if (parts[0] == "wait")
+			{
+				int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
+				for (int i = 0; i < frames && !Engine.quitRequested; i++)
+					step();
+			}
+			else if (parts[0] == "screen")
+			{
+				foreach (string text in Engine.ScreenTexts())
+					Console.WriteLine("| " + text);
+			}
+			else if (Enum.TryParse(parts[0], true, out key))
+			{
+				Engine.Press(key);
+				step();
+			}
+			else
+			{
+				Console.Error.WriteLine("unknown instruction: " + line);
+			}
+		}
+		if (Engine.quitRequested)
+			Console.WriteLine("quit");
+		return 0;
+	}
+}

@@ -1,0 +1,74 @@
+using UnityEngine;
+using UnityEngine.Audio;
+
+/// <summary>
+/// The scenes of the build, made in code with the components and serialized fields the game reads
+/// (the engine's scene files are not part of the project).
+/// </summary>
+public static partial class Scenes
+{
+	public const int BOOT = 0;
+	public const int MAIN_MENU = 1;
+	public const int PODIUM = 2;
+	public const int GAME = 3;
+	public const int INPUT_CONFIG = 4;
+
+	public static void RegisterAll()
+	{
+		Engine.RegisterScene(BOOT, BuildBoot);
+		Engine.RegisterScene(MAIN_MENU, () => SceneController("MainMenu"));
+		Engine.RegisterScene(INPUT_CONFIG, () => SceneController("InputConfig"));
+	}
+
+	/// <summary>
+	/// Every scene needs a CScene: CGame updates the current one without a null check.
+	/// </summary>
+	static CScene SceneController(string aName)
+	{
+		return new GameObject(aName).AddComponent<CScene>();
+	}
+
+	/// <summary>
+	/// The persistent managers and the logo sequence.
+	/// </summary>
+	static void BuildBoot()
+	{
+		GameObject managers = new GameObject("Managers");
+		managers.AddComponent<CDontDestroy>();
+		managers.AddComponent<CGame>();
+		managers.AddComponent<CInputManager>();
+		managers.AddComponent<CTimeKeeper>();
+
+		AudioMixer mixer = new AudioMixer();
+		mixer.name = "MasterMixer";
+		GameObject audio = new GameObject("AudioManager");
+		audio.transform.SetParent(managers.transform);
+		audio.AddComponent<CAudioManager>()
+			.Set("_masterMixer", mixer)
+			.Set("_musicGroup", new AudioMixerGroup { audioMixer = mixer })
+			.Set("_SFXGroup", new AudioMixerGroup { audioMixer = mixer })
+			.Set("_volumeCurve", AnimationCurve.Linear(0, 0, 1, 1))
+			.Set("_preloadAmount", 8);
+
+		SceneController("Boot");
+		GameObject logos = new GameObject("Logos");
+		CLogoTransition[] transitions = new CLogoTransition[2];
+		for (int i = 0; i < transitions.Length; i++)
+		{
+			GameObject logo = new GameObject("Logo" + i);
+			logo.transform.SetParent(logos.transform);
+			Renderer quad = new GameObject("Quad").AddComponent<MeshRenderer>();
+			quad.transform.SetParent(logo.transform);
+			transitions[i] = logo.AddComponent<CSpriteTransitionLogo>()
+				.Set("_fadeTime", 0.5f)
+				.Set("_idleTime", 1f)
+				.Set("_transitionTime", 0.5f)
+				.Set("_transitionTextures", new[] { new Texture2D(1, 1) })
+				.Set("_transitionObj", quad);
+		}
+		logos.AddComponent<CGameLogoScene>()
+			.Set("_mainScene", MAIN_MENU)
+			.Set("_configScene", INPUT_CONFIG)
+			.Set("_transitions", transitions);
+	}
+}
