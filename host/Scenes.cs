@@ -18,7 +18,15 @@ public static partial class Scenes
 		Engine.RegisterScene(BOOT, BuildBoot);
 		Engine.RegisterScene(MAIN_MENU, () => SceneController("MainMenu"));
 		Engine.RegisterScene(INPUT_CONFIG, () => SceneController("InputConfig"));
+		RegisterInputScenes();
+		RegisterDataScenes();
 	}
+
+	// Each area of the game adds its scenes and its persistent managers in a file of its own.
+	static partial void RegisterInputScenes();
+	static partial void RegisterDataScenes();
+	static partial void AddInputManagers(GameObject aManagers);
+	static partial void AddDataManagers(GameObject aManagers);
 
 	/// <summary>
 	/// Every scene needs a CScene: CGame updates the current one without a null check.
@@ -38,6 +46,8 @@ public static partial class Scenes
 		managers.AddComponent<CGame>();
 		managers.AddComponent<CInputManager>();
 		managers.AddComponent<CTimeKeeper>();
+		AddInputManagers(managers);
+		AddDataManagers(managers);
 
 		AudioMixer mixer = new AudioMixer();
 		mixer.name = "MasterMixer";
