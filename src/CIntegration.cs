@@ -508,12 +508,13 @@ public class CIntegration : MonoBehaviour
 	private void	OnRequestStats( UserStatsReceived_t aData )
 	{
 		// Builds one new CAchievement per entry in CAchievements, filled through CopyFrom, so
-		// callers get objects separate from the stored entries.
+		// callers get objects separate from the stored entries, unlocked as the platform has them.
 		CAchievement[] achievementsList = new CAchievement[CAchievements.Inst.GetAchievementsLength()] ;
 		for( int i = 0; i < achievementsList.Length; ++i )
 		{
 			CAchievement achievement		= new CAchievement();
 			achievement.CopyFrom(CAchievements.Inst.GetAchievementData(i));
+			SteamUserStats.GetAchievement(achievement.idSteam, out achievement.unlocked);
 
 			achievementsList[i]		= achievement;
 		

@@ -79,7 +79,7 @@ public class CStageSelect : CMenu {
             _stages[0] = tPanel;
             tPanel.APIInit();
             tPanel.HideLock();
-            tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NoDeath);
+            tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NO_DEATHS);
         }
         // Counts only real stages; the RANDOM or coming-soon slot is filled separately.
         int tTotal = (CGlobalValues.ArcadeModeOn && !_comingSoon) ? _stages.Length : _stages.Length - 1;
@@ -107,7 +107,7 @@ public class CStageSelect : CMenu {
                 tPanel.HideLock();
                 // Shifted by one because index 0 is the RANDOM panel.
                 _stages[i+1] = tPanel;
-                tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NoDeath);
+                tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NO_DEATHS);
             }
             
             
@@ -126,7 +126,7 @@ public class CStageSelect : CMenu {
             tPanel.SetParent(_stagesRect);
             tPanel.SetScale(Vector3.one);
             tPanel.APIInit();
-            tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NoDeath);
+            tPanel.SetChallenges(false, false, false, 0, CProgress.Challenge.NO_DEATHS);
             _stages[_stages.Length - 1] = tPanel;
         }
 
