@@ -130,8 +130,6 @@ namespace Steamworks
 			return c;
 		}
 
-		public void Unregister() { _registered.Remove(this); }
-
 		internal static void Dispatch(T aData)
 		{
 			foreach (Callback<T> c in _registered.ToArray())
@@ -144,7 +142,6 @@ namespace Steamworks
 		public delegate void APIDispatchDelegate(T param, bool bIOFailure);
 
 		APIDispatchDelegate _func;
-		SteamAPICall_t _handle = SteamAPICall_t.Invalid;
 
 		public static CallResult<T> Create(APIDispatchDelegate func = null) { return new CallResult<T> { _func = func }; }
 
@@ -153,10 +150,9 @@ namespace Steamworks
 		{
 			if (func != null)
 				_func = func;
-			_handle = hAPICall;
 			CallResults.Wait(hAPICall, (data, failure) =>
 			{
-				if (_handle.m_SteamAPICall == hAPICall.m_SteamAPICall && _func != null)
+				if (_func != null)
 					_func((T)data, failure);
 			});
 		}
@@ -214,7 +210,6 @@ namespace Steamworks
 	[Flags]
 	public enum EFriendFlags
 	{
-		k_EFriendFlagNone = 0x00,
 		k_EFriendFlagImmediate = 0x04,
 	}
 
@@ -225,7 +220,6 @@ namespace Steamworks
 
 	public struct UserStatsReceived_t
 	{
-		public ulong m_nGameID;
 		public int m_eResult;
 		public CSteamID m_steamIDUser;
 	}
