@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UDPController;
 
@@ -9,6 +10,8 @@ public static partial class Scenes
 {
 	static partial void AddInputManagers(GameObject aManagers)
 	{
+		// Phone-controller broadcasts stay on this machine unless UDP_BROADCAST_ADDRESS names another.
+		CUDPConnection.broadcastAddress = Environment.GetEnvironmentVariable("UDP_BROADCAST_ADDRESS") ?? "127.0.0.1";
 		// Its own root object: it keeps itself across scenes.
 		GameObject receiver = new GameObject("UdpReceiver");
 		receiver.AddComponent<CUDPConnection>();

@@ -15,8 +15,8 @@ public class InputTests : IDisposable
 	public InputTests()
 	{
 		GamePad.Reset();
-		CUDPConnection.broadcastAddress = "127.0.0.1";
 		World.Boot();
+		CUDPConnection.broadcastAddress = "127.0.0.1";
 		Engine.Step();
 	}
 
@@ -178,6 +178,22 @@ public class InputTests : IDisposable
 		joystick.Setup("phone", -1, map);
 		Assert.Equal(KeyCode.JoystickButton9, joystick.GetButtonKey(CJoystick.Axis.START));
 		Assert.Equal("JoyAxis4", joystick.GetAxisName(CJoystick.Axis.LV));
+	}
+
+	[Fact]
+	public void LoadingAMapDropsUnknownInputsAndAMissingOrBrokenFileChangesNothing()
+	{
+		string path = System.IO.Path.Combine(Engine.persistentDataPath, "map.json");
+		CJoystickMap map = Map((CJoystick.Axis.BTN1, 2));
+		Assert.Null(map.LoadJSON(path));
+		CTxtManager.Write(path, "{ \"buttons\": [");
+		Assert.Null(map.LoadJSON(path));
+		Assert.Equal(2, map.GetButton(CJoystick.Axis.BTN1));
+
+		CTxtManager.Write(path, "{\"name\":\"pad\",\"buttons\":[{\"input\":\"BTN9\",\"button\":1},{\"input\":\"3\",\"button\":2},{\"input\":\"L1\",\"button\":4}]}");
+		Assert.NotNull(map.LoadJSON(path));
+		Assert.Equal(new[] { CJoystick.Axis.L1 }, map.GetButtonList());
+		Assert.Empty(map.GetAxisList());
 	}
 
 	[Fact]

@@ -14,10 +14,9 @@ namespace UDPController
     public class CUDPConnection : MonoBehaviour
     {
         /// <summary>
-        /// Where broadcasts go: the UDP_BROADCAST_ADDRESS environment variable, else the broadcast
-        /// address. Runs and tests set it to 127.0.0.1.
+        /// Where broadcasts go: the broadcast address unless the start sets another.
         /// </summary>
-        public static string broadcastAddress = Environment.GetEnvironmentVariable("UDP_BROADCAST_ADDRESS") ?? IPAddress.Broadcast.ToString();
+        public static string broadcastAddress = IPAddress.Broadcast.ToString();
 
         [SerializeField]
         int _port = CConstants.PORT_RECEIVE;
