@@ -113,6 +113,14 @@ public class CMatchDataCollection
 		Inst.totalKills++;
 	}
 
+	/// <summary>
+	/// An enemy knocked out in arcade counts as a kill of the player who last hit it.
+	/// </summary>
+	public static void RegisterEnemyKill(CPlayer aPlayer)
+	{
+		RegisterKill(aPlayer.GetNumber() - 1);
+	}
+
 	public static void RegisterFall(int aPlayer)
 	{
 		Inst.matchFalls[aPlayer]++;

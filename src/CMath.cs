@@ -3,11 +3,11 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-public class CMath
+public static class CMath
 {
     public static float INFINITY = Mathf.Infinity;
 
-    public static string ZeroFill(int aValue, int aPlaces)
+    public static string ZeroFill(this int aValue, int aPlaces)
     {
         // ZeroFill(7, 3) gives "007". Longer values are not cut.
         return aValue.ToString().PadLeft(aPlaces, '0');

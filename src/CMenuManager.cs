@@ -159,7 +159,7 @@ public class CMenuManager : MonoBehaviour
     return !_disabled;
   }
 
-  public void SetMenues(CMenu[] aMenues)
+  public void SetMenues(params CMenu[] aMenues)
   {
     _menues = aMenues;
   }

@@ -108,7 +108,7 @@ public class CModeSelectPanel : CMenu {
 		matchData.team = _teamModesList[_teamModeScroll.value];
 		matchData.special = currentMode.special;
 		// Quick team puts every assigned player on their own team, numbered 0..n-1.
-		if(matchData.team == MatchData.TeamType.QUICKTEAM) {
+		if(matchData.team == MatchData.TeamType.SINGLE) {
 			matchData.numberOfTeams = CGlobalValues.Inst.GetPlayersAssign().Length;
 			for(int i = 0; i < matchData.numberOfTeams; ++i) {
 				CGlobalValues.Inst.GetPlayer(i).team = i;

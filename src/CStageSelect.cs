@@ -247,7 +247,7 @@ public class CStageSelect : CMenu {
                     MatchData tData = CGlobalValues.Inst.GetMatchData();
                     // Arcade always skips team selection; in team matches the team menu comes
                     // first.
-                    if(CGlobalValues.ArcadeModeOn || tData.team == MatchData.TeamType.NO_TEAMS)
+                    if(CGlobalValues.ArcadeModeOn || tData.team == MatchData.TeamType.SINGLE)
                         _onPlayersReady.Invoke();
                     else if(tData.team == MatchData.TeamType.TEAM)
                         _onTeams.Invoke();

@@ -25,6 +25,7 @@ namespace UnityEngine
 		public bool playOnAwake = true;
 		public float startLifetime = 5f;
 		public float startSpeed = 5f;
+		public Color startColor = Color.white;
 		public float gravityModifier;
 		public float duration = 5f;
 		public float time;
