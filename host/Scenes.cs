@@ -46,6 +46,17 @@ public static partial class Scenes
 		managers.AddComponent<CGame>();
 		managers.AddComponent<CInputManager>();
 		managers.AddComponent<CTimeKeeper>();
+		managers.AddComponent<CGlobalValues>()
+			.Set("_gameData", Resources.Load<CGameData>("data/CGameData"))
+			.Set("_uiData", Resources.Load<CUIData>("data/CUIData"))
+			.Set("_stageList", Resources.Load<CStageList>("data/CStageList"))
+			.Set("_modesList", Resources.Load<CModesList>("data/CModesList"))
+			.Set("_charactersList", Resources.Load<CCharactersList>("data/CCharactersList"))
+			.Set("_stageValues", Resources.Load<CStageValues>("data/CStageValues"))
+			.Set("_cameraShakeData", Resources.Load<CCameraShakeData>("data/CCameraShakeData"))
+			.Set("_unlockables", Resources.Load<CUnlockables>("data/CUnlockables"))
+			.tips = Resources.Load<CTips>("data/CTips");
+		managers.AddComponent<CGameStrings>();
 		AddInputManagers(managers);
 		AddDataManagers(managers);
 

@@ -114,6 +114,9 @@ public class CGameStrings : MonoBehaviour
 		else
 		{
 			CGameStrings.Inst = this;
+			// The first load: the user languages on disk, then the saved language's tables.
+			this.FindOtherLanguages();
+			this.ChangeLanguage();
 		}
 	}
 
