@@ -20,6 +20,11 @@ public static partial class Scenes
 		Engine.RegisterScene(INPUT_CONFIG, () => SceneController("InputConfig"));
 		RegisterInputScenes();
 		RegisterDataScenes();
+		RegisterMenuScenes();
+		RegisterPlayersScenes();
+		RegisterMatchScenes();
+		RegisterArcadeScenes();
+		RegisterResultsScenes();
 	}
 
 	// Each area of the game adds its scenes and its persistent managers in a file of its own.
@@ -27,6 +32,15 @@ public static partial class Scenes
 	static partial void RegisterDataScenes();
 	static partial void AddInputManagers(GameObject aManagers);
 	static partial void AddDataManagers(GameObject aManagers);
+	static partial void RegisterMenuScenes();
+	static partial void RegisterPlayersScenes();
+	static partial void RegisterMatchScenes();
+	static partial void RegisterArcadeScenes();
+	static partial void RegisterResultsScenes();
+	/// <summary>
+	/// The match's canvas (HUD and panels), which the players scene holds under its menus.
+	/// </summary>
+	static partial void AddGameCanvas(GameObject aParent);
 
 	/// <summary>
 	/// Every scene needs a CScene: CGame updates the current one without a null check.
