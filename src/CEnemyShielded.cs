@@ -40,7 +40,7 @@ public class CEnemyShielded : CEnemyWalker
                 // The reflected item becomes enemy-owned before bouncing back faster by
                 // _shieldSpeedIncrease. Enemy-owned items that later hit from behind are ignored.
                 aItem.SetOwnedByEnemy(true);
-                aItem.Reflect(_shieldSpeedIncrease);
+                aItem.Reflect(_shieldSpeedIncrease, null);
                 EndTurn();
                 return;
             }

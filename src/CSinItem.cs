@@ -66,7 +66,7 @@ public class CSinItem : CSpecialItem
         {
             _animator.Play(ANIM_HANDLED);
         }
-        else if (_state == State.IDLE)
+        else if (_state == State.IN_BACKGROUND)
         {
             _animator.Play(ANIM_IDLE);
             _flippable.localRotation = Quaternion.Euler(Vector3.up * RIGHT);

@@ -65,7 +65,7 @@ public class CSpecialItem : CThrownItem
                 _parAura.Stop();
             }
         }
-        else if (aState == State.IDLE)
+        else if (aState == State.IN_BACKGROUND)
         {
             if (_parAura != null)
             {
