@@ -43,6 +43,67 @@ public static partial class Scenes
 	static partial void AddGameCanvas(GameObject aParent);
 
 	/// <summary>
+	/// An object under a parent (none for a root), with the given components.
+	/// </summary>
+	public static GameObject Node(string aName, Transform aParent, params System.Type[] aComponents)
+	{
+		GameObject node = new GameObject(aName, aComponents);
+		if (aParent != null)
+			node.transform.SetParent(aParent, false);
+		return node;
+	}
+
+	/// <summary>
+	/// A UI object: its transform is a RectTransform.
+	/// </summary>
+	public static GameObject UI(string aName, Transform aParent, params System.Type[] aComponents)
+	{
+		GameObject node = Node(aName, aParent, typeof(RectTransform));
+		foreach (System.Type type in aComponents)
+			node.AddComponent(type);
+		return node;
+	}
+
+	public static UnityEngine.UI.Text Label(string aName, Transform aParent, string aText = "")
+	{
+		UnityEngine.UI.Text text = UI(aName, aParent).AddComponent<UnityEngine.UI.Text>();
+		text.text = aText;
+		return text;
+	}
+
+	/// <summary>
+	/// The scene's main camera (orthographic, looking along +z from z = -10).
+	/// </summary>
+	public static Camera MainCamera(Transform aParent = null)
+	{
+		GameObject node = Node("Main Camera", aParent, typeof(Camera));
+		node.tag = "MainCamera";
+		node.transform.position = new Vector3(0, 0, -10);
+		return node.GetComponent<Camera>();
+	}
+
+	/// <summary>
+	/// The root canvas the input module looks up by its tag.
+	/// </summary>
+	public static Canvas MainCanvas(Camera aCamera, Transform aParent = null)
+	{
+		GameObject node = UI("Canvas", aParent, typeof(Canvas));
+		node.tag = CInputModule.MAIN_CANVAS_TAG;
+		Canvas canvas = node.GetComponent<Canvas>();
+		canvas.worldCamera = aCamera;
+		return canvas;
+	}
+
+	/// <summary>
+	/// The UI event system with the game's input module (keys and pads; no mouse here).
+	/// </summary>
+	public static CInputModule AddEventSystem(Transform aParent = null)
+	{
+		GameObject node = Node("EventSystem", aParent, typeof(UnityEngine.EventSystems.EventSystem));
+		return node.AddComponent<CInputModule>().Set("_mouseSupport", false);
+	}
+
+	/// <summary>
 	/// Every scene needs a CScene: CGame updates the current one without a null check.
 	/// </summary>
 	static CScene SceneController(string aName)
