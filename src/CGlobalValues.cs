@@ -85,6 +85,11 @@ public class CGlobalValues : MonoBehaviour
 	public static float WaitTimeAfterRoundEnd { get { return _inst._stageValues._waitTimeAfterRoundEnd; } }
 	public static float ItemIdleAngularSpeed { get { return _inst._stageValues._itemIdleAngularSpeed; } }
 	public static GameObject[] SpecialItems { get { return _inst._stageValues.specialItems; } }
+	public static float SuddenDeathTime { get { return _inst._stageValues._suddenDeathTime; } }
+	public static float WaitTimeBeforeRound { get { return _inst._stageValues._waitTimeBeforeRound; } }
+	public static float SuddenDeathMusicPitch { get { return _inst._stageValues._suddenDeathMusicPitch; } }
+	public static float PitchTransitionTime { get { return _inst._stageValues._pitchTransitionTime; } }
+	public static AudioClip[] AudioCountdown { get { return _inst._stageValues._audioCountdown; } }
 
 	public static string Version { get { return _inst._gameData.version; } }
 	public static Color[] OptionalColors { get { return _inst._gameData.availableColors; } }
@@ -104,6 +109,12 @@ public class CGlobalValues : MonoBehaviour
 	public static float EnemyRespawnTime { get { return _inst._gameData.enemyRespawnTime; } }
 	public static float SpawnDistanceTop { get { return _inst._gameData.spawnDistanceTop; } }
 	public static float SpawnDistanceBottom { get { return _inst._gameData.spawnDistanceBottom; } }
+	public static float RespawnTime { get { return _inst._gameData.respawnTime; } }
+	public static float RespawnPointCooldown { get { return _inst._gameData.respawnPointCooldown; } }
+	public static float GraffitiRespawnTime { get { return _inst._gameData.graffitiRespawnTime; } }
+	public static int[] ReplayQuality { get { return _inst._gameData.replayQuality; } }
+	public static int[] ReplayProcessFrameSkipping { get { return _inst._gameData.replayProcessFrameSkipping; } }
+	public static int RandomUnlockFreq { get { return _inst._gameData.randomUnlockFreq; } }
 
 	/// <summary>
 	/// The frame rate of replays for the current quality level (the last entry past the list's end).
@@ -122,6 +133,8 @@ public class CGlobalValues : MonoBehaviour
 	public static CVibration ItemMaxShake { get { return _inst._cameraShakeData._itemMaxShake; } }
 	public static CVibration GlassBreakShake { get { return _inst._cameraShakeData._glassBreakShake; } }
 	public static CVibration ItemExplosionShake { get { return _inst._cameraShakeData._itemExplosionShake; } }
+	public static CVibration SuddenDeathShake { get { return _inst._cameraShakeData._suddenDeathShake; } }
+	public static float CrumblingLoopShake { get { return _inst._cameraShakeData._crumblingLoopShake; } }
 
 	public static AudioClip MenuMusic { get { return _inst._uiData.menuMusic; } }
 	public static AudioClip CharacterSelectMusic { get { return _inst._uiData.characterSelectMusic; } }
