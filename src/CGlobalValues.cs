@@ -85,6 +85,7 @@ public class CGlobalValues : MonoBehaviour
 	public static float WaitTimeAfterRoundEnd { get { return _inst._stageValues._waitTimeAfterRoundEnd; } }
 	public static float ItemIdleAngularSpeed { get { return _inst._stageValues._itemIdleAngularSpeed; } }
 	public static GameObject[] SpecialItems { get { return _inst._stageValues.specialItems; } }
+	public static float IntersticialWaveTime { get { return _inst._stageValues._intersticialWaveTime; } }
 	public static float SuddenDeathTime { get { return _inst._stageValues._suddenDeathTime; } }
 	public static float WaitTimeBeforeRound { get { return _inst._stageValues._waitTimeBeforeRound; } }
 	public static float SuddenDeathMusicPitch { get { return _inst._stageValues._suddenDeathMusicPitch; } }
