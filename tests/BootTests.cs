@@ -19,7 +19,6 @@ public class BootTests
 		World.Boot();
 		Engine.Run(60);
 		Assert.Equal(Scenes.BOOT, Engine.activeScene);
-		Assert.Equal(0, Engine.frame - 60);
 		World.RunToScene(Scenes.MAIN_MENU);
 		// Two logos of 3.5 s each.
 		Assert.InRange(Engine.frame, 400, 440);

@@ -17,9 +17,18 @@ public static class World
 		Engine.logToConsole = false;
 		Engine.persistentDataPath = Path.Combine(Path.GetTempPath(), "arena-tests", Guid.NewGuid().ToString("N"));
 		CSaveLoad.options = new COptions();
+		// The game's saved data is process-wide: read it again from the new, empty folder.
+		CGameOptions.Load();
+		CGameSaveData.Load();
+		CMatchDataCollection.Load();
 		Scenes.RegisterAll();
 		if (aLoadBootScene)
+		{
 			Engine.LoadSceneNow(Scenes.BOOT);
+			Engine.Step();
+			// Progress sizes itself by the arcade stages, which the boot scene's data holds.
+			CProgress.Load();
+		}
 		return Engine.persistentDataPath;
 	}
 

@@ -92,8 +92,11 @@ namespace UnityEngine
 		internal static void BindButton(string name, params KeyCode[] keys) { _buttons[name] = keys; }
 		internal static void SetJoystickNames(string[] names) { _joystickNames = names ?? new string[0]; }
 
+		/// <summary>The last frame's downs and ups end here, so between frames they can still be read.</summary>
 		internal static void BeginFrame()
 		{
+			_down.Clear();
+			_up.Clear();
 			foreach (KeyCode k in _autoRelease) { _held.Remove(k); _up.Add(k); }
 			_autoRelease.Clear();
 			foreach (KeyCode k in _releaseQueue) if (_held.Remove(k)) _up.Add(k);
@@ -106,12 +109,6 @@ namespace UnityEngine
 				_autoRelease.Add(k);
 			}
 			_pressQueue.Clear();
-		}
-
-		internal static void EndFrame()
-		{
-			_down.Clear();
-			_up.Clear();
 		}
 
 		internal static void ResetInput()
