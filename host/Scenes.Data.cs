@@ -6,6 +6,16 @@ using UnityEngine;
 /// </summary>
 public static partial class Scenes
 {
+	/// <summary>
+	/// The statistics scene (a separate debug scene, outside the stage list).
+	/// </summary>
+	public const int STATS = 12;
+
+	static partial void RegisterDataScenes()
+	{
+		Engine.RegisterScene(STATS, () => new GameObject("Stats").AddComponent<CShowMatchData>());
+	}
+
 	static partial void AddDataManagers(GameObject aManagers)
 	{
 		aManagers.AddComponent<CIntegration>();

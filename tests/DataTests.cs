@@ -41,17 +41,23 @@ public class DataTests
 		CMatchDataCollection.RegisterKill(0);
 		CMatchDataCollection.RegisterFall(1);
 		CMatchDataCollection.RegisterSuicide(1);
-		CMatchDataCollection.RegisterMatch(2, false, 90, new[] { 2, 1 }, new[] { 3, 5 }, new[] { 0, 1 });
+		CMatchDataCollection.RegisterMatch(2, false, 90, new[] { 2, 1 }, new[] { 3, 2 }, new[] { 0, 1 });
 		CMatchDataCollection.Save();
 
 		Reload();
 		CMatchDataCollection data = CMatchDataCollection.Inst;
 		Assert.Equal(1, CMatchDataCollection.GetMatches(2));
 		Assert.Equal(1, CMatchDataCollection.GetTotalMatches());
-		Assert.Equal(new[] { 0, 0, 0, 0, 0, 1 }, data.charWins);
+		Assert.Equal(1, data.charWins[2]);
+		Assert.Equal(1, System.Linq.Enumerable.Sum(data.charWins));
 		Assert.Equal(new[] { 2, 1, 1, 1, 90f }, new float[] { data.totalJumps, data.totalKills, data.totalFalls, data.totalSuicides, data.playTime });
 		Assert.Equal(new[] { 0, 1 }, data.matchSuicides);
-		Assert.Equal(new[] { 3, 5 }, data.lastPlayers);
+		Assert.Equal(new[] { 3, 2 }, data.lastPlayers);
+
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.STATS);
+		World.RunToScene(Scenes.STATS, 3);
+		Assert.Contains("Total kills: 1", Engine.ScreenTexts());
+		Assert.Contains(CGameStrings.Inst.GetCharacters(CGlobalValues.Characters[2].name) + ": 1", Engine.ScreenTexts());
 	}
 
 	[Fact]
@@ -140,6 +146,7 @@ public class DataTests
 		CGameSaveData.Save();
 		CMatchDataCollection.RegisterJump();
 		CMatchDataCollection.Save();
+		CProgress.Inst.UnlockItem(1);
 
 		Reload();
 		Assert.Equal(0f, CGameOptions.Inst.screenShakeIntensity);
@@ -149,7 +156,10 @@ public class DataTests
 
 		CGameSaveData.Erase();
 		CMatchDataCollection.Erase();
+		CProgress.Erase();
 		Reload();
+		CProgress.Load();
+		Assert.False(CProgress.Inst.IsUnlocked(1));
 		Assert.Null(CGameSaveData.Inst.GetExtraRuleSet(2));
 		Assert.Equal(0, CMatchDataCollection.Inst.totalJumps);
 		Assert.Equal(3, CGameOptions.Inst.colors[0]);
