@@ -136,20 +136,10 @@ namespace UnityEngine
 			foreach (JsonProperty p in obj.EnumerateObject())
 			{
 				if (p.Name.StartsWith("$")) continue;
-				FieldInfo f = FindField(target.GetType(), p.Name);
+				FieldInfo f = Engine.FindField(target.GetType(), p.Name);
 				if (f == null) throw new InvalidDataException(target.GetType().Name + " has no field " + p.Name);
 				f.SetValue(target, Convert(p.Value, f.FieldType, f.GetValue(target)));
 			}
-		}
-
-		static FieldInfo FindField(Type type, string name)
-		{
-			for (Type t = type; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f;
-			}
-			return null;
 		}
 
 		public static object Convert(JsonElement v, Type t, object existing = null)
