@@ -259,7 +259,7 @@ public static partial class Scenes
 		typer._animator = UI("Presenter", t, typeof(Animator)).GetComponent<Animator>();
 
 		GameObject view = UI("Rules", t, typeof(ScrollRect), typeof(CScrollViewController));
-		view.transform.localPosition = new Vector3(0, -100);
+		view.transform.localPosition = new Vector3(0, -200);
 		GameObject content = UI("Content", view.transform, typeof(CInLineLayout));
 		ScrollRect scroll = view.GetComponent<ScrollRect>();
 		scroll.content = (RectTransform)content.transform;
@@ -282,14 +282,14 @@ public static partial class Scenes
 		menu._typer = typer;
 
 		// The preset buttons: Random and Reset on top, the save slots and the load slots below.
-		Button random = PlayersRuleButton("Random", t, new Vector3(-100, 200), "RANDOM_RULES");
+		Button random = PlayersRuleButton("Random", t, new Vector3(-50, 200), "RANDOM_RULES");
 		random.onClick.AddListener(menu.SetRandomRules);
-		PlayersRuleButton("Reset", t, new Vector3(100, 200), "RESET_RULES").onClick.AddListener(menu.ResetRules);
+		PlayersRuleButton("Reset", t, new Vector3(50, 200), "RESET_RULES").onClick.AddListener(menu.ResetRules);
 		for (int i = 0; i < 3; i++)
 		{
 			int slot = i;
-			PlayersRuleButton("Save" + i, t, new Vector3(-100 + 100 * i, 150), "SAVE_RULES").onClick.AddListener(() => menu.SaveRules(slot));
-			PlayersRuleButton("Load" + i, t, new Vector3(-100 + 100 * i, 100), "LOAD_RULES").onClick.AddListener(() => menu.LoadRules(slot));
+			PlayersRuleButton("Save" + i, t, new Vector3(-50 + 100 * i, 100), "SAVE_RULES").onClick.AddListener(() => menu.SaveRules(slot));
+			PlayersRuleButton("Load" + i, t, new Vector3(-50 + 100 * i, 0), "LOAD_RULES").onClick.AddListener(() => menu.LoadRules(slot));
 		}
 		return menu.Set("_defaultSelected", random);
 	}

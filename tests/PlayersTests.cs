@@ -95,10 +95,11 @@ public class PlayersTests : IDisposable
 		Press(PAD_ACCEPT, 70);
 		Assert.True(Slot(1).IsReady());
 		// NOVA's skins: its unlocked palette, then the original colours again.
+		Material skin = Slot(1).GetComponentInChildren<SpriteRenderer>().material;
 		Press(PAD_NEXT_SKIN);
-		Assert.Equal(1, Slot(1).GetAssign().palette);
+		Assert.Equal((1, 1f), (Slot(1).GetAssign().palette, skin.GetFloat("_SwapActive")));
 		Press(PAD_NEXT_SKIN);
-		Assert.Equal(-1, Slot(1).GetAssign().palette);
+		Assert.Equal((-1, 0f), (Slot(1).GetAssign().palette, skin.GetFloat("_SwapActive")));
 
 		// Back un-readies, then leaves; one player alone cannot start a versus match.
 		Press(KeyCode.Escape);
@@ -119,5 +120,162 @@ public class PlayersTests : IDisposable
 		Engine.Run(30);
 		Assert.True(Menu<CModeSelectPanel>().gameObject.activeSelf);
 		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// The keyboard (MERLA) and the pad (NOVA) join, ready up and go on to the mode select.
+	/// </summary>
+	static void ToModeSelect()
+	{
+		Open(false);
+		Press(KeyCode.Return);
+		Press(PAD_ACCEPT);
+		Press(KeyCode.Return, 70);
+		Press(PAD_ACCEPT, 70);
+		Press(PAD_START);
+	}
+
+	static void Down(int aTimes)
+	{
+		for (int i = 0; i < aTimes; i++)
+			Press(KeyCode.DownArrow, 10);
+	}
+
+	/// <summary>
+	/// Accepts the stage shown and returns the menu the players menu then opens.
+	/// </summary>
+	static CMenu AcceptStage()
+	{
+		Engine.Press(KeyCode.Return);
+		Engine.Run(2);
+		Assert.Empty(Engine.errors);
+		return (CMenu)Engine.Get(Menu<CPlayersMenu>(), "_nextMenu");
+	}
+
+	static CStage ChosenStage()
+	{
+		return (CStage)Engine.Get(CGlobalValues.Inst, "_stage");
+	}
+
+	static int Value(string aOption)
+	{
+		return Menu<CModeSelectPanel>().transform.Find(aOption).GetComponentInChildren<CRangeSelect>(true).value;
+	}
+
+	[Fact]
+	public void ModesResetTheirOptionsAndConfirmWritesTheMatchDataThenTeamsGoToTheTeamRoom()
+	{
+		ToModeSelect();
+		Assert.Equal(3, Value("Lives"));
+		Down(2);
+		Press(KeyCode.RightArrow);
+		Assert.Equal(4, Value("Lives"));
+		// The next mode, Time Attack, has its own defaults and shows time instead of lives.
+		Press(KeyCode.UpArrow, 10);
+		Press(KeyCode.UpArrow);
+		Press(KeyCode.RightArrow);
+		Assert.Equal(new[] { 1, 2, 3 }, new[] { Value("Lives"), Value("Time"), Value("Wins") });
+		Assert.False(Menu<CModeSelectPanel>().transform.Find("Lives").gameObject.activeSelf);
+		Down(1);
+		Press(KeyCode.RightArrow);
+		Down(1);
+		Press(KeyCode.RightArrow);
+		Down(3);
+		Press(KeyCode.Return);
+
+		MatchData data = CGlobalValues.Inst.GetMatchData();
+		Assert.Equal(0, CGlobalValues.currentMode);
+		Assert.Equal((false, true, 1, 3, 3), (data.useLives, data.useTime, data.lives, data.time, data.wins));
+		Assert.Equal(MatchData.TeamType.TEAM, data.team);
+		Assert.Equal(2, data.numberOfTeams);
+		Assert.True(Menu<CStageSelect>().gameObject.activeSelf);
+
+		Press(KeyCode.RightArrow);
+		Assert.IsType<CTeamSelectPanel>(AcceptStage());
+		Assert.Same(CGlobalValues.Stages[CGlobalValues.StagesOrder[0]], ChosenStage());
+	}
+
+	[Fact]
+	public void VariantsSwitchRulesAndTheirPartnersRandomiseResetAndComeBackFromSlotsAndTheMode()
+	{
+		ToModeSelect();
+		Down(4);
+		Press(KeyCode.Return);
+		CExtraRulesToggle[] toggles = Menu<CVariantsMenu>().GetComponentsInChildren<CExtraRulesToggle>();
+		Assert.Equal(26, toggles.Length);
+		Func<CExtraRules.Rules> rules = () => CGlobalValues.Inst.GetMatchData().extraRules.rules.rulesMask;
+		Action<CExtraRules.Rules> toggle = aRule =>
+		{
+			UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(toggles.First(t => t.GetRule() == aRule).gameObject);
+			Engine.Step();
+			Press(KeyCode.Return, 10);
+		};
+		toggle(CExtraRules.Rules.Slow);
+		Assert.Equal(CExtraRules.Rules.Slow, rules());
+		// Fast shares a group with Slow, so it switches Slow off; Berserk shares none.
+		toggle(CExtraRules.Rules.Fast);
+		toggle(CExtraRules.Rules.Berserk);
+		CExtraRules.Rules saved = CExtraRules.Rules.Fast | CExtraRules.Rules.Berserk;
+		Assert.Equal(saved, rules());
+		Assert.Equal(saved, (CExtraRules.Rules)toggles.Where(t => t.GetComponent<UnityEngine.UI.Toggle>().isOn).Sum(t => (int)t.GetRule()));
+
+		// Random is selected first; below it are the save slots, then the load slots, and Reset is to its right.
+		UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(Menu<CVariantsMenu>().transform.Find("Random").gameObject);
+		Engine.Step();
+		Press(KeyCode.DownArrow, 10);
+		Press(KeyCode.Return, 10);
+		Press(KeyCode.UpArrow, 10);
+		Press(KeyCode.RightArrow, 10);
+		Press(KeyCode.Return, 10);
+		Assert.Equal(0, (int)rules());
+		Press(KeyCode.LeftArrow, 10);
+		Down(2);
+		Press(KeyCode.Return, 10);
+		Assert.Equal(saved, rules());
+		Press(KeyCode.UpArrow, 10);
+		Press(KeyCode.UpArrow, 10);
+		Press(KeyCode.Return, 10);
+		Assert.NotEqual(0, (int)rules());
+		CExtraRules.Rules random = rules();
+
+		// Back keeps the set as the mode's rules, and the mode select shows their icons.
+		Press(KeyCode.Escape);
+		Assert.Equal(random, CGameSaveData.Inst.GetRules(CGlobalValues.currentMode).rules.rulesMask);
+		Assert.True(Menu<CModeSelectPanel>().gameObject.activeSelf);
+		Assert.Equal(Convert.ToString((int)random, 2).Count(c => c == '1'), Menu<CModeSelectPanel>().transform.Find("ExtraRules").childCount);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void VersusStagesStartWithRandomAndGoToTheReadyRoom()
+	{
+		ToModeSelect();
+		Down(5);
+		Press(KeyCode.Return);
+		CStagePanel[] panels = Menu<CStageSelect>().GetComponentsInChildren<CStagePanel>();
+		Assert.Equal(4, panels.Length);
+		Assert.Equal("RANDOM", panels[0].GetComponentInChildren<CText>().GetText());
+		Assert.IsType<CPlayersReady>(AcceptStage());
+		Assert.Equal(-1, ChosenStage().stage);
+	}
+
+	[Fact]
+	public void ArcadeGoesOnWithOnePlayerAndRefusesTheStagesBeyondTheCleared()
+	{
+		Open(true, () => CProgress.Inst.clearedArcadeStages = 1);
+		Press(KeyCode.Return);
+		Press(KeyCode.Return, 70);
+		Press(KeyCode.Return);
+		CStagePanel[] panels = Menu<CStageSelect>().GetComponentsInChildren<CStagePanel>(true);
+		Assert.Equal(new[] { false, false, true }, panels.Select(p => ((GameObject)Engine.Get(p, "_lock")).activeSelf));
+
+		Press(KeyCode.RightArrow);
+		Press(KeyCode.RightArrow);
+		Assert.IsNotType<CPlayersReady>(AcceptStage());
+		Assert.Null(ChosenStage());
+		Press(KeyCode.LeftArrow);
+		Assert.IsType<CPlayersReady>(AcceptStage());
+		Assert.Same(CGlobalValues.ArcadeStages[1], ChosenStage());
+		Assert.Equal(1, CGlobalValues.currentArcadeLevel);
 	}
 }
