@@ -71,7 +71,7 @@ public static partial class Scenes
 		PlayersLink(stages, "_onTeams", () => manager.ShowMenu(teams));
 		stages.Set("_arcadePrevious", characters);
 
-		new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", manager).Set("_stageSelectMenu", stages);
+		new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", manager);
 
 		GameObject game = new GameObject("GameCanvas");
 		AddGameCanvas(game);
@@ -179,7 +179,6 @@ public static partial class Scenes
 			.Set("_controller", controller)
 			.Set("_xBox", PlayersImage("XBox", controller.transform))
 			.Set("_keyboardSprite", new Sprite())
-			.Set("_joystickSprite", new Sprite())
 			.Set("_xBoxSprites", PlayersSprites(4))
 			.Set("_outlineReskiner", outline.GetComponent<CReskinWithReference>())
 			.Set("_animator", new[] { slot.GetComponent<Animator>() })
