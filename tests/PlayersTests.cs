@@ -15,8 +15,17 @@ public class PlayersTests : IDisposable
 	const KeyCode PAD_NEXT_SKIN = KeyCode.Joystick1Button6;
 	const KeyCode PAD_START = KeyCode.Joystick1Button9;
 
+	/// <summary>
+	/// Leaves no arcade mode, progress or saved rules behind for the next test.
+	/// </summary>
 	public void Dispose()
 	{
+		CGlobalValues.ArcadeModeOn = false;
+		if (CGlobalValues.Inst != null)
+		{
+			CProgress.Erase();
+			CGameSaveData.Erase();
+		}
 		Engine.Reset();
 	}
 
@@ -254,7 +263,7 @@ public class PlayersTests : IDisposable
 		Press(KeyCode.Return);
 		CStagePanel[] panels = Menu<CStageSelect>().GetComponentsInChildren<CStagePanel>();
 		Assert.Equal(4, panels.Length);
-		Assert.Equal("RANDOM", panels[0].GetComponentInChildren<CText>().GetText());
+		Assert.Equal(CGameStrings.Inst.GetGeneral("RANDOM"), panels[0].GetComponentInChildren<CText>().GetText());
 		Assert.IsType<CPlayersReady>(AcceptStage());
 		Assert.Equal(-1, ChosenStage().stage);
 	}
