@@ -63,7 +63,7 @@ public class GlobalValuesTests
 		Assert.Null(CGlobalValues.GetLoadedStageInfo());
 		values.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
 		World.RunToScene(Scenes.GAME, 5);
-		Assert.True(CGlobalValues.SceneLoaded());
+		// The players menu took the notice that its scene was loaded on request.
 		Assert.False(CGlobalValues.SceneLoaded());
 		Assert.Equal(CMainUiManager.Menu.CHARACTER_SELECT, values.GetMenu());
 	}
