@@ -1,0 +1,117 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The match (issue 8): the ready and team rooms, the rounds on a versus stage, fighting, the modes
+/// and pause, each set up as the menus leave it and started through LoadStage.
+/// </summary>
+public class MatchTests
+{
+	/// <summary>
+	/// Players 1 on the keyboard, the others on pads that press nothing; the mode by its place in
+	/// the modes list (0 time attack, 1 deathmatch, 2 graffiti, 3 king of the hill).
+	/// </summary>
+	static MatchData SetUp(int aMode, int aPlayers = 2, bool aTeams = false)
+	{
+		World.Boot();
+		// The logos would load the main menu over the match: the menus have taken over from them.
+		Object.Destroy(Object.FindObjectOfType<CGameLogoScene>().gameObject);
+		CPlayerAssign[] players = new CPlayerAssign[aPlayers];
+		Color[] colors = { Color.red, Color.blue, Color.green, Color.yellow };
+		for (int i = 0; i < aPlayers; i++)
+			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i == 0 ? -2 : i, isKeyboard = i == 0, color = colors[i], team = aTeams ? i % 2 : i };
+		CGlobalValues.Inst.SetPlayers(players);
+		CMode mode = CGlobalValues.Modes[aMode];
+		MatchData data = new MatchData
+		{
+			special = mode.special, team = aTeams ? MatchData.TeamType.TEAM : MatchData.TeamType.SINGLE, numberOfTeams = aTeams ? 2 : aPlayers,
+			useLives = mode.useLives, lives = mode.defaultLives, useTime = mode.useTime, time = mode.defaultTime, wins = mode.defaultWins,
+			suddenDeath = mode.suddenDeath, timeActivatedSuddenDeath = mode.timeActivatedSuddenDeath, timeToSuddenDeath = mode.timeToSuddenDeath,
+			extraRules = new CExtraRules()
+		};
+		CGlobalValues.GetTeamColors(out data.teamColors);
+		CGlobalValues.Inst.SetMatchData(data);
+		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
+		return data;
+	}
+
+	static CGameManager GM { get { return CGameManager.Inst; } }
+
+	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
+
+	/// <summary>
+	/// Loads the set stage, dismisses the tips with accept and runs to the first PLAYING frame.
+	/// </summary>
+	static void Play()
+	{
+		CGlobalValues.Inst.LoadStage();
+		Assert.True(Engine.RunUntil(() => GM != null && State == "INTRO", 10));
+		Engine.Run(70);
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400), State);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheRoundStartsWithRoundOneAndGoThenPlays()
+	{
+		SetUp(1);
+		CGlobalValues.Inst.LoadStage();
+		Engine.Run(30);
+		Assert.Equal("INTRO", State);
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "START_ROUND", 300));
+		Assert.Contains("ROUND 1", Engine.ScreenTexts());
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 300));
+		Engine.Step();
+		Assert.Contains("GO!", Engine.ScreenTexts());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void AFighterWalksJumpsAndThrowsAnItemThatKnocksTheOtherOutAndItRespawns()
+	{
+		SetUp(1);
+		Play();
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
+		Assert.True(p1.IsGrounded());
+		float x = p1.GetPosX();
+		Engine.Hold(KeyCode.D);
+		Engine.Run(15);
+		Engine.Release(KeyCode.D);
+		Engine.Step();
+		Assert.InRange(p1.GetPosX() - x, 1f, 1.5f);
+
+		Engine.Hold(KeyCode.Space);
+		float top = p1.GetPosY();
+		Engine.Run(20);
+		Engine.Release(KeyCode.Space);
+		Assert.True(Engine.RunUntil(() => { top = Mathf.Max(top, p1.GetPosY()); return top > -3f && p1.IsGrounded(); }, 120));
+		Assert.Equal(-3.5f, p1.GetPosY(), 2);
+
+		Engine.Press(KeyCode.Z);
+		Engine.Run(10);
+		Assert.True(p1.IsGrabbing());
+		Engine.Hold(KeyCode.Z);
+		Engine.Run(30);
+		Engine.Release(KeyCode.Z);
+		Engine.Run(2);
+		Assert.False(p1.IsGrabbing());
+		Assert.True(Engine.RunUntil(() => p2.GetDamage() > 0, 30));
+		Assert.Same(p1, p2.GetAttacker());
+		Assert.True(Engine.RunUntil(() => p2.IsDead(), 60));
+		Assert.Equal(2, p2.GetLives());
+		Engine.Step();
+		CKillMessage feed = Object.FindObjectsOfType<CKillMessage>().Single();
+		Assert.Same(p1.GetCharacter().portrait, ((UnityEngine.UI.Image)Engine.Get(feed, "_portraitLeft")).sprite);
+		Assert.Same(p2.GetCharacter().hitPortrait, ((UnityEngine.UI.Image)Engine.Get(feed, "_portraitRight")).sprite);
+
+		Engine.Run((int)((GM.GetRespawnTime() + CGlobalValues.PreRespawnTime) * 60) - 10);
+		Assert.True(p2.IsDead());
+		Engine.Run(12);
+		Assert.False(p2.IsDead());
+		Assert.Equal(0f, p2.GetDamage());
+		Assert.Empty(Engine.errors);
+	}
+}
