@@ -197,8 +197,7 @@ public static partial class Scenes
 	/// A versus stage: the manager with its spawn points and effects, the floor in two halves with a
 	/// gap between them, side ledges, the camera, items and the stage's features. The rooftop has
 	/// glass walls and the special item spawner, the foundry a pair of portals and a moving platform,
-	/// the greenhouse a hill. Each stage holds the game canvas too, so it runs on its own; loaded
-	/// over the players scene, the canvas there wins and this one removes itself.
+	/// the greenhouse a hill. A stage started on its own gets the game canvas too.
 	/// </summary>
 	static void BuildStage(int aStage)
 	{
@@ -274,9 +273,13 @@ public static partial class Scenes
 		crumbling.GetComponent<CSuddenDeathAnimator>()._timeToStart = 3f;
 		crumbling.GetComponent<CSuddenDeathAnimator>()._particles.Add(Node("Dust", crumbling.transform, typeof(ParticleSystem)));
 
-		Node("ObjectsPool", stage).AddComponent<CObjectsPool>().Set("_objectsList", ScriptableObject.CreateInstance<CObjectsList>());
-		AddEventSystem(stage);
-		GameCanvas(stage, camera);
+		// Loaded over the players scene, the stage uses the canvas, pool and event system there.
+		if (CGameCanvas.Inst == null)
+		{
+			ObjectsPool(stage);
+			AddEventSystem(stage);
+			GameCanvas(stage, camera);
+		}
 
 		stage.gameObject.AddComponent<CGameManager>()
 			.Set("_spawnPoints", spawns)
@@ -574,6 +577,15 @@ public static partial class Scenes
 	}
 	#endregion
 
+	/// <summary>
+	/// The scene's pool of preloaded objects (the first one lives; the lobbies flush it). Its list is
+	/// empty here: the arcade's preloads come with the arcade stages.
+	/// </summary>
+	static void ObjectsPool(Transform aParent)
+	{
+		Node("ObjectsPool", aParent).AddComponent<CObjectsPool>().Set("_objectsList", ScriptableObject.CreateInstance<CObjectsList>());
+	}
+
 	#region READY AND TEAM ROOMS
 	/// <summary>
 	/// The ready room, a menu of the players menu (its parent is that menu's canvas): each fighter
@@ -668,6 +680,7 @@ public static partial class Scenes
 
 		public Lobby(Transform aRoom)
 		{
+			ObjectsPool(aRoom);
 			Solid("Floor", aRoom, new Vector2(0f, FLOOR_TOP - 0.5f), new Vector2(18f, 1f));
 			Solid("WallLeft", aRoom, new Vector2(-8.5f, 0f), new Vector2(1f, 10f));
 			Solid("WallRight", aRoom, new Vector2(8.5f, 0f), new Vector2(1f, 10f));

@@ -20,7 +20,7 @@ public class MatchTests
 		CPlayerAssign[] players = new CPlayerAssign[aPlayers];
 		Color[] colors = { Color.red, Color.blue, Color.green, Color.yellow };
 		for (int i = 0; i < aPlayers; i++)
-			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i == 0 ? -2 : i, isKeyboard = i == 0, color = colors[i], team = aTeams ? i % 2 : i };
+			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i - 1 - (i == 0 ? 1 : 0), isKeyboard = i == 0, color = colors[i], team = aTeams ? i % 2 : i };
 		CGlobalValues.Inst.SetPlayers(players);
 		CMode mode = CGlobalValues.Modes[aMode];
 		MatchData data = new MatchData
@@ -34,6 +34,64 @@ public class MatchTests
 		CGlobalValues.Inst.SetMatchData(data);
 		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
 		return data;
+	}
+
+	/// <summary>
+	/// Drops the fighter far below the stage: the next frame it is out of the borders.
+	/// </summary>
+	static void KnockOut(params int[] aPlayers)
+	{
+		foreach (int i in aPlayers)
+			GM.GetPlayer(i).SetPos(new Vector3(0f, -30f, 0f));
+	}
+
+	/// <summary>
+	/// The round's kill replays play first; accept skips to the score screen, which waits for accept.
+	/// </summary>
+	static void ToScoreScreen()
+	{
+		CReplayPanel replay = Object.FindObjectOfType<CReplayPanel>();
+		Assert.True(Engine.RunUntil(() => replay != null && Engine.Get(replay, "_state").ToString() == "SHOW_REPLAY", 200));
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains("CONTINUE"), 300));
+	}
+
+	/// <summary>
+	/// The players menu as the players scene holds it, with the ready or team room as its menu and
+	/// the game canvas; player 2 is on a pad.
+	/// </summary>
+	static void Room(bool aTeams)
+	{
+		Engine.SetJoystickNames("USB Gamepad");
+		Engine.Step();
+		Engine.Build(() =>
+		{
+			Camera camera = Scenes.MainCamera();
+			Canvas canvas = Scenes.MainCanvas(camera);
+			Scenes.AddEventSystem();
+			CMenu room = aTeams ? (CMenu)Scenes.TeamRoom(canvas.transform) : Scenes.ReadyRoom(canvas.transform);
+			CMenuManager menu = canvas.gameObject.AddComponent<CMenuManager>().Set("_menues", new[] { room }).Set("_defaultMenu", room);
+			Scenes.GameCanvas(null, camera);
+			new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", menu);
+		});
+		Engine.Run(20);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// Grabs the item at hand and throws it at once (up while aUp is held); the keyboard player with
+	/// Z, the pad player with its grab button.
+	/// </summary>
+	static void Throw(int aPlayer, KeyCode aUp = KeyCode.None)
+	{
+		KeyCode grab = aPlayer == 0 ? KeyCode.Z : KeyCode.Joystick1Button2;
+		Engine.Press(grab);
+		Engine.Run(10);
+		Assert.True(CPlayersManager.Inst.GetPlayer(aPlayer).IsGrabbing());
+		Engine.Hold(aUp);
+		Engine.Press(grab);
+		Engine.Run(3);
+		Engine.Release(aUp);
 	}
 
 	static CGameManager GM { get { return CGameManager.Inst; } }
@@ -112,6 +170,76 @@ public class MatchTests
 		Engine.Run(12);
 		Assert.False(p2.IsDead());
 		Assert.Equal(0f, p2.GetDamage());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheLastStandingWinsTheRoundThenTheMatchAndADrawBringsSuddenDeath()
+	{
+		MatchData data = SetUp(1);
+		data.lives = 1;
+		data.wins = 2;
+		Play();
+		KnockOut(1);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(1, GM.GetScore(0));
+		ToScoreScreen();
+		Assert.Contains("P 1", Engine.ScreenTexts());
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
+		Assert.Equal(2, GM.GetRound());
+		Assert.False(GM.GetPlayer(1).IsDead());
+
+		KnockOut(0, 1);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		ToScoreScreen();
+		Assert.Contains("DRAW", Engine.ScreenTexts());
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
+		Engine.Step();
+		Assert.Contains("SUDDEN DEATH", Engine.ScreenTexts());
+		Assert.Equal(1, GM.GetPlayer(0).GetLives());
+		Assert.Equal(1f, GM.GetPlayer(1).GetDamage());
+
+		KnockOut(1);
+		Assert.True(Engine.RunUntil(() => State == "END_GAME", 120));
+		Assert.Equal(2, GM.GetScore(0));
+		Assert.Equal(1, GM.GetPlayerPlace(0));
+		Assert.Equal(2, GM.GetPlayerPlace(1));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void PlayersReadyUpByHittingTheirTargetsAndTheStageLoadsWithTheirColours()
+	{
+		SetUp(1);
+		Room(false);
+		Throw(0);
+		Engine.Run(10);
+		CReadyTarget[] targets = (CReadyTarget[])Engine.Get(Object.FindObjectOfType<CPlayersReady>(), "_targets");
+		Assert.True(targets[0].IsReady());
+		Assert.False(targets[1].IsReady());
+		Assert.Null(GM);
+		Throw(1);
+		Assert.True(Engine.RunUntil(() => GM != null, 120));
+		Assert.Equal(Color.red, GM.GetPlayer(0).GetColor());
+		Assert.Equal(Color.blue, GM.GetPlayer(1).GetColor());
+		Assert.Single(Object.FindObjectsOfType<CGameCanvas>());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void InTheTeamRoomEachPicksATeamByItsTargetAndPlaysInTheTeamColour()
+	{
+		MatchData data = SetUp(1, 2, true);
+		Room(true);
+		Throw(0, KeyCode.W);
+		Throw(1);
+		Assert.True(Engine.RunUntil(() => GM != null, 120));
+		Assert.Equal(data.teamColors[0], GM.GetPlayer(0).GetColor());
+		Assert.Equal(data.teamColors[1], GM.GetPlayer(1).GetColor());
+		Assert.Equal(1, GM.GetPlayer(1).GetTeam());
 		Assert.Empty(Engine.errors);
 	}
 }
