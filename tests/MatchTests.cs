@@ -6,8 +6,17 @@ using Xunit;
 /// The match (issue 8): the ready and team rooms, the rounds on a versus stage, fighting, the modes
 /// and pause, each set up as the menus leave it and started through LoadStage.
 /// </summary>
-public class MatchTests
+public class MatchTests : System.IDisposable
 {
+	/// <summary>
+	/// A pad's grab button unlocks That_key (CControllerScheme counts every button but jump as
+	/// useless); the platform data is kept in a static, so the next test starts from its save again.
+	/// </summary>
+	public void Dispose()
+	{
+		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
 	/// <summary>
 	/// Players 1 on the keyboard, the others on pads that press nothing; the mode by its place in
 	/// the modes list (0 time attack, 1 deathmatch, 2 graffiti, 3 king of the hill).
@@ -53,7 +62,7 @@ public class MatchTests
 		CReplayPanel replay = Object.FindObjectOfType<CReplayPanel>();
 		Assert.True(Engine.RunUntil(() => replay != null && Engine.Get(replay, "_state").ToString() == "SHOW_REPLAY", 200));
 		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains("CONTINUE"), 300));
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
 	}
 
 	/// <summary>
@@ -94,6 +103,14 @@ public class MatchTests
 		Engine.Release(aUp);
 	}
 
+	/// <summary>
+	/// A general text in the language in use.
+	/// </summary>
+	static string Say(string aKey)
+	{
+		return CGameStrings.Inst.GetGeneral(aKey);
+	}
+
 	static CGameManager GM { get { return CGameManager.Inst; } }
 
 	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
@@ -120,10 +137,10 @@ public class MatchTests
 		Assert.Equal("INTRO", State);
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "START_ROUND", 300));
-		Assert.Contains("ROUND 1", Engine.ScreenTexts());
+		Assert.Contains(Say("ROUND").Replace("%R", "1"), Engine.ScreenTexts());
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 300));
 		Engine.Step();
-		Assert.Contains("GO!", Engine.ScreenTexts());
+		Assert.Contains(Say("GO"), Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
 
@@ -184,7 +201,7 @@ public class MatchTests
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.Equal(1, GM.GetScore(0));
 		ToScoreScreen();
-		Assert.Contains("P 1", Engine.ScreenTexts());
+		Assert.Contains(Say("PLAYER_SHORT") + " 1", Engine.ScreenTexts());
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 		Assert.Equal(2, GM.GetRound());
@@ -194,11 +211,11 @@ public class MatchTests
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
 		ToScoreScreen();
-		Assert.Contains("DRAW", Engine.ScreenTexts());
+		Assert.Contains(Say("DRAW"), Engine.ScreenTexts());
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 		Engine.Step();
-		Assert.Contains("SUDDEN DEATH", Engine.ScreenTexts());
+		Assert.Contains(Say("SUDDEN_DEATH"), Engine.ScreenTexts());
 		Assert.Equal(1, GM.GetPlayer(0).GetLives());
 		Assert.Equal(1f, GM.GetPlayer(1).GetDamage());
 
