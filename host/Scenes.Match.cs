@@ -449,7 +449,7 @@ public static partial class Scenes
 		pause.Set("_player", Label("Player", pause.transform))
 			.Set("_defaultSelected", PauseButton(pause, "Continue", "[CONTINUE]", pause.Continue))
 			.Set("_alwaysUseDefault", true);
-		PauseButton(pause, "MainMenu", "[MAIN_MENU]", pause.BackToMainMenu);
+		PauseButton(pause, "MainMenu", "[MAIN_MENU]", pause.BackToMainMenu).transform.localPosition = new Vector3(0f, -100f, 0f);
 
 		CSuddenDeathPanel suddenDeath = Panel<CSuddenDeathPanel>("SuddenDeath", canvas);
 		GameText("Text", suddenDeath.transform, "[SUDDEN_DEATH]");

@@ -57,12 +57,12 @@ public class MatchTests : System.IDisposable
 	/// <summary>
 	/// The round's kill replays play first; accept skips to the score screen, which waits for accept.
 	/// </summary>
-	static void ToScoreScreen()
+	static void ToScoreScreen(bool aWaitForAccept = true)
 	{
 		CReplayPanel replay = Object.FindObjectOfType<CReplayPanel>();
 		Assert.True(Engine.RunUntil(() => replay != null && Engine.Get(replay, "_state").ToString() == "SHOW_REPLAY", 200));
 		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
+		Assert.True(!aWaitForAccept || Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
 	}
 
 	/// <summary>
@@ -111,6 +111,37 @@ public class MatchTests : System.IDisposable
 		return CGameStrings.Inst.GetGeneral(aKey);
 	}
 
+	/// <summary>
+	/// Player 1 walks right to the item by its spot, jumps, lands, grabs the item and throws it
+	/// charged to the right, at player 2's spot.
+	/// </summary>
+	static void GrabAndThrow()
+	{
+		CPlayer p1 = GM.GetPlayer(0);
+		float x = p1.GetPosX();
+		Engine.Hold(KeyCode.D);
+		Engine.Run(15);
+		Engine.Release(KeyCode.D);
+		Engine.Step();
+		Assert.InRange(p1.GetPosX() - x, 1f, 1.5f);
+
+		Engine.Hold(KeyCode.Space);
+		float top = p1.GetPosY();
+		Engine.Run(20);
+		Engine.Release(KeyCode.Space);
+		Assert.True(Engine.RunUntil(() => { top = Mathf.Max(top, p1.GetPosY()); return top > -3f && p1.IsGrounded(); }, 120));
+		Assert.Equal(-3.5f, p1.GetPosY(), 2);
+
+		Engine.Press(KeyCode.Z);
+		Engine.Run(10);
+		Assert.True(p1.IsGrabbing());
+		Engine.Hold(KeyCode.Z);
+		Engine.Run(30);
+		Engine.Release(KeyCode.Z);
+		Engine.Run(2);
+		Assert.False(p1.IsGrabbing());
+	}
+
 	static CGameManager GM { get { return CGameManager.Inst; } }
 
 	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
@@ -151,28 +182,7 @@ public class MatchTests : System.IDisposable
 		Play();
 		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
 		Assert.True(p1.IsGrounded());
-		float x = p1.GetPosX();
-		Engine.Hold(KeyCode.D);
-		Engine.Run(15);
-		Engine.Release(KeyCode.D);
-		Engine.Step();
-		Assert.InRange(p1.GetPosX() - x, 1f, 1.5f);
-
-		Engine.Hold(KeyCode.Space);
-		float top = p1.GetPosY();
-		Engine.Run(20);
-		Engine.Release(KeyCode.Space);
-		Assert.True(Engine.RunUntil(() => { top = Mathf.Max(top, p1.GetPosY()); return top > -3f && p1.IsGrounded(); }, 120));
-		Assert.Equal(-3.5f, p1.GetPosY(), 2);
-
-		Engine.Press(KeyCode.Z);
-		Engine.Run(10);
-		Assert.True(p1.IsGrabbing());
-		Engine.Hold(KeyCode.Z);
-		Engine.Run(30);
-		Engine.Release(KeyCode.Z);
-		Engine.Run(2);
-		Assert.False(p1.IsGrabbing());
+		GrabAndThrow();
 		Assert.True(Engine.RunUntil(() => p2.GetDamage() > 0, 30));
 		Assert.Same(p1, p2.GetAttacker());
 		Assert.True(Engine.RunUntil(() => p2.IsDead(), 60));
@@ -257,6 +267,119 @@ public class MatchTests : System.IDisposable
 		Assert.Equal(data.teamColors[0], GM.GetPlayer(0).GetColor());
 		Assert.Equal(data.teamColors[1], GM.GetPlayer(1).GetColor());
 		Assert.Equal(1, GM.GetPlayer(1).GetTeam());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void StartPausesForThatPlayerContinueResumesAndMainMenuLeavesUnlessNoPause()
+	{
+		MatchData data = SetUp(1);
+		Play();
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Assert.Equal("PAUSE", State);
+		Assert.True(CTimeKeeper.pause);
+		UnityEngine.UI.Text player = (UnityEngine.UI.Text)Engine.Get(Object.FindObjectOfType<CPausePanel>(), "_player");
+		Assert.Equal(Say("PLAYER_SHORT") + "1", player.text);
+		Assert.Equal(Color.red, player.color);
+		Engine.Press(KeyCode.Return);
+		Engine.Run(2);
+		Assert.Equal("PLAYING", State);
+		Assert.False(CTimeKeeper.pause);
+
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Engine.Press(KeyCode.DownArrow);
+		Engine.Run(2);
+		Engine.Press(KeyCode.Return);
+		World.RunToScene(Scenes.MAIN_MENU, 10);
+		Assert.False(CTimeKeeper.pause);
+
+		data.extraRules.rules.Set(CExtraRules.Rules.NoPause, true);
+		Play();
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Assert.Equal("PLAYING", State);
+	}
+
+	[Fact]
+	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedWinsWithAGraph()
+	{
+		SetUp(2);
+		Play();
+		GrabAndThrow();
+		Assert.True(Engine.RunUntil(() => GM.GetPlayer(1).GetDamage() > 0, 30));
+		int[,] grid = (int[,])Engine.Get(GM, "_grid");
+		Assert.Equal(0, grid[GM.GetGridX(6f), GM.GetGridY(-3f)]);
+		Assert.Equal(0, grid[GM.GetGridX(-5.5f), GM.GetGridY(-3f)]);
+		Assert.True(Engine.RunUntil(() => State == "END_GAME", 3700));
+		Assert.Equal(1, GM.GetScore(0));
+		int[,] progress = GM.GetGraffitiProgress();
+		Assert.Equal(CGlobalValues.GraffitiSampleAmount, progress.GetLength(0));
+		Assert.True(progress[progress.GetLength(0) - 1, 0] > progress[progress.GetLength(0) - 1, 1]);
+		ToScoreScreen(false);
+		Engine.Run(60);
+		Vectrosity.VectorObject2D[] lines = (Vectrosity.VectorObject2D[])Engine.Get(Engine.Get(CGameCanvas.Inst, "_scoreTransition"), "_graphLines");
+		Assert.True(lines[0].vectorLine.points2.Count > 3);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void OnTheHillAStandingFighterScoresAndTheBestScoreWinsTheRound()
+	{
+		MatchData data = SetUp(3);
+		data.time = 1;
+		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[2]);
+		Play();
+		GM.GetPlayer(0).SetPos(new Vector3(0f, 0f, 0f));
+		Engine.Run(60);
+		float[] scores = (float[])Engine.Get(GM, "_roundScores");
+		Assert.InRange(scores[0], 0.5f, 1f);
+		Assert.Equal(0f, scores[1]);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 3700));
+		Assert.Equal(1, GM.GetScore(0));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void ByTimeTheTimerEndsTheRoundAndAFallCostsAPoint()
+	{
+		MatchData data = SetUp(0);
+		data.time = 1;
+		Play();
+		Engine.Run(120);
+		Assert.Contains("00:58", Engine.ScreenTexts());
+		KnockOut(1);
+		Engine.Run(30);
+		Assert.Equal("PLAYING", State);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 3700));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void InTeamsTheRoundGoesToTheTeamLeftStandingAndHitsGrowWithDamage()
+	{
+		MatchData data = SetUp(1, 4, true);
+		data.lives = 1;
+		Play();
+		Assert.Equal(2, GM.GetNumberOfTeams());
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
+		p2.Hit(new Vector3(10f, 0f, 0f), p1);
+		float first = ((Vector3)Engine.Get(p2, "_knockbackForce")).x;
+		p2.StopInvincible();
+		p2.Hit(new Vector3(10f, 0f, 0f), p1);
+		Assert.Equal(1.1f, (((Vector3)Engine.Get(p2, "_knockbackForce")).x - first) / first, 3);
+		Assert.Equal(0.1f, p2.GetDamage(), 3);
+
+		KnockOut(1);
+		Engine.Run(90);
+		Assert.Equal("PLAYING", State);
+		KnockOut(3);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		ToScoreScreen();
+		Assert.Contains(Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
 }
