@@ -1,0 +1,385 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The match (issue 8): the ready and team rooms, the rounds on a versus stage, fighting, the modes
+/// and pause, each set up as the menus leave it and started through LoadStage.
+/// </summary>
+public class MatchTests : System.IDisposable
+{
+	/// <summary>
+	/// A pad's grab button unlocks That_key (CControllerScheme counts every button but jump as
+	/// useless); the platform data is kept in a static, so the next test starts from its save again.
+	/// </summary>
+	public void Dispose()
+	{
+		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+	}
+
+	/// <summary>
+	/// Players 1 on the keyboard, the others on pads that press nothing; the mode by its place in
+	/// the modes list (0 time attack, 1 deathmatch, 2 graffiti, 3 king of the hill).
+	/// </summary>
+	static MatchData SetUp(int aMode, int aPlayers = 2, bool aTeams = false)
+	{
+		World.Boot();
+		// The logos would load the main menu over the match: the menus have taken over from them.
+		Object.Destroy(Object.FindObjectOfType<CGameLogoScene>().gameObject);
+		CPlayerAssign[] players = new CPlayerAssign[aPlayers];
+		Color[] colors = { Color.red, Color.blue, Color.green, Color.yellow };
+		for (int i = 0; i < aPlayers; i++)
+			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i - 1 - (i == 0 ? 1 : 0), isKeyboard = i == 0, color = colors[i], team = aTeams ? i % 2 : i };
+		CGlobalValues.Inst.SetPlayers(players);
+		CMode mode = CGlobalValues.Modes[aMode];
+		MatchData data = new MatchData
+		{
+			special = mode.special, team = aTeams ? MatchData.TeamType.TEAM : MatchData.TeamType.SINGLE, numberOfTeams = aTeams ? 2 : aPlayers,
+			useLives = mode.useLives, lives = mode.defaultLives, useTime = mode.useTime, time = mode.defaultTime, wins = mode.defaultWins,
+			suddenDeath = mode.suddenDeath, timeActivatedSuddenDeath = mode.timeActivatedSuddenDeath, timeToSuddenDeath = mode.timeToSuddenDeath,
+			extraRules = new CExtraRules()
+		};
+		CGlobalValues.GetTeamColors(out data.teamColors);
+		CGlobalValues.Inst.SetMatchData(data);
+		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
+		return data;
+	}
+
+	/// <summary>
+	/// Drops the fighter far below the stage: the next frame it is out of the borders.
+	/// </summary>
+	static void KnockOut(params int[] aPlayers)
+	{
+		foreach (int i in aPlayers)
+			GM.GetPlayer(i).SetPos(new Vector3(0f, -30f, 0f));
+	}
+
+	/// <summary>
+	/// The round's kill replays play first; accept skips to the score screen, which waits for accept.
+	/// </summary>
+	static void ToScoreScreen(bool aWaitForAccept = true)
+	{
+		CReplayPanel replay = Object.FindObjectOfType<CReplayPanel>();
+		Assert.True(Engine.RunUntil(() => replay != null && Engine.Get(replay, "_state").ToString() == "SHOW_REPLAY", 200));
+		Engine.Press(KeyCode.Return);
+		Assert.True(!aWaitForAccept || Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
+	}
+
+	/// <summary>
+	/// The players menu as the players scene holds it, with the ready or team room as its menu and
+	/// the game canvas; player 2 is on a pad.
+	/// </summary>
+	static void Room(bool aTeams)
+	{
+		Engine.SetJoystickNames("USB Gamepad");
+		Engine.Step();
+		Engine.Build(() =>
+		{
+			Camera camera = Scenes.MainCamera();
+			Canvas canvas = Scenes.MainCanvas(camera);
+			Scenes.AddEventSystem();
+			CMenu room = aTeams ? (CMenu)Scenes.TeamRoom(canvas.transform) : Scenes.ReadyRoom(canvas.transform);
+			CMenuManager menu = canvas.gameObject.AddComponent<CMenuManager>().Set("_menues", new[] { room }).Set("_defaultMenu", room);
+			Scenes.GameCanvas(null, camera);
+			new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", menu);
+		});
+		Engine.Run(20);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// Grabs the item at hand and throws it at once (up while aUp is held); the keyboard player with
+	/// Z, the pad player with its grab button.
+	/// </summary>
+	static void Throw(int aPlayer, KeyCode aUp = KeyCode.None)
+	{
+		KeyCode grab = aPlayer == 0 ? KeyCode.Z : KeyCode.Joystick1Button2;
+		Engine.Press(grab);
+		Engine.Run(10);
+		Assert.True(CPlayersManager.Inst.GetPlayer(aPlayer).IsGrabbing());
+		Engine.Hold(aUp);
+		Engine.Press(grab);
+		Engine.Run(3);
+		Engine.Release(aUp);
+	}
+
+	/// <summary>
+	/// A general text in the language in use.
+	/// </summary>
+	static string Say(string aKey)
+	{
+		return CGameStrings.Inst.GetGeneral(aKey);
+	}
+
+	/// <summary>
+	/// Player 1 walks right to the item by its spot, jumps, lands, grabs the item and throws it
+	/// charged to the right, at player 2's spot.
+	/// </summary>
+	static void GrabAndThrow()
+	{
+		CPlayer p1 = GM.GetPlayer(0);
+		float x = p1.GetPosX();
+		Engine.Hold(KeyCode.D);
+		Engine.Run(15);
+		Engine.Release(KeyCode.D);
+		Engine.Step();
+		Assert.InRange(p1.GetPosX() - x, 1f, 1.5f);
+
+		Engine.Hold(KeyCode.Space);
+		float top = p1.GetPosY();
+		Engine.Run(20);
+		Engine.Release(KeyCode.Space);
+		Assert.True(Engine.RunUntil(() => { top = Mathf.Max(top, p1.GetPosY()); return top > -3f && p1.IsGrounded(); }, 120));
+		Assert.Equal(-3.5f, p1.GetPosY(), 2);
+
+		Engine.Press(KeyCode.Z);
+		Engine.Run(10);
+		Assert.True(p1.IsGrabbing());
+		Engine.Hold(KeyCode.Z);
+		Engine.Run(30);
+		Engine.Release(KeyCode.Z);
+		Engine.Run(2);
+		Assert.False(p1.IsGrabbing());
+	}
+
+	static CGameManager GM { get { return CGameManager.Inst; } }
+
+	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
+
+	/// <summary>
+	/// Loads the set stage, dismisses the tips with accept and runs to the first PLAYING frame.
+	/// </summary>
+	static void Play()
+	{
+		CGlobalValues.Inst.LoadStage();
+		Assert.True(Engine.RunUntil(() => GM != null && State == "INTRO", 10));
+		Engine.Run(70);
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400), State);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheRoundStartsWithRoundOneAndGoThenPlays()
+	{
+		SetUp(1);
+		CGlobalValues.Inst.LoadStage();
+		Engine.Run(30);
+		Assert.Equal("INTRO", State);
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "START_ROUND", 300));
+		Assert.Contains(Say("ROUND").Replace("%R", "1"), Engine.ScreenTexts());
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 300));
+		Engine.Step();
+		Assert.Contains(Say("GO"), Engine.ScreenTexts());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void AFighterWalksJumpsAndThrowsAnItemThatKnocksTheOtherOutAndItRespawns()
+	{
+		SetUp(1);
+		Play();
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
+		Assert.True(p1.IsGrounded());
+		GrabAndThrow();
+		Assert.True(Engine.RunUntil(() => p2.GetDamage() > 0, 30));
+		Assert.Same(p1, p2.GetAttacker());
+		Assert.True(Engine.RunUntil(() => p2.IsDead(), 60));
+		Assert.Equal(2, p2.GetLives());
+		Engine.Step();
+		CKillMessage feed = Object.FindObjectsOfType<CKillMessage>().Single();
+		Assert.Same(p1.GetCharacter().portrait, ((UnityEngine.UI.Image)Engine.Get(feed, "_portraitLeft")).sprite);
+		Assert.Same(p2.GetCharacter().hitPortrait, ((UnityEngine.UI.Image)Engine.Get(feed, "_portraitRight")).sprite);
+
+		Engine.Run((int)((GM.GetRespawnTime() + CGlobalValues.PreRespawnTime) * 60) - 10);
+		Assert.True(p2.IsDead());
+		Engine.Run(12);
+		Assert.False(p2.IsDead());
+		Assert.Equal(0f, p2.GetDamage());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheLastStandingWinsTheRoundThenTheMatchAndADrawBringsSuddenDeath()
+	{
+		MatchData data = SetUp(1);
+		data.lives = 1;
+		data.wins = 2;
+		Play();
+		KnockOut(1);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(1, GM.GetScore(0));
+		ToScoreScreen();
+		Assert.Contains(Say("PLAYER_SHORT") + " 1", Engine.ScreenTexts());
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
+		Assert.Equal(2, GM.GetRound());
+		Assert.False(GM.GetPlayer(1).IsDead());
+
+		KnockOut(0, 1);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		ToScoreScreen();
+		Assert.Contains(Say("DRAW"), Engine.ScreenTexts());
+		Engine.Press(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
+		Engine.Step();
+		Assert.Contains(Say("SUDDEN_DEATH"), Engine.ScreenTexts());
+		Assert.Equal(1, GM.GetPlayer(0).GetLives());
+		Assert.Equal(1f, GM.GetPlayer(1).GetDamage());
+
+		KnockOut(1);
+		Assert.True(Engine.RunUntil(() => State == "END_GAME", 120));
+		Assert.Equal(2, GM.GetScore(0));
+		Assert.Equal(1, GM.GetPlayerPlace(0));
+		Assert.Equal(2, GM.GetPlayerPlace(1));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void PlayersReadyUpByHittingTheirTargetsAndTheStageLoadsWithTheirColours()
+	{
+		SetUp(1);
+		Room(false);
+		Throw(0);
+		Engine.Run(10);
+		CReadyTarget[] targets = (CReadyTarget[])Engine.Get(Object.FindObjectOfType<CPlayersReady>(), "_targets");
+		Assert.True(targets[0].IsReady());
+		Assert.False(targets[1].IsReady());
+		Assert.Null(GM);
+		Throw(1);
+		Assert.True(Engine.RunUntil(() => GM != null, 120));
+		Assert.Equal(Color.red, GM.GetPlayer(0).GetColor());
+		Assert.Equal(Color.blue, GM.GetPlayer(1).GetColor());
+		Assert.Single(Object.FindObjectsOfType<CGameCanvas>());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void InTheTeamRoomEachPicksATeamByItsTargetAndPlaysInTheTeamColour()
+	{
+		MatchData data = SetUp(1, 2, true);
+		Room(true);
+		Throw(0, KeyCode.W);
+		Throw(1);
+		Assert.True(Engine.RunUntil(() => GM != null, 120));
+		Assert.Equal(data.teamColors[0], GM.GetPlayer(0).GetColor());
+		Assert.Equal(data.teamColors[1], GM.GetPlayer(1).GetColor());
+		Assert.Equal(1, GM.GetPlayer(1).GetTeam());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void StartPausesForThatPlayerContinueResumesAndMainMenuLeavesUnlessNoPause()
+	{
+		MatchData data = SetUp(1);
+		Play();
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Assert.Equal("PAUSE", State);
+		Assert.True(CTimeKeeper.pause);
+		UnityEngine.UI.Text player = (UnityEngine.UI.Text)Engine.Get(Object.FindObjectOfType<CPausePanel>(), "_player");
+		Assert.Equal(Say("PLAYER_SHORT") + "1", player.text);
+		Assert.Equal(Color.red, player.color);
+		Engine.Press(KeyCode.Return);
+		Engine.Run(2);
+		Assert.Equal("PLAYING", State);
+		Assert.False(CTimeKeeper.pause);
+
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Engine.Press(KeyCode.DownArrow);
+		Engine.Run(2);
+		Engine.Press(KeyCode.Return);
+		World.RunToScene(Scenes.MAIN_MENU, 10);
+		Assert.False(CTimeKeeper.pause);
+
+		data.extraRules.rules.Set(CExtraRules.Rules.NoPause, true);
+		Play();
+		Engine.Press(KeyCode.Escape);
+		Engine.Run(2);
+		Assert.Equal("PLAYING", State);
+	}
+
+	[Fact]
+	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedWinsWithAGraph()
+	{
+		SetUp(2);
+		Play();
+		GrabAndThrow();
+		Assert.True(Engine.RunUntil(() => GM.GetPlayer(1).GetDamage() > 0, 30));
+		int[,] grid = (int[,])Engine.Get(GM, "_grid");
+		Assert.Equal(0, grid[GM.GetGridX(6f), GM.GetGridY(-3f)]);
+		Assert.Equal(0, grid[GM.GetGridX(-5.5f), GM.GetGridY(-3f)]);
+		Assert.True(Engine.RunUntil(() => State == "END_GAME", 3700));
+		Assert.Equal(1, GM.GetScore(0));
+		int[,] progress = GM.GetGraffitiProgress();
+		Assert.Equal(CGlobalValues.GraffitiSampleAmount, progress.GetLength(0));
+		Assert.True(progress[progress.GetLength(0) - 1, 0] > progress[progress.GetLength(0) - 1, 1]);
+		ToScoreScreen(false);
+		Engine.Run(60);
+		Vectrosity.VectorObject2D[] lines = (Vectrosity.VectorObject2D[])Engine.Get(Engine.Get(CGameCanvas.Inst, "_scoreTransition"), "_graphLines");
+		Assert.True(lines[0].vectorLine.points2.Count > 3);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void OnTheHillAStandingFighterScoresAndTheBestScoreWinsTheRound()
+	{
+		MatchData data = SetUp(3);
+		data.time = 1;
+		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[2]);
+		Play();
+		GM.GetPlayer(0).SetPos(new Vector3(0f, 0f, 0f));
+		Engine.Run(60);
+		float[] scores = (float[])Engine.Get(GM, "_roundScores");
+		Assert.InRange(scores[0], 0.5f, 1f);
+		Assert.Equal(0f, scores[1]);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 3700));
+		Assert.Equal(1, GM.GetScore(0));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void ByTimeTheTimerEndsTheRoundAndAFallCostsAPoint()
+	{
+		MatchData data = SetUp(0);
+		data.time = 1;
+		Play();
+		Engine.Run(120);
+		Assert.Contains("00:58", Engine.ScreenTexts());
+		KnockOut(1);
+		Engine.Run(30);
+		Assert.Equal("PLAYING", State);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 3700));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void InTeamsTheRoundGoesToTheTeamLeftStandingAndHitsGrowWithDamage()
+	{
+		MatchData data = SetUp(1, 4, true);
+		data.lives = 1;
+		Play();
+		Assert.Equal(2, GM.GetNumberOfTeams());
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
+		p2.Hit(new Vector3(10f, 0f, 0f), p1);
+		float first = ((Vector3)Engine.Get(p2, "_knockbackForce")).x;
+		p2.StopInvincible();
+		p2.Hit(new Vector3(10f, 0f, 0f), p1);
+		Assert.Equal(1.1f, (((Vector3)Engine.Get(p2, "_knockbackForce")).x - first) / first, 3);
+		Assert.Equal(0.1f, p2.GetDamage(), 3);
+
+		KnockOut(1);
+		Engine.Run(90);
+		Assert.Equal("PLAYING", State);
+		KnockOut(3);
+		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
+		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
+		ToScoreScreen();
+		Assert.Contains(Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
+		Assert.Empty(Engine.errors);
+	}
+}
