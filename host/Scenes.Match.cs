@@ -46,11 +46,6 @@ public static partial class Scenes
 		Engine.RegisterScene(GREENHOUSE, () => BuildStage(GREENHOUSE));
 	}
 
-	static partial void AddGameCanvas(GameObject aParent)
-	{
-		GameCanvas(aParent != null ? aParent.transform : null);
-	}
-
 	#region ART AND SOUND
 	static GameObject Fx()
 	{

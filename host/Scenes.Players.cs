@@ -21,11 +21,6 @@ public static partial class Scenes
 	/// </summary>
 	const int PLAYERS_STAGE_SELECT = 3;
 
-	/// <summary>
-	/// The ready room and the team room belong to the match: its builder fills these two menus.
-	/// </summary>
-	static partial void FillPlayersRooms(CPlayersReady aReady, CTeamSelectPanel aTeams);
-
 	static partial void RegisterPlayersScenes()
 	{
 		Engine.RegisterScene(GAME, BuildPlayers);
@@ -53,9 +48,8 @@ public static partial class Scenes
 		CModeSelectPanel modes = PlayersModeSelect(root);
 		CVariantsMenu variants = PlayersVariants(root);
 		CStageSelect stages = PlayersStageSelect(root);
-		CPlayersReady ready = UI("PlayersReady", root).AddComponent<CPlayersReady>();
-		CTeamSelectPanel teams = UI("TeamSelect", root).AddComponent<CTeamSelectPanel>();
-		FillPlayersRooms(ready, teams);
+		CPlayersReady ready = ReadyRoom(root);
+		CTeamSelectPanel teams = TeamRoom(root);
 
 		CMenu[] menus = { characters, modes, variants, stages, ready, teams };
 		for (int i = 1; i < menus.Length; i++)
@@ -73,8 +67,6 @@ public static partial class Scenes
 
 		new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", manager);
 
-		GameObject game = new GameObject("GameCanvas");
-		AddGameCanvas(game);
 	}
 
 	static void PlayersLink(Component aOwner, string aEvent, UnityAction aCall)

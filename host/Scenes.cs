@@ -37,10 +37,6 @@ public static partial class Scenes
 	static partial void RegisterMatchScenes();
 	static partial void RegisterArcadeScenes();
 	static partial void RegisterResultsScenes();
-	/// <summary>
-	/// The match's canvas (HUD and panels), which the players scene holds under its menus.
-	/// </summary>
-	static partial void AddGameCanvas(GameObject aParent);
 
 	/// <summary>
 	/// An object under a parent (none for a root), with the given components.

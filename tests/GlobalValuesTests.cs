@@ -49,6 +49,13 @@ public class GlobalValuesTests
 	{
 		World.Boot();
 		CGlobalValues values = CGlobalValues.Inst;
+		values.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
+		World.RunToScene(Scenes.GAME, 5);
+		// The players menu took the notice that its scene was loaded on request.
+		Assert.False(CGlobalValues.SceneLoaded());
+		Assert.Equal(CMainUiManager.Menu.CHARACTER_SELECT, values.GetMenu());
+
+		// Stages load over the players scene (not run here: no match is set up).
 		values.SetStage(CGlobalValues.Stages[1]);
 		values.LoadStage();
 		Assert.Equal(CGlobalValues.Stages[1].stage, CSceneTransitions.lastLoadedScene);
@@ -61,10 +68,5 @@ public class GlobalValuesTests
 
 		values.RemoveRemainingStages();
 		Assert.Null(CGlobalValues.GetLoadedStageInfo());
-		values.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
-		World.RunToScene(Scenes.GAME, 5);
-		// The players menu took the notice that its scene was loaded on request.
-		Assert.False(CGlobalValues.SceneLoaded());
-		Assert.Equal(CMainUiManager.Menu.CHARACTER_SELECT, values.GetMenu());
 	}
 }

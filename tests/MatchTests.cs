@@ -66,23 +66,16 @@ public class MatchTests : System.IDisposable
 	}
 
 	/// <summary>
-	/// The players menu as the players scene holds it, with the ready or team room as its menu and
-	/// the game canvas; player 2 is on a pad.
+	/// The players scene as the menus leave it, showing the ready or team room (the stage select's
+	/// link); player 2 is on a pad.
 	/// </summary>
 	static void Room(bool aTeams)
 	{
 		Engine.SetJoystickNames("USB Gamepad");
-		Engine.Step();
-		Engine.Build(() =>
-		{
-			Camera camera = Scenes.MainCamera();
-			Canvas canvas = Scenes.MainCanvas(camera);
-			Scenes.AddEventSystem();
-			CMenu room = aTeams ? (CMenu)Scenes.TeamRoom(canvas.transform) : Scenes.ReadyRoom(canvas.transform);
-			CMenuManager menu = canvas.gameObject.AddComponent<CMenuManager>().Set("_menues", new[] { room }).Set("_defaultMenu", room);
-			Scenes.GameCanvas(null, camera);
-			new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", menu);
-		});
+		CGlobalValues.Inst.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
+		World.RunToScene(Scenes.GAME, 5);
+		CMenu room = aTeams ? (CMenu)Resources.FindObjectsOfTypeAll<CTeamSelectPanel>()[0] : Resources.FindObjectsOfTypeAll<CPlayersReady>()[0];
+		Object.FindObjectOfType<CPlayersMenu>().ShowMenu(room);
 		Engine.Run(20);
 		Assert.Empty(Engine.errors);
 	}

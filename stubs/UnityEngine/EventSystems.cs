@@ -42,7 +42,14 @@ namespace UnityEngine.EventSystems
 	{
 		GameObject _selected;
 
-		public static EventSystem current { get; set; }
+		static readonly List<EventSystem> _systems = new List<EventSystem>();
+
+		/// <summary>The first enabled event system; a later one waits until it goes.</summary>
+		public static EventSystem current
+		{
+			get { return _systems.Count > 0 ? _systems[0] : null; }
+			set { _systems.Remove(value); if (value != null) _systems.Insert(0, value); }
+		}
 		public GameObject firstSelectedGameObject;
 		public bool sendNavigationEvents = true;
 		public GameObject currentSelectedGameObject { get { return _selected; } }
@@ -60,8 +67,8 @@ namespace UnityEngine.EventSystems
 
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) { raycastResults.Clear(); }
 
-		protected override void OnEnable() { current = this; }
-		protected override void OnDisable() { if (current == this) current = null; }
+		protected override void OnEnable() { _systems.Add(this); }
+		protected override void OnDisable() { _systems.Remove(this); }
 
 		protected override void Start()
 		{

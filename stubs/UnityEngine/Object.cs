@@ -15,6 +15,8 @@ namespace UnityEngine
 		static int _nextId;
 		internal readonly int _id = ++_nextId;
 		internal bool _destroyed;
+		/// <summary>Destroyed without delay: gone at the end of the frame, it gets no more messages.</summary>
+		internal bool _dying;
 		internal string _name = "";
 
 		public HideFlags hideFlags;
