@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Colour settings menu; leaving it saves the game data.
+/// Colour settings menu; leaving it saves the game options.
 /// </summary>
 public class CColorsMenu : CMenu {
 	[SerializeField] private CColorButton[] _buttons;
@@ -14,7 +14,7 @@ public class CColorsMenu : CMenu {
 
 	public override void Hide() {
 		base.Hide();
-		CGameSaveData.Save();
+		CGlobalValues.SaveData();
 	}
 
 	public override void APIUpdate() {

@@ -27,7 +27,7 @@ public class CMainUiManager : CGameMenuManager {
 			Destroy(gameObject);
 		} else {
 			_inst = this;
-			SetMenues(_mainMenuPanel, _optionsPanel, _creditsPanel, _colorsMenu);
+			SetMenues(_mainMenuPanel, _optionsPanel, _creditsPanel, _colorsMenu, _udpControllerMenu);
 		}
 	}
 

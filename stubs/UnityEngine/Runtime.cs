@@ -231,31 +231,34 @@ namespace UnityEngine
 			new Resolution { width = 1920, height = 1080, refreshRate = 60 },
 		};
 
-		public static int width { get; private set; }
-		public static int height { get; private set; }
-		public static bool fullScreen;
+		// The player keeps the screen mode and size in its prefs between runs, as Unity does.
+		const string WIDTH = "Screenmanager Resolution Width", HEIGHT = "Screenmanager Resolution Height", FULL = "Screenmanager Is Fullscreen mode";
+		public static int width { get { return PlayerPrefs.GetInt(WIDTH, 1920); } }
+		public static int height { get { return PlayerPrefs.GetInt(HEIGHT, 1080); } }
+		public static bool fullScreen { get { return PlayerPrefs.GetInt(FULL, 1) == 1; } set { SetResolution(width, height, value); } }
 		public static float dpi { get { return 96f; } }
 		public static Resolution[] resolutions { get { return (Resolution[])_resolutions.Clone(); } }
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 
 		public static void SetResolution(int w, int h, bool full)
 		{
-			width = w;
-			height = h;
-			fullScreen = full;
+			PlayerPrefs.SetInt(WIDTH, w);
+			PlayerPrefs.SetInt(HEIGHT, h);
+			PlayerPrefs.SetInt(FULL, full ? 1 : 0);
+			PlayerPrefs.Save();
 		}
 
-		internal static void ResetScreen() { width = 1920; height = 1080; fullScreen = true; }
+		internal static void ResetScreen() { }
 
 		static Screen() { ResetScreen(); }
 	}
 
 	public static class QualitySettings
 	{
-		static int _level = 3;
+		const string LEVEL = "UnityGraphicsQuality";
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int GetQualityLevel() { return _level; }
-		public static void SetQualityLevel(int index) { _level = Mathf.Clamp(index, 0, names.Length - 1); }
+		public static int GetQualityLevel() { return PlayerPrefs.GetInt(LEVEL, 3); }
+		public static void SetQualityLevel(int index) { PlayerPrefs.SetInt(LEVEL, Mathf.Clamp(index, 0, names.Length - 1)); PlayerPrefs.Save(); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
 	}
 

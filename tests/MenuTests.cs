@@ -1,0 +1,304 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using UDPController;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class MenuTests : IDisposable
+{
+	public void Dispose()
+	{
+		Engine.Reset();
+		NewRun();
+	}
+
+	/// <summary>
+	/// Forgets what a run keeps in memory (saved data read once, this run's unlocks, the title seen).
+	/// </summary>
+	static void NewRun()
+	{
+		foreach (Type type in new[] { typeof(CGameOptions), typeof(CProgress), typeof(CMatchDataCollection), typeof(CGameSaveData) })
+			type.GetField("_inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(CProgress).GetField("_tempUnlocked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new bool[0]);
+		CGlobalValues.GameStarted = false;
+		typeof(CGlobalValues).GetField("_sceneRequested", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+	}
+
+	/// <summary>
+	/// Starts a new run in the data folder (a new one when null): the logos are skipped with keys and
+	/// the title waits with "press start".
+	/// </summary>
+	static string Boot(string aDataPath = null)
+	{
+		string path = World.Boot(false);
+		Engine.persistentDataPath = aDataPath ?? path;
+		NewRun();
+		Engine.LoadSceneNow(Scenes.BOOT);
+		CReceiver.Inst.SetPort(0);
+		Engine.Run(5);
+		Key(KeyCode.Space, 5);
+		Key(KeyCode.Return, 1);
+		World.RunToScene(Scenes.MAIN_MENU, 5);
+		Assert.True(Engine.RunUntil(() => Screen().Contains("PRESS START"), 200));
+		Assert.Empty(Engine.errors);
+		return Engine.persistentDataPath;
+	}
+
+	static void Key(KeyCode aKey, int aFrames = 3)
+	{
+		Engine.Press(aKey);
+		Engine.Run(aFrames);
+	}
+
+	static string[] Screen()
+	{
+		return Engine.ScreenTexts().ToArray();
+	}
+
+	static string Selected()
+	{
+		GameObject selected = EventSystem.current.currentSelectedGameObject;
+		return selected != null ? selected.name : null;
+	}
+
+	/// <summary>
+	/// From the title to the main menu, with an entry selected (the first one, or the last used).
+	/// </summary>
+	static CMainUiManager ToMenu()
+	{
+		Key(KeyCode.Return);
+		Assert.True(Engine.RunUntil(() => Selected() != null, 100));
+		Engine.Run(2);
+		return CMainUiManager.Inst;
+	}
+
+	/// <summary>
+	/// Moves down the main menu to the entry and accepts it.
+	/// </summary>
+	static void Choose(string aEntry)
+	{
+		for (int i = 0; i < 7 && Selected() != aEntry; i++)
+			Key(KeyCode.DownArrow);
+		Assert.Equal(aEntry, Selected());
+		Key(KeyCode.Return, 25);
+	}
+
+	[Fact]
+	public void TheTitleShowsPressStartAndAKeyOpensTheMainMenu()
+	{
+		Boot();
+		Assert.DoesNotContain("VERSUS", Screen());
+		ToMenu();
+		Assert.Equal("VERSUS", Selected());
+		Assert.Contains("VERSUS", Screen());
+		Assert.DoesNotContain("PRESS START", Screen());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheEntriesAreSelectedInTurnWrappingAroundAndExitQuits()
+	{
+		Boot();
+		ToMenu();
+		foreach (string entry in new[] { "ARCADE", "OPTIONS", "COLORS", "CREDITS", "CONTROLLERS", "EXIT", "VERSUS" })
+		{
+			Key(KeyCode.DownArrow);
+			Assert.Equal(entry, Selected());
+		}
+		Key(KeyCode.UpArrow);
+		Assert.Equal("EXIT", Selected());
+		Assert.False(Engine.quitRequested);
+		Key(KeyCode.Return);
+		Assert.True(Engine.quitRequested);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void EachEntryOpensItsPanelAndBackReturnsToTheMenuThenToTheTitle()
+	{
+		Boot();
+		CMainUiManager manager = ToMenu();
+		CMenu[] panels = { manager._optionsPanel, manager._colorsMenu, manager._creditsPanel, manager._udpControllerMenu };
+		string[] entries = { "OPTIONS", "COLORS", "CREDITS", "CONTROLLERS" };
+		for (int i = 0; i < panels.Length; i++)
+		{
+			Choose(entries[i]);
+			Assert.Same(panels[i], manager.GetActiveMenu());
+			Assert.True(panels[i].gameObject.activeSelf);
+			Assert.False(manager._mainMenuPanel.gameObject.activeSelf);
+			Key(KeyCode.Escape, 25);
+			Assert.Same(manager._mainMenuPanel, manager.GetActiveMenu());
+			Assert.Equal(entries[i], Selected());
+		}
+		Key(KeyCode.Escape, 10);
+		Assert.True(Engine.RunUntil(() => Screen().Contains("PRESS START"), 200));
+		Assert.DoesNotContain("VERSUS", Screen());
+		Assert.Empty(Engine.errors);
+
+		ToMenu();
+		Assert.Equal("CONTROLLERS", Selected());
+		Choose("VERSUS");
+		Assert.Equal(Scenes.GAME, Engine.activeScene);
+		Assert.False(CGlobalValues.ArcadeModeOn);
+	}
+
+	[Fact]
+	public void TheLastMatchStandingsShowOnceAMatchWasPlayed()
+	{
+		string data = Boot();
+		CMainUiManager manager = ToMenu();
+		CScreenContent content = (CScreenContent)Engine.Get(manager._mainMenuPanel, "_screenContent");
+		Assert.False(((Component)Engine.Get(content, "_lastMatch")).gameObject.activeSelf);
+		Assert.True(((GameObject)Engine.Get(content, "_empty")).activeSelf);
+		// Two teams: the second (character 3) won, the first (character 0) came second.
+		CMatchDataCollection.RegisterMatch(0, false, 60, new[] { 2, 1 }, new[] { 0, 3 }, new[] { 0, 1 });
+		CMatchDataCollection.Save();
+
+		Boot(data);
+		manager = ToMenu();
+		content = (CScreenContent)Engine.Get(manager._mainMenuPanel, "_screenContent");
+		CMatchDataTeam[] rows = (CMatchDataTeam[])Engine.Get(Engine.Get(content, "_lastMatch"), "_data");
+		Assert.False(((GameObject)Engine.Get(content, "_empty")).activeSelf);
+		Assert.Equal(new[] { true, true, false, false }, rows.Select(r => r.gameObject.activeSelf));
+		for (int i = 0; i < 2; i++)
+		{
+			Image[] portraits = (Image[])Engine.Get(rows[i], "_portraits");
+			Assert.Same(CGlobalValues.Characters[i == 0 ? 3 : 0].portrait, portraits[0].sprite);
+			Assert.False(portraits[1].gameObject.activeSelf);
+			Assert.Equal((i + 1).ToString(), ((Text)Engine.Get(rows[i], "_place")).text);
+		}
+		Assert.Empty(Engine.errors);
+
+		Choose("ARCADE");
+		Assert.Equal(Scenes.GAME, Engine.activeScene);
+		Assert.True(CGlobalValues.ArcadeModeOn);
+	}
+
+	/// <summary>
+	/// Runs frames until the condition holds, giving the loopback socket time between them.
+	/// </summary>
+	static void Until(Func<bool> aCondition)
+	{
+		for (int i = 0; i < 300 && !aCondition(); i++)
+		{
+			Thread.Sleep(2);
+			Engine.Step();
+		}
+		Assert.True(aCondition());
+	}
+
+	[Fact]
+	public void ThePhonePanelBroadcastsAndShowsAPhoneThatConnectsInItsSlot()
+	{
+		Boot();
+		ToMenu();
+		Choose("CONTROLLERS");
+		Assert.Contains("1 NOT CONNECTED", Screen());
+		using (UdpClient phone = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+		{
+			IPEndPoint game = new IPEndPoint(IPAddress.Loopback, CReceiver.Inst.GetPort());
+			byte[] message = null;
+			CConstants.SetHandshake(ref message, CConstants.ID_REQUEST);
+			phone.Send(message, message.Length, game);
+			IPEndPoint from = null;
+			Until(() => phone.Available > 0);
+			CConstants.SetHandshake(ref message, CConstants.GetAssignedID(phone.Receive(ref from)));
+			phone.Send(message, message.Length, game);
+			Until(() => Screen().Contains("1 CONNECTED"));
+		}
+		Assert.Contains("1 CONNECTED", Screen());
+		Assert.Contains("2 NOT CONNECTED", Screen());
+		Key(KeyCode.Escape, 25);
+		Assert.Equal("CONTROLLERS", Selected());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheCreditsScrollWithUpAndDownAndBackReturns()
+	{
+		Boot();
+		CMainUiManager manager = ToMenu();
+		Choose("CREDITS");
+		ScrollRect scroll = (ScrollRect)Engine.Get(manager._creditsPanel, "_scrollRect");
+		Assert.Contains("CREDITS", Screen());
+		float top = scroll.verticalNormalizedPosition;
+		Engine.Hold(KeyCode.DownArrow);
+		Engine.Run(30);
+		Engine.Release(KeyCode.DownArrow);
+		float down = scroll.verticalNormalizedPosition;
+		Assert.True(down < top - 0.2f);
+		Engine.Hold(KeyCode.UpArrow);
+		Engine.Run(10);
+		Engine.Release(KeyCode.UpArrow);
+		Assert.True(scroll.verticalNormalizedPosition > down);
+		Key(KeyCode.Escape, 25);
+		Assert.Same(manager._mainMenuPanel, manager.GetActiveMenu());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void TheDemoMakesThePlayersFromTheCharacterOrderAndTheSavedColours()
+	{
+		Boot();
+		CGameOptions.Inst.colors = new[] { 5, 1, 2, 3 };
+		CGameOptions.Save();
+		NewRun();
+		Engine.LoadSceneNow(Scenes.DEMO);
+		Engine.Run(5);
+		Assert.Equal("Players2", Selected());
+		CDemoMenu demo = UnityEngine.Object.FindObjectOfType<CDemoMenu>();
+		GameObject[] controllers = (GameObject[])Engine.Get(demo, "_controllers");
+		// The keyboard takes the last of the three slots.
+		for (int i = 0; i < 3; i++)
+			Key(KeyCode.DownArrow);
+		Assert.Equal("KEYBOARD", Selected());
+		Key(KeyCode.Return);
+		Key(KeyCode.UpArrow);
+		Key(KeyCode.UpArrow);
+		Assert.Equal("Players3", Selected());
+		Assert.Equal(new[] { true, true, false, false }, controllers.Select(c => c.activeSelf));
+		Assert.True(((GameObject)Engine.Get(demo, "_keyboard")).activeSelf);
+		Key(KeyCode.Return, 1);
+
+		CPlayerAssign[] players = CGlobalValues.Inst.GetPlayersAssign();
+		Assert.Equal(3, players.Length);
+		for (int i = 0; i < players.Length; i++)
+		{
+			Assert.Same(CGlobalValues.Characters[CGlobalValues.CharactersOrder[i]], players[i].character);
+			Assert.Equal(CGlobalValues.OptionalColors[new[] { 5, 1, 2 }[i]], players[i].color);
+			Assert.Equal(i, players[i].team);
+		}
+		Assert.Equal(new[] { 0, 1, -2 }, players.Select(p => p.joystickNum));
+		Assert.True(players[2].isKeyboard);
+		MatchData match = CGlobalValues.Inst.GetMatchData();
+		Assert.Equal(3, match.numberOfTeams);
+		Assert.Equal(CGlobalValues.Modes[CGlobalValues.ModesOrder[0]].defaultLives, match.lives);
+		// The move to the ready room has begun.
+		Assert.Same(Engine.Get(demo, "_ready"), Engine.Get(demo, "_nextMenu"));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void KonamiCodeOnTheTitleUnlocksTheTemporaryItemsForThisRunOnly()
+	{
+		Boot();
+		int[] items = CGlobalValues.Unlockables.tempUnlockables;
+		Assert.DoesNotContain(items, id => CProgress.Inst.IsUnlocked(id));
+		foreach (char letter in "KONAMICOD")
+			Key((KeyCode)Enum.Parse(typeof(KeyCode), letter.ToString()), 1);
+		Assert.DoesNotContain(items, id => CProgress.Inst.IsUnlocked(id));
+		Key(KeyCode.E, 1);
+		Assert.All(items, id => Assert.True(CProgress.Inst.IsUnlocked(id)));
+		// Still on the title; nothing was saved.
+		Assert.Contains("PRESS START", Screen());
+		CProgress.Load();
+		Assert.DoesNotContain(true, CProgress.Inst.unlocked);
+		Assert.Empty(Engine.errors);
+	}
+}
