@@ -143,8 +143,8 @@ public static partial class Scenes
 
 		// The last match's standings: a row per place with the portraits of its players.
 		CScreenContent content = UI("LastMatch", menu.transform).AddComponent<CScreenContent>();
-		Localized("Title", content.transform, "[LAST_MATCH]");
 		CLastMatchData last = UI("Standings", content.transform).AddComponent<CLastMatchData>();
+		Localized("Title", last.transform, "[LAST_MATCH]");
 		CMatchDataTeam[] rows = new CMatchDataTeam[4];
 		for (int i = 0; i < rows.Length; i++)
 		{

@@ -45,7 +45,8 @@ public class MenuTests : IDisposable
 		Key(KeyCode.Space, 5);
 		Key(KeyCode.Return, 1);
 		World.RunToScene(Scenes.MAIN_MENU, 5);
-		Assert.True(Engine.RunUntil(() => Screen().Contains("PRESS START"), 200));
+		// In the saved language.
+		Assert.True(Engine.RunUntil(() => Screen().Contains(CGameStrings.Inst.GetGeneral(CStringConstants.PRESS_START)), 200));
 		Assert.Empty(Engine.errors);
 		return Engine.persistentDataPath;
 	}
@@ -156,6 +157,7 @@ public class MenuTests : IDisposable
 		CScreenContent content = (CScreenContent)Engine.Get(manager._mainMenuPanel, "_screenContent");
 		Assert.False(((Component)Engine.Get(content, "_lastMatch")).gameObject.activeSelf);
 		Assert.True(((GameObject)Engine.Get(content, "_empty")).activeSelf);
+		Assert.DoesNotContain("LAST MATCH", Screen());
 		// Two teams: the second (character 3) won, the first (character 0) came second.
 		CMatchDataCollection.RegisterMatch(0, false, 60, new[] { 2, 1 }, new[] { 0, 3 }, new[] { 0, 1 });
 		CMatchDataCollection.Save();
@@ -165,6 +167,7 @@ public class MenuTests : IDisposable
 		content = (CScreenContent)Engine.Get(manager._mainMenuPanel, "_screenContent");
 		CMatchDataTeam[] rows = (CMatchDataTeam[])Engine.Get(Engine.Get(content, "_lastMatch"), "_data");
 		Assert.False(((GameObject)Engine.Get(content, "_empty")).activeSelf);
+		Assert.Contains("LAST MATCH", Screen());
 		Assert.Equal(new[] { true, true, false, false }, rows.Select(r => r.gameObject.activeSelf));
 		for (int i = 0; i < 2; i++)
 		{
@@ -299,6 +302,185 @@ public class MenuTests : IDisposable
 		Assert.Contains("PRESS START", Screen());
 		CProgress.Load();
 		Assert.DoesNotContain(true, CProgress.Inst.unlocked);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// A new run to the options panel, its first option (the master volume) selected.
+	/// </summary>
+	static COptionsMenu ToOptions(string aDataPath = null)
+	{
+		Boot(aDataPath);
+		CMainUiManager manager = ToMenu();
+		Choose("OPTIONS");
+		Assert.Equal("MASTER_VOLUME", Selected());
+		return manager._optionsPanel;
+	}
+
+	static void Keys(KeyCode aKey, int aTimes)
+	{
+		for (int i = 0; i < aTimes; i++)
+			Key(aKey);
+	}
+
+	static float MixerValue(string aParam)
+	{
+		float value;
+		((UnityEngine.Audio.AudioMixer)Engine.Get(CAudioManager.Inst, "_masterMixer")).GetFloat(aParam, out value);
+		return value;
+	}
+
+	[Fact]
+	public void VolumesApplyAtOnceAreSavedOnLeavingAndRestoredAtTheNextBoot()
+	{
+		ToOptions();
+		Key(KeyCode.LeftArrow);
+		Assert.Equal(0.9f, AudioListener.volume, 3);
+		Key(KeyCode.DownArrow);
+		Keys(KeyCode.LeftArrow, 2);
+		Assert.Equal(0.8f, CSaveLoad.options.musicVolume, 3);
+		Assert.True(MixerValue("musicVol") < 0);
+		string data = Engine.persistentDataPath;
+		COptions saved = new COptions();
+		CSaveLoad.Load(ref saved, "options");
+		Assert.Equal(1f, saved.masterVolume);
+		Key(KeyCode.Escape, 25);
+		Assert.Same(CMainUiManager.Inst._mainMenuPanel, CMainUiManager.Inst.GetActiveMenu());
+
+		Boot(data);
+		Assert.Equal(0.9f, AudioListener.volume, 3);
+		Assert.Equal(0.8f, CSaveLoad.options.musicVolume, 3);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void DisplayOptionsApplyAndAreSaved()
+	{
+		ToOptions();
+		string data = Engine.persistentDataPath;
+		Keys(KeyCode.DownArrow, 3);
+		Key(KeyCode.Return);
+		Assert.False(UnityEngine.Screen.fullScreen);
+		// Alt+F toggles it anywhere.
+		Engine.Hold(KeyCode.LeftAlt);
+		Key(KeyCode.F);
+		Engine.Release(KeyCode.LeftAlt);
+		Assert.True(UnityEngine.Screen.fullScreen);
+		Engine.Hold(KeyCode.LeftAlt);
+		Key(KeyCode.F);
+		Engine.Release(KeyCode.LeftAlt);
+		// The resolution list wraps from the last (the current 1920 x 1080) to the first.
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.LeftArrow);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.LeftArrow);
+		Assert.Equal(0.8f, CGameOptions.Inst.screenShakeIntensity, 3);
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return);
+		Assert.False(CGameOptions.Inst.chromaticAberration);
+		// Resolution and quality apply on leaving.
+		Assert.Equal(1920, UnityEngine.Screen.width);
+		Assert.Equal(3, QualitySettings.GetQualityLevel());
+		Key(KeyCode.Escape, 25);
+		Assert.Equal(1280, UnityEngine.Screen.width);
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
+
+		Boot(data);
+		Assert.Equal(new object[] { false, 1280, 720, 2, 0.8f, false }, new object[] { UnityEngine.Screen.fullScreen, UnityEngine.Screen.width,
+			UnityEngine.Screen.height, QualitySettings.GetQualityLevel(), CGameOptions.Inst.screenShakeIntensity, CGameOptions.Inst.chromaticAberration });
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void ChoosingSpanishChangesTheTextsOnScreenAndIsSaved()
+	{
+		ToOptions();
+		string data = Engine.persistentDataPath;
+		// Up from the first option wraps to the last ones: back, erase, defaults, language.
+		Keys(KeyCode.UpArrow, 4);
+		Assert.Contains("ENGLISH", Screen());
+		Key(KeyCode.RightArrow);
+		Assert.Contains("VOLUMEN GENERAL", Screen());
+		Assert.DoesNotContain("MASTER VOLUME", Screen());
+		Key(KeyCode.Escape, 25);
+		Assert.Contains("OPCIONES", Screen());
+
+		Boot(data);
+		Assert.Equal(CIntegration.Lang.ES, CGameOptions.Inst.language);
+		Assert.Contains("PULSA START", Screen());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void DefaultsRestoreTheOptionsAndErasingProgressAsksFirst()
+	{
+		Boot();
+		CProgress.Inst.UnlockItem(0);
+		CMatchDataCollection.RegisterMatch(0, false, 60, new[] { 1, 2 }, new[] { 0, 1 }, new[] { 0, 1 });
+		CMatchDataCollection.Save();
+		COptionsMenu options = ToOptions(Engine.persistentDataPath);
+		Key(KeyCode.LeftArrow);
+		Keys(KeyCode.UpArrow, 3);
+		Assert.Equal("DEFAULTS", Selected());
+		Key(KeyCode.Return, 10);
+		Assert.Equal(1f, AudioListener.volume);
+		Assert.Equal(1f, CSaveLoad.options.masterVolume);
+
+		// No, then Back, keep the data; Yes wipes it.
+		Key(KeyCode.DownArrow);
+		CConfirmPopup popup = (CConfirmPopup)Engine.Get(options, "_popup");
+		foreach (KeyCode answer in new[] { KeyCode.Return, KeyCode.Escape })
+		{
+			Key(KeyCode.Return);
+			Assert.True(popup.IsVisible());
+			Assert.Equal("NO", Selected());
+			Assert.Contains(CGameStrings.Inst.GetGeneral("ERASE_PROGRESS_WARNING"), Screen());
+			Key(answer);
+			Assert.False(popup.IsVisible());
+			Assert.Equal("ERASE_PROGRESS", Selected());
+			Assert.Same(options, CMainUiManager.Inst.GetActiveMenu());
+			Assert.True(CProgress.Inst.IsUnlocked(0));
+			Assert.Equal(1, CMatchDataCollection.GetTotalMatches());
+		}
+		Key(KeyCode.Return);
+		Key(KeyCode.LeftArrow);
+		Assert.Equal("YES", Selected());
+		Key(KeyCode.Return);
+		Assert.False(popup.IsVisible());
+		NewRun();
+		Assert.False(CProgress.Inst.IsUnlocked(0));
+		Assert.Equal(0, CMatchDataCollection.GetTotalMatches());
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void ASlotsColourIsChosenFromTheFreeOnesAndSaved()
+	{
+		Boot();
+		CMainUiManager manager = ToMenu();
+		Choose("COLORS");
+		Assert.Equal("Player1", Selected());
+		Key(KeyCode.Return, 10);
+		CColorButton slot = ((CColorButton[])Engine.Get(manager._colorsMenu, "_buttons"))[0];
+		CColorElement[] colors = (CColorElement[])Engine.Get(slot, "_buttons");
+		Assert.Same(colors[0].gameObject, EventSystem.current.currentSelectedGameObject);
+		// The other slots hold colours 1 to 3.
+		Assert.Equal(new[] { true, false, false, false, true, true, true, true }, colors.Select(c => c.GetButton().interactable));
+		Key(KeyCode.RightArrow);
+		Key(KeyCode.Return);
+		Assert.True(slot.InMenu());
+		Key(KeyCode.DownArrow);
+		Key(KeyCode.Return);
+		Assert.False(slot.InMenu());
+		Assert.Equal("Player1", Selected());
+		Assert.Equal(5, CGameOptions.Inst.colors[0]);
+		Key(KeyCode.Escape, 25);
+		Assert.Same(manager._mainMenuPanel, manager.GetActiveMenu());
+
+		NewRun();
+		Assert.Equal(new[] { 5, 1, 2, 3 }, CGameOptions.Inst.colors);
 		Assert.Empty(Engine.errors);
 	}
 }
