@@ -330,8 +330,7 @@ public static partial class Scenes
 		Column(items);
 		menu.Set("_defaultSelected", items[0]);
 
-		// The ready room's players, targets and signs come with the players' scene (issue 8).
-		CPlayersReady ready = Panel<CPlayersReady>("ReadyRoom", root);
+		CPlayersReady ready = ReadyRoom(root);
 
 		demo.Set("_menues", new CMenu[] { menu, ready })
 			.Set("_defaultMenu", menu)
