@@ -201,6 +201,10 @@ public static partial class Scenes
 		camera.gameObject.AddComponent<CCameraShake>();
 		camera.gameObject.AddComponent<VignetteAndChromaticAberration>();
 		camera.gameObject.AddComponent<CCamera>();
+		// The trailer camera: F6 frees it (numpad 4 6 8 2 move it, + and - zoom), F5 hides the canvas.
+		camera.gameObject.AddComponent<CCinematicMode>().Set("_moveSpeed", 5f)
+			.Set("_moveLeft", new[] { KeyCode.Keypad4 }).Set("_moveRight", new[] { KeyCode.Keypad6 })
+			.Set("_moveUp", new[] { KeyCode.Keypad8 }).Set("_moveDown", new[] { KeyCode.Keypad2 });
 
 		Solid("FloorLeft", stage, new Vector2(-4.5f, FLOOR_TOP - 0.5f), new Vector2(7f, 1f));
 		Solid("FloorRight", stage, new Vector2(4.5f, FLOOR_TOP - 0.5f), new Vector2(7f, 1f));

@@ -94,7 +94,7 @@ public class CCinematicMode : MonoBehaviour
 
 	float Zoom()
 	{
-		return GetMovement(_zoomIn, _zoomOut);
+		return GetMovement(_zoomOut, _zoomIn);
 	}
 
 	float HorizontalMovement()
