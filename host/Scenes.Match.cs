@@ -287,7 +287,8 @@ public static partial class Scenes
 			.Set("_dieParticles", Fx())
 			.Set("_dieParticlesSideAngle", 90f)
 			.Set("_dieParticlesCornerAngle", 45f)
-			.Set("_itemRespawnParticles", Fx());
+			.Set("_itemRespawnParticles", Fx())
+			.Set("_graffitiRenderer", Node("Graffiti", stage, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>());
 	}
 	#endregion
 
