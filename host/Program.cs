@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The start: registers the scene builders, builds the boot scene and runs frames of 1/60 s. Each line
 /// on standard input is one instruction: a KeyCode name presses that key for one frame, "wait N" runs
-/// N frames, "screen" prints the texts on screen; the end of the input quits.
+/// N frames, "screen" prints the texts on screen, "axis NAME VALUE" sets an input axis, "pads NAME,..."
+/// plugs joysticks of those names in; the end of the input quits.
 /// </summary>
 public static class Program
 {
@@ -40,6 +41,15 @@ public static class Program
 				int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
 				for (int i = 0; i < frames && !Engine.quitRequested; i++)
 					step();
+			}
+			else if (parts[0] == "axis" && parts.Length > 2)
+			{
+				Engine.SetAxis(parts[1], float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture));
+			}
+			else if (parts[0] == "pads")
+			{
+				// Names of the plugged joysticks, comma-separated ("pads USB Gamepad"): Unity lists them so.
+				Engine.SetJoystickNames(line.Trim().Substring(4).Trim().Split(','));
 			}
 			else if (parts[0] == "screen")
 			{
