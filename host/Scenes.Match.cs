@@ -197,25 +197,10 @@ public static partial class Scenes
 	static void BuildStage(int aStage)
 	{
 		Transform stage = Node("Stage", null).transform;
-		Camera camera = MainCamera(stage);
-		camera.gameObject.AddComponent<CCameraShake>();
-		camera.gameObject.AddComponent<VignetteAndChromaticAberration>();
-		camera.gameObject.AddComponent<CCamera>();
-
-		Solid("FloorLeft", stage, new Vector2(-4.5f, FLOOR_TOP - 0.5f), new Vector2(7f, 1f));
-		Solid("FloorRight", stage, new Vector2(4.5f, FLOOR_TOP - 0.5f), new Vector2(7f, 1f));
+		Camera camera = StageCamera(stage);
+		CSpawnPoint[] spawns = StageFloor(stage, FLOOR_TOP);
 		Solid("LedgeLeft", stage, new Vector2(-5f, 0.25f), new Vector2(3f, 0.5f));
 		Solid("LedgeRight", stage, new Vector2(5f, 0.25f), new Vector2(3f, 0.5f));
-
-		CSpawnPoint[] spawns = new CSpawnPoint[4];
-		float[] spawnX = { -6f, 6f, -3f, 3f };
-		for (int i = 0; i < spawns.Length; i++)
-		{
-			spawns[i] = Node("Spawn" + i, stage, typeof(CSpawnPoint)).GetComponent<CSpawnPoint>();
-			spawns[i].transform.position = new Vector3(spawnX[i], FLOOR_TOP, 0f);
-		}
-		Item<CThrownItem>("ItemLeft", stage, new Vector3(-4.5f, FLOOR_TOP, 0f), false);
-		Item<CThrownItem>("ItemRight", stage, new Vector3(4.5f, FLOOR_TOP, 0f), false);
 		Item<CThrownItem>("ItemLedge", stage, new Vector3(5f, 0.5f, 0f), false);
 
 		if (aStage == ROOFTOP)
@@ -268,17 +253,54 @@ public static partial class Scenes
 		crumbling.GetComponent<CSuddenDeathAnimator>()._timeToStart = 3f;
 		crumbling.GetComponent<CSuddenDeathAnimator>()._particles.Add(Node("Dust", crumbling.transform, typeof(ParticleSystem)));
 
-		// Loaded over the players scene, the stage uses the canvas, pool and event system there.
+		StageManager<CGameManager>(stage, camera, spawns);
+	}
+
+	static Camera StageCamera(Transform aStage)
+	{
+		Camera camera = MainCamera(aStage);
+		camera.gameObject.AddComponent<CCameraShake>();
+		camera.gameObject.AddComponent<VignetteAndChromaticAberration>();
+		camera.gameObject.AddComponent<CCamera>();
+		return camera;
+	}
+
+	/// <summary>
+	/// The floor in two halves with a gap between them, its top at aTop, the fighters' four spawn
+	/// points on it and an item by each outer one.
+	/// </summary>
+	static CSpawnPoint[] StageFloor(Transform aStage, float aTop)
+	{
+		Solid("FloorLeft", aStage, new Vector2(-4.5f, aTop - 0.5f), new Vector2(7f, 1f));
+		Solid("FloorRight", aStage, new Vector2(4.5f, aTop - 0.5f), new Vector2(7f, 1f));
+		CSpawnPoint[] spawns = new CSpawnPoint[4];
+		float[] spawnX = { -6f, 6f, -3f, 3f };
+		for (int i = 0; i < spawns.Length; i++)
+		{
+			spawns[i] = Node("Spawn" + i, aStage, typeof(CSpawnPoint)).GetComponent<CSpawnPoint>();
+			spawns[i].transform.position = new Vector3(spawnX[i], aTop, 0f);
+		}
+		Item<CThrownItem>("ItemLeft", aStage, new Vector3(-4.5f, aTop, 0f), false);
+		Item<CThrownItem>("ItemRight", aStage, new Vector3(4.5f, aTop, 0f), false);
+		return spawns;
+	}
+
+	/// <summary>
+	/// The stage's manager; loaded over the players scene, the stage uses the canvas, pool and event
+	/// system there, started on its own it brings them.
+	/// </summary>
+	static T StageManager<T>(Transform aStage, Camera aCamera, CSpawnPoint[] aSpawns) where T : CGameManager
+	{
 		if (CGameCanvas.Inst == null)
 		{
-			ObjectsPool(stage);
-			AddEventSystem(stage);
-			GameCanvas(stage, camera);
+			ObjectsPool(aStage);
+			AddEventSystem(aStage);
+			GameCanvas(aStage, aCamera);
 		}
 
-		stage.gameObject.AddComponent<CGameManager>()
-			.Set("_spawnPoints", spawns)
-			.Set("_mainCamera", camera)
+		return aStage.gameObject.AddComponent<T>()
+			.Set("_spawnPoints", aSpawns)
+			.Set("_mainCamera", aCamera)
 			.Set("_lights", new GameObject[0])
 			.Set("_dieParticles", Fx())
 			.Set("_dieParticlesSideAngle", 90f)

@@ -58,6 +58,15 @@ public class CWavesManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Warping enemies take their portal from the scene's objects pool, which may be the players
+	/// scene's one: the portal is added to whichever pool lives.
+	/// </summary>
+	private void Start()
+	{
+		CObjectsPool.PreloadObject(CGlobalValues.EnemyRespawnPortal, 2);
+	}
+
+	/// <summary>
 	/// Starts the next wave, with its banner; past the last wave the waves are done.
 	/// </summary>
 	public void StartWave()
@@ -71,6 +80,7 @@ public class CWavesManager : MonoBehaviour
 
 		Wave lWave = _waves[_wave];
 		CWavesPanel lPanel = CGameCanvas.Inst.GetWavesPanel();
+		CGameCanvas.Inst.ShowMenu(lPanel);
 		lPanel.SetDuration(CGlobalValues.IntersticialWaveTime);
 		lPanel.FadeOn(_wave + 1, _wave == _waves.Length - 1);
 
