@@ -541,12 +541,14 @@ public static partial class Scenes
 		Transform panel = victory.transform;
 		GameObject menu = UI("Menu", panel);
 		GameObject arcadeMenu = UI("ArcadeMenu", panel);
-		Button restart = UI("Restart", menu.transform, typeof(Button)).GetComponent<Button>();
-		Button next = UI("Next", arcadeMenu.transform, typeof(Button)).GetComponent<Button>();
-		Button arcadeRestart = UI("Restart", arcadeMenu.transform, typeof(Button)).GetComponent<Button>();
+		Button restart = ResultsButton("Restart", menu.transform, "[REPLAY]", 0f, victory.Replay);
+		ResultsButton("MainMenu", menu.transform, "[MAIN_MENU]", -100f, victory.GoToMainMenu);
+		Button next = ResultsButton("Next", arcadeMenu.transform, "[NEXT]", 0f, victory.Next);
+		Button arcadeRestart = ResultsButton("Restart", arcadeMenu.transform, "[REPLAY]", -100f, victory.Replay);
+		ResultsButton("MainMenu", arcadeMenu.transform, "[MAIN_MENU]", -200f, victory.GoToMainMenu);
 		GameObject unlockedCamera = Node("UnlockedCamera", panel);
 		return Sounds(victory.Set("_text", Label("Text", panel).gameObject.AddComponent<CText>())
-			.Set("_image", UI("Image", panel, typeof(RawImage)).GetComponent<RawImage>())
+			.Set("_image", PodiumImage(panel))
 			.Set("_victoryCardPrefab", Resources.Load<GameObject>("pref_victory_card"))
 			.Set("_victoryCardsParent", UI("Cards", panel).transform)
 			.Set("_monitor", UI("Monitor", panel).transform)
@@ -561,12 +563,12 @@ public static partial class Scenes
 			.Set("_normalDefaultSelected", restart)
 			.Set("_arcadeDefaultSelected", next)
 			.Set("_unlockedCamera", unlockedCamera)
-			.Set("_unlockedPalettePanel", UI("UnlockedPalette", panel))
+			.Set("_unlockedPalettePanel", ResultsText("UnlockedPalette", panel, "[NEW_PALETTE]"))
 			.Set("_unlockedAnimator", Node("Unlocked", unlockedCamera.transform, typeof(Animator)).GetComponent<Animator>())
 			.Set("_unlockedPaletteSwapper", Node("Palette", unlockedCamera.transform, typeof(SpriteRenderer), typeof(CPaletteSwapper)).GetComponent<CPaletteSwapper>())
 			.Set("_unlockOutlineReskiner", Node("Outline", unlockedCamera.transform, typeof(SpriteRenderer), typeof(CReskinWithReference)).GetComponent<CReskinWithReference>())
 			.Set("_unlockedPaletteAnimator", Node("PaletteAnimation", unlockedCamera.transform, typeof(Animator)).GetComponent<Animator>())
-			.Set("_unlockedCharacterPanel", UI("UnlockedCharacter", panel))
+			.Set("_unlockedCharacterPanel", ResultsText("UnlockedCharacter", panel, "[NEW_CHARACTER]"))
 			.Set("_unlockedCharacterAnimator", Node("CharacterAnimation", unlockedCamera.transform, typeof(Animator)).GetComponent<Animator>())
 			.Set("_toDisplayOnlyOnArcade", new GameObject[0]));
 	}

@@ -325,7 +325,7 @@ public class CGlobalValues : MonoBehaviour
 
 	/// <summary>
 	/// Loads the chosen stage (a random versus stage for the RANDOM entry) on top of the players
-	/// scene, which is hidden meanwhile.
+	/// scene, which is hidden meanwhile. The persistent podium comes in beside the first stage.
 	/// </summary>
 	public void LoadStage(CStage aStage = null)
 	{
@@ -338,6 +338,8 @@ public class CGlobalValues : MonoBehaviour
 		_loadedStageScene = lStage.stage;
 		if (_playersMenuContainer != null)
 			_playersMenuContainer.gameObject.SetActive(false);
+		if (CPodium.Inst == null)
+			UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(_stageList.podiumScene, UnityEngine.SceneManagement.LoadSceneMode.Additive);
 		CSceneTransitions.LoadSceneAdditiveAsync(lStage.stage);
 	}
 

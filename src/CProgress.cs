@@ -48,13 +48,16 @@ public class CProgress
 	}
 
 	/// <summary>
-	/// The saved progress, or none; the arcade lists get one entry per arcade stage.
+	/// The saved progress, or none; the unlocks get one entry per unlockable (the unlock checks
+	/// read only that many) and the arcade lists one per arcade stage.
 	/// </summary>
 	public static void Load()
 	{
 		CProgress lLoaded = null;
 		CSaveLoad.Load(ref lLoaded, FILENAME);
 		_inst = lLoaded ?? new CProgress();
+		if (_inst.unlocked.Length < CGlobalValues.Unlockables.unlockables.Length)
+			System.Array.Resize(ref _inst.unlocked, CGlobalValues.Unlockables.unlockables.Length);
 		int lStages = CGlobalValues.ArcadeStagesOrder.Length;
 		if (_inst.clearedTimeTrials.Length < lStages)
 			System.Array.Resize(ref _inst.clearedTimeTrials, lStages);
