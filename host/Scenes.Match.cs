@@ -551,7 +551,7 @@ public static partial class Scenes
 			.Set("_image", PodiumImage(panel))
 			.Set("_victoryCardPrefab", Resources.Load<GameObject>("pref_victory_card"))
 			.Set("_victoryCardsParent", UI("Cards", panel).transform)
-			.Set("_monitor", UI("Monitor", panel).transform)
+			.Set("_monitor", ResultsMonitor(panel))
 			.Set("_fallCurve", AnimationCurve.Linear(0, 0, 1, 1))
 			.Set("_placeColors", new[] { Color.yellow, Color.gray, new Color(0.8f, 0.5f, 0.2f), Color.white })
 			.Set("_info", UI("Info", panel))

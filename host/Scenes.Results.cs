@@ -67,6 +67,16 @@ public static partial class Scenes
 	}
 
 	/// <summary>
+	/// The monitor the cards hang from; its screen loops the last round's replays.
+	/// </summary>
+	static Transform ResultsMonitor(Transform aPanel)
+	{
+		GameObject monitor = UI("Monitor", aPanel);
+		UI("Screen", monitor.transform, typeof(RawImage)).AddComponent<CShowReplay>();
+		return monitor.transform;
+	}
+
+	/// <summary>
 	/// A panel with one text from the language tables.
 	/// </summary>
 	static GameObject ResultsText(string aName, Transform aParent, string aText)

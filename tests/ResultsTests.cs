@@ -10,8 +10,14 @@ using Xunit;
 /// </summary>
 public class ResultsTests : System.IDisposable
 {
+	/// <summary>
+	/// The session state the arcade's Next leaves is static: later tests start without it.
+	/// </summary>
 	public void Dispose()
 	{
+		CGlobalValues.showStage = -1;
+		CGlobalValues.ArcadeModeOn = false;
+		CGlobalValues.currentUnlock = null;
 		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 	}
 
@@ -127,6 +133,7 @@ public class ResultsTests : System.IDisposable
 		CPlaces places = (CPlaces)Engine.Get(CPodium.Inst, "_freeForAllPodium");
 		for (int i = 0; i < 3; i++)
 			Assert.Equal(places.GetPlacePositions(i)[0].GetPos().x, GM.GetPlayer(i).GetPosX(), 3);
+		Assert.NotNull(Object.FindObjectOfType<CShowReplay>().GetComponent<RawImage>().texture);
 		Assert.Same(((RawImage)Engine.Get(Victory, "_image")).texture, ((CGameObject)Engine.Get(CPodium.Inst, "_camera")).GetComponent<Camera>().targetTexture);
 
 		// Replay: the same stage again with the same players and rules.
