@@ -112,7 +112,7 @@ public class ResultsTests : System.IDisposable
 	{
 		MatchData data = SetUp(3, 2);
 		Play();
-		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1), p3 = GM.GetPlayer(2);
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
 		KnockOut(p2, 0);
 		KnockOut(null, 2);
 		EndRound();
