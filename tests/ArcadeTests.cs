@@ -110,7 +110,7 @@ public class ArcadeTests : System.IDisposable
 	/// </summary>
 	static void NoErrors()
 	{
-		Assert.Empty(Engine.errors.Where(e => !(e is System.NullReferenceException && e.StackTrace.Contains("at CVictoryPanel.") && CPodium.Inst == null)));
+		Assert.Empty(Engine.errors);
 	}
 
 	/// <summary>
@@ -123,6 +123,9 @@ public class ArcadeTests : System.IDisposable
 		int deaths = 0;
 		Assert.True(Engine.RunUntil(() =>
 		{
+			// The podium then shows the players again.
+			if (State == "END_GAME")
+				return true;
 			for (int i = 0; i < 2; i++)
 			{
 				if (!GM.GetPlayer(i).IsDead())
@@ -166,7 +169,7 @@ public class ArcadeTests : System.IDisposable
 		}
 		Assert.True(Engine.RunUntil(() => State == "END_GAME", 300));
 		Assert.True(GM.Win());
-		Assert.True(GM.GetPlayer(0).IsDead() && !GM.GetPlayer(0).WillRevive());
+		Assert.Equal(0, Engine.Get(GM, "_availableLives"));
 		NoErrors();
 	}
 
