@@ -104,10 +104,6 @@ public class ArcadeTests : System.IDisposable
 		NoErrors();
 	}
 
-	/// <summary>
-	/// The victory panel drives the podium, which comes with the podium scene (issue 10); until it is
-	/// there, its absence is the only fault allowed.
-	/// </summary>
 	static void NoErrors()
 	{
 		Assert.Empty(Engine.errors);
