@@ -451,6 +451,8 @@ public static partial class Scenes
 		GameObject go = UI("Go", startRound.transform);
 		GameText("TextGo", go.transform, "[GO]");
 		Sounds(startRound.Set("_startRoundImage", round.gameObject.AddComponent<CText>()).Set("_goImage", go.AddComponent<CGUIObject>()));
+		// A hidden menu until a round starts: it reads the match data when it first wakes.
+		startRound.gameObject.SetActive(false);
 
 		CControlsPanel controls = Panel<CControlsPanel>("Controls", canvas);
 		Animator controlsAnimator = controls.gameObject.AddComponent<Animator>();

@@ -65,6 +65,9 @@ public static partial class Scenes
 		PlayersLink(stages, "_onTeams", () => manager.ShowMenu(teams));
 		stages.Set("_arcadePrevious", characters);
 
+		// The match's canvas waits under the menus (the players scene hides it once it has started);
+		// the ready rooms' fighters use its HUD.
+		GameCanvas(new GameObject("GameCanvas").transform, camera);
 		new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", manager);
 
 	}
