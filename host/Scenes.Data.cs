@@ -18,6 +18,6 @@ public static partial class Scenes
 
 	static partial void AddDataManagers(GameObject aManagers)
 	{
-		aManagers.AddComponent<CIntegration>();
+		aManagers.AddComponent<CGameIntegration>();
 	}
 }

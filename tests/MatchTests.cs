@@ -296,6 +296,26 @@ public class MatchTests : System.IDisposable
 	}
 
 	[Fact]
+	public void ThePlatformOverlayPausesEvenUnderNoPause()
+	{
+		Steamworks.SteamPlatform.Start();
+		try
+		{
+			MatchData data = SetUp(1);
+			data.extraRules.rules.Set(CExtraRules.Rules.NoPause, true);
+			Play();
+			Steamworks.SteamPlatform.Post(new Steamworks.GameOverlayActivated_t { m_bActive = 1 });
+			Engine.Run(2);
+			Assert.Equal("PAUSE", State);
+			Assert.Empty(Engine.errors);
+		}
+		finally
+		{
+			Steamworks.SteamPlatform.Stop();
+		}
+	}
+
+	[Fact]
 	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedWinsWithAGraph()
 	{
 		SetUp(2);
