@@ -6,17 +6,8 @@ using Xunit;
 /// The arcade (issue 9): enemy waves on an arcade stage, the shared life pool, winning and losing,
 /// and the medals and progress a clear leaves.
 /// </summary>
-public class ArcadeTests : System.IDisposable
+public class ArcadeTests
 {
-	public void Dispose()
-	{
-		CGlobalValues.ArcadeModeOn = false;
-		CGlobalValues.showStage = -1;
-		CGlobalValues.unlockLastStage = false;
-		if (CGlobalValues.Inst != null)
-			CProgress.Erase();
-	}
-
 	/// <summary>
 	/// Two players on arcade stage k as the menus leave it: player 1 on the keyboard, player 2 on a
 	/// pad that presses nothing.
@@ -44,18 +35,13 @@ public class ArcadeTests : System.IDisposable
 
 	static CArcadeManager GM { get { return CArcadeManager.Inst as CArcadeManager; } }
 
-	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
+	static string State { get { return World.MatchState; } }
 
 	static CEnemy[] Enemies { get { return Object.FindObjectsOfType<CEnemy>(); } }
 
 	static int LivesShown()
 	{
 		return ((GameObject[])Engine.Get(CGameCanvas.Inst, "_livesPanel")).Count(l => l.activeSelf);
-	}
-
-	static string Say(string aKey)
-	{
-		return CGameStrings.Inst.GetGeneral(aKey);
 	}
 
 	/// <summary>
@@ -81,7 +67,7 @@ public class ArcadeTests : System.IDisposable
 		SetUp(0);
 		Assert.Equal(8, GM.GetArcadeLives());
 		Assert.Equal(8, LivesShown());
-		Assert.Contains(Say("WAVE") + " 1", Engine.ScreenTexts());
+		Assert.Contains(World.Say("WAVE") + " 1", Engine.ScreenTexts());
 		GM.GetPlayer(1).SetPos(new Vector3(0f, -30f, 0f));
 		Assert.True(Engine.RunUntil(() => GM.GetPlayer(1).IsDead(), 5));
 		Assert.True(Engine.RunUntil(() => !GM.GetPlayer(1).IsDead(), 300));
@@ -94,7 +80,7 @@ public class ArcadeTests : System.IDisposable
 		{
 			foreach (CEnemy e in Enemies)
 				types.Add(e.GetType());
-			lastWave |= Engine.ScreenTexts().Contains(Say("LAST_WAVE"));
+			lastWave |= Engine.ScreenTexts().Contains(World.Say("LAST_WAVE"));
 			KnockEnemies();
 			return State == "END_GAME";
 		}, 6000));

@@ -4,42 +4,9 @@ using Xunit;
 /// <summary>
 /// The trailer camera (issue 11, J3) on a versus stage, in a match set up as the menus leave it.
 /// </summary>
-public class CinematicTests : System.IDisposable
+public class CinematicTests
 {
-	public void Dispose()
-	{
-		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
-
-	/// <summary>
-	/// A deathmatch of two, player 1 on the keyboard, started through LoadStage and run to its first
-	/// PLAYING frame.
-	/// </summary>
-	static void Play()
-	{
-		World.Boot();
-		Object.Destroy(Object.FindObjectOfType<CGameLogoScene>().gameObject);
-		CPlayerAssign[] players = new CPlayerAssign[2];
-		for (int i = 0; i < players.Length; i++)
-			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i - 2, isKeyboard = i == 0, color = i == 0 ? Color.red : Color.blue, team = i };
-		CGlobalValues.Inst.SetPlayers(players);
-		CMode mode = CGlobalValues.Modes[1];
-		MatchData data = new MatchData
-		{
-			special = mode.special, team = MatchData.TeamType.SINGLE, numberOfTeams = 2, useLives = mode.useLives, lives = mode.defaultLives,
-			useTime = mode.useTime, time = mode.defaultTime, wins = mode.defaultWins, extraRules = new CExtraRules()
-		};
-		CGlobalValues.GetTeamColors(out data.teamColors);
-		CGlobalValues.Inst.SetMatchData(data);
-		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
-		CGlobalValues.Inst.LoadStage();
-		Assert.True(Engine.RunUntil(() => CGameManager.Inst != null && State == "INTRO", 10));
-		Engine.Run(70);
-		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400), State);
-	}
-
-	static string State { get { return Engine.Get(CGameManager.Inst, "_state").ToString(); } }
+	static string State { get { return World.MatchState; } }
 
 	/// <summary>
 	/// Holds a key for half a second (30 frames of 1/60 s; the camera moves at 5 units a second).
@@ -55,7 +22,8 @@ public class CinematicTests : System.IDisposable
 	[Fact]
 	public void F6FreesTheCameraToZoomAndMoveAndF6RestoresItWhileF5HidesTheCanvas()
 	{
-		Play();
+		World.Match(1);
+		World.Play();
 		Transform cam = Camera.main.transform;
 		Vector3 start = cam.position;
 		GameObject canvas = CGameCanvas.Inst.transform.parent.gameObject;

@@ -6,45 +6,8 @@ using Xunit;
 /// The match (issue 8): the ready and team rooms, the rounds on a versus stage, fighting, the modes
 /// and pause, each set up as the menus leave it and started through LoadStage.
 /// </summary>
-public class MatchTests : System.IDisposable
+public class MatchTests
 {
-	/// <summary>
-	/// A pad's grab button unlocks That_key (CControllerScheme counts every button but jump as
-	/// useless); the platform data is kept in a static, so the next test starts from its save again.
-	/// </summary>
-	public void Dispose()
-	{
-		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
-
-	/// <summary>
-	/// Players 1 on the keyboard, the others on pads that press nothing; the mode by its place in
-	/// the modes list (0 time attack, 1 deathmatch, 2 graffiti, 3 king of the hill).
-	/// </summary>
-	static MatchData SetUp(int aMode, int aPlayers = 2, bool aTeams = false)
-	{
-		World.Boot();
-		// The logos would load the main menu over the match: the menus have taken over from them.
-		Object.Destroy(Object.FindObjectOfType<CGameLogoScene>().gameObject);
-		CPlayerAssign[] players = new CPlayerAssign[aPlayers];
-		Color[] colors = { Color.red, Color.blue, Color.green, Color.yellow };
-		for (int i = 0; i < aPlayers; i++)
-			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i - 1 - (i == 0 ? 1 : 0), isKeyboard = i == 0, color = colors[i], team = aTeams ? i % 2 : i };
-		CGlobalValues.Inst.SetPlayers(players);
-		CMode mode = CGlobalValues.Modes[aMode];
-		MatchData data = new MatchData
-		{
-			special = mode.special, team = aTeams ? MatchData.TeamType.TEAM : MatchData.TeamType.SINGLE, numberOfTeams = aTeams ? 2 : aPlayers,
-			useLives = mode.useLives, lives = mode.defaultLives, useTime = mode.useTime, time = mode.defaultTime, wins = mode.defaultWins,
-			suddenDeath = mode.suddenDeath, timeActivatedSuddenDeath = mode.timeActivatedSuddenDeath, timeToSuddenDeath = mode.timeToSuddenDeath,
-			extraRules = new CExtraRules()
-		};
-		CGlobalValues.GetTeamColors(out data.teamColors);
-		CGlobalValues.Inst.SetMatchData(data);
-		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
-		return data;
-	}
-
 	/// <summary>
 	/// Drops the fighter far below the stage: the next frame it is out of the borders.
 	/// </summary>
@@ -62,7 +25,7 @@ public class MatchTests : System.IDisposable
 		CReplayPanel replay = Object.FindObjectOfType<CReplayPanel>();
 		Assert.True(Engine.RunUntil(() => replay != null && Engine.Get(replay, "_state").ToString() == "SHOW_REPLAY", 200));
 		Engine.Press(KeyCode.Return);
-		Assert.True(!aWaitForAccept || Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
+		Assert.True(!aWaitForAccept || Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("CONTINUE")), 300));
 	}
 
 	/// <summary>
@@ -96,13 +59,6 @@ public class MatchTests : System.IDisposable
 		Engine.Release(aUp);
 	}
 
-	/// <summary>
-	/// A general text in the language in use.
-	/// </summary>
-	static string Say(string aKey)
-	{
-		return CGameStrings.Inst.GetGeneral(aKey);
-	}
 
 	/// <summary>
 	/// Player 1 walks right to the item by its spot, jumps, lands, grabs the item and throws it
@@ -137,42 +93,30 @@ public class MatchTests : System.IDisposable
 
 	static CGameManager GM { get { return CGameManager.Inst; } }
 
-	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
+	static string State { get { return World.MatchState; } }
 
-	/// <summary>
-	/// Loads the set stage, dismisses the tips with accept and runs to the first PLAYING frame.
-	/// </summary>
-	static void Play()
-	{
-		CGlobalValues.Inst.LoadStage();
-		Assert.True(Engine.RunUntil(() => GM != null && State == "INTRO", 10));
-		Engine.Run(70);
-		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400), State);
-		Assert.Empty(Engine.errors);
-	}
 
 	[Fact]
 	public void TheRoundStartsWithRoundOneAndGoThenPlays()
 	{
-		SetUp(1);
+		World.Match(1);
 		CGlobalValues.Inst.LoadStage();
 		Engine.Run(30);
 		Assert.Equal("INTRO", State);
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "START_ROUND", 300));
-		Assert.Contains(Say("ROUND").Replace("%R", "1"), Engine.ScreenTexts());
+		Assert.Contains(World.Say("ROUND").Replace("%R", "1"), Engine.ScreenTexts());
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 300));
 		Engine.Step();
-		Assert.Contains(Say("GO"), Engine.ScreenTexts());
+		Assert.Contains(World.Say("GO"), Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
 
 	[Fact]
 	public void AFighterWalksJumpsAndThrowsAnItemThatKnocksTheOtherOutAndItRespawns()
 	{
-		SetUp(1);
-		Play();
+		World.Match(1);
+		World.Play();
 		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
 		Assert.True(p1.IsGrounded());
 		GrabAndThrow();
@@ -196,15 +140,15 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void TheLastStandingWinsTheRoundThenTheMatchAndADrawBringsSuddenDeath()
 	{
-		MatchData data = SetUp(1);
+		MatchData data = World.Match(1);
 		data.lives = 1;
 		data.wins = 2;
-		Play();
+		World.Play();
 		KnockOut(1);
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.Equal(1, GM.GetScore(0));
 		ToScoreScreen();
-		Assert.Contains(Say("PLAYER_SHORT") + " 1", Engine.ScreenTexts());
+		Assert.Contains(World.Say("PLAYER_SHORT") + " 1", Engine.ScreenTexts());
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 		Assert.Equal(2, GM.GetRound());
@@ -214,11 +158,11 @@ public class MatchTests : System.IDisposable
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
 		ToScoreScreen();
-		Assert.Contains(Say("DRAW"), Engine.ScreenTexts());
+		Assert.Contains(World.Say("DRAW"), Engine.ScreenTexts());
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 		Engine.Step();
-		Assert.Contains(Say("SUDDEN_DEATH"), Engine.ScreenTexts());
+		Assert.Contains(World.Say("SUDDEN_DEATH"), Engine.ScreenTexts());
 		Assert.Equal(1, GM.GetPlayer(0).GetLives());
 		Assert.Equal(1f, GM.GetPlayer(1).GetDamage());
 
@@ -233,7 +177,7 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void PlayersReadyUpByHittingTheirTargetsAndTheStageLoadsWithTheirColours()
 	{
-		SetUp(1);
+		World.Match(1);
 		Room(false);
 		Throw(0);
 		Engine.Run(10);
@@ -252,7 +196,7 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void InTheTeamRoomEachPicksATeamByItsTargetAndPlaysInTheTeamColour()
 	{
-		MatchData data = SetUp(1, 2, true);
+		MatchData data = World.Match(1, 2, true);
 		Room(true);
 		Throw(0, KeyCode.W);
 		Throw(1);
@@ -266,14 +210,14 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void StartPausesForThatPlayerContinueResumesAndMainMenuLeavesUnlessNoPause()
 	{
-		MatchData data = SetUp(1);
-		Play();
+		MatchData data = World.Match(1);
+		World.Play();
 		Engine.Press(KeyCode.Escape);
 		Engine.Run(2);
 		Assert.Equal("PAUSE", State);
 		Assert.True(CTimeKeeper.pause);
 		UnityEngine.UI.Text player = (UnityEngine.UI.Text)Engine.Get(Object.FindObjectOfType<CPausePanel>(), "_player");
-		Assert.Equal(Say("PLAYER_SHORT") + "1", player.text);
+		Assert.Equal(World.Say("PLAYER_SHORT") + "1", player.text);
 		Assert.Equal(Color.red, player.color);
 		Engine.Press(KeyCode.Return);
 		Engine.Run(2);
@@ -289,7 +233,7 @@ public class MatchTests : System.IDisposable
 		Assert.False(CTimeKeeper.pause);
 
 		data.extraRules.rules.Set(CExtraRules.Rules.NoPause, true);
-		Play();
+		World.Play();
 		Engine.Press(KeyCode.Escape);
 		Engine.Run(2);
 		Assert.Equal("PLAYING", State);
@@ -301,9 +245,9 @@ public class MatchTests : System.IDisposable
 		Steamworks.SteamPlatform.Start();
 		try
 		{
-			MatchData data = SetUp(1);
+			MatchData data = World.Match(1);
 			data.extraRules.rules.Set(CExtraRules.Rules.NoPause, true);
-			Play();
+			World.Play();
 			Steamworks.SteamPlatform.Post(new Steamworks.GameOverlayActivated_t { m_bActive = 1 });
 			Engine.Run(2);
 			Assert.Equal("PAUSE", State);
@@ -318,8 +262,8 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedWinsWithAGraph()
 	{
-		SetUp(2);
-		Play();
+		World.Match(2);
+		World.Play();
 		GrabAndThrow();
 		Assert.True(Engine.RunUntil(() => GM.GetPlayer(1).GetDamage() > 0, 30));
 		int[,] grid = (int[,])Engine.Get(GM, "_grid");
@@ -340,10 +284,10 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void OnTheHillAStandingFighterScoresAndTheBestScoreWinsTheRound()
 	{
-		MatchData data = SetUp(3);
+		MatchData data = World.Match(3);
 		data.time = 1;
 		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[2]);
-		Play();
+		World.Play();
 		GM.GetPlayer(0).SetPos(new Vector3(0f, 0f, 0f));
 		Engine.Run(60);
 		float[] scores = (float[])Engine.Get(GM, "_roundScores");
@@ -357,9 +301,9 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void ByTimeTheTimerEndsTheRoundAndAFallCostsAPoint()
 	{
-		MatchData data = SetUp(0);
+		MatchData data = World.Match(0);
 		data.time = 1;
-		Play();
+		World.Play();
 		Engine.Run(120);
 		Assert.Contains("00:58", Engine.ScreenTexts());
 		KnockOut(1);
@@ -373,9 +317,9 @@ public class MatchTests : System.IDisposable
 	[Fact]
 	public void InTeamsTheRoundGoesToTheTeamLeftStandingAndHitsGrowWithDamage()
 	{
-		MatchData data = SetUp(1, 4, true);
+		MatchData data = World.Match(1, 4, true);
 		data.lives = 1;
-		Play();
+		World.Play();
 		Assert.Equal(2, GM.GetNumberOfTeams());
 		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
 		p2.Hit(new Vector3(10f, 0f, 0f), p1);
@@ -392,7 +336,7 @@ public class MatchTests : System.IDisposable
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.Equal(new[] { 1, 0 }, new[] { GM.GetScore(0), GM.GetScore(1) });
 		ToScoreScreen();
-		Assert.Contains(Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
+		Assert.Contains(World.Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
 }

@@ -15,19 +15,7 @@ public class MenuTests : IDisposable
 	public void Dispose()
 	{
 		Engine.Reset();
-		NewRun();
-	}
-
-	/// <summary>
-	/// Forgets what a run keeps in memory (saved data read once, this run's unlocks, the title seen).
-	/// </summary>
-	static void NewRun()
-	{
-		foreach (Type type in new[] { typeof(CGameOptions), typeof(CProgress), typeof(CMatchDataCollection), typeof(CGameSaveData) })
-			type.GetField("_inst", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		typeof(CProgress).GetField("_tempUnlocked", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new bool[0]);
-		CGlobalValues.GameStarted = false;
-		typeof(CGlobalValues).GetField("_sceneRequested", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+		World.NewRun();
 	}
 
 	/// <summary>
@@ -38,7 +26,7 @@ public class MenuTests : IDisposable
 	{
 		string path = World.Boot(false);
 		Engine.persistentDataPath = aDataPath ?? path;
-		NewRun();
+		World.NewRun();
 		Engine.LoadSceneNow(Scenes.BOOT);
 		CReceiver.Inst.SetPort(0);
 		Engine.Run(5);
@@ -251,7 +239,7 @@ public class MenuTests : IDisposable
 		Boot();
 		CGameOptions.Inst.colors = new[] { 5, 1, 2, 3 };
 		CGameOptions.Save();
-		NewRun();
+		World.NewRun();
 		Engine.LoadSceneNow(Scenes.DEMO);
 		Engine.Run(5);
 		Assert.Equal("Players2", Selected());
@@ -449,7 +437,7 @@ public class MenuTests : IDisposable
 		Assert.Equal("YES", Selected());
 		Key(KeyCode.Return);
 		Assert.False(popup.IsVisible());
-		NewRun();
+		World.NewRun();
 		Assert.False(CProgress.Inst.IsUnlocked(0));
 		Assert.Equal(0, CMatchDataCollection.GetTotalMatches());
 		Assert.Empty(Engine.errors);
@@ -479,7 +467,7 @@ public class MenuTests : IDisposable
 		Key(KeyCode.Escape, 25);
 		Assert.Same(manager._mainMenuPanel, manager.GetActiveMenu());
 
-		NewRun();
+		World.NewRun();
 		Assert.Equal(new[] { 5, 1, 2, 3 }, CGameOptions.Inst.colors);
 		Assert.Empty(Engine.errors);
 	}

@@ -8,26 +8,12 @@ using Xunit;
 /// <summary>
 /// The players scene: joining and picking characters, the mode, the variants and the stage.
 /// </summary>
-public class PlayersTests : IDisposable
+public class PlayersTests
 {
 	const KeyCode PAD_ACCEPT = KeyCode.Joystick1Button0;
 	const KeyCode PAD_BACK = KeyCode.Joystick1Button1;
 	const KeyCode PAD_NEXT_SKIN = KeyCode.Joystick1Button6;
 	const KeyCode PAD_START = KeyCode.Joystick1Button9;
-
-	/// <summary>
-	/// Leaves no arcade mode, progress or saved rules behind for the next test.
-	/// </summary>
-	public void Dispose()
-	{
-		CGlobalValues.ArcadeModeOn = false;
-		if (CGlobalValues.Inst != null)
-		{
-			CProgress.Erase();
-			CGameSaveData.Erase();
-		}
-		Engine.Reset();
-	}
 
 	/// <summary>
 	/// Boots with a pad plugged in and opens the players scene as the main menu's Versus or Arcade does.

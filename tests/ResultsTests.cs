@@ -8,63 +8,22 @@ using Xunit;
 /// between rounds and the unlocks the results reveal, each from a match set up as the menus leave
 /// it and started through LoadStage.
 /// </summary>
-public class ResultsTests : System.IDisposable
+public class ResultsTests
 {
 	/// <summary>
-	/// The session state the arcade's Next leaves is static: later tests start without it.
-	/// </summary>
-	public void Dispose()
-	{
-		CGlobalValues.showStage = -1;
-		CGlobalValues.ArcadeModeOn = false;
-		CGlobalValues.currentUnlock = null;
-		typeof(CPlatformData).GetField("_inst", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-	}
-
-	/// <summary>
-	/// Deathmatch with one life (as MatchTests sets it up); player 1 on the keyboard.
+	/// A match of one life a player, won at aWins.
 	/// </summary>
 	static MatchData SetUp(int aPlayers, int aWins, int aMode = 1)
 	{
-		World.Boot();
-		Object.Destroy(Object.FindObjectOfType<CGameLogoScene>().gameObject);
-		CPlayerAssign[] players = new CPlayerAssign[aPlayers];
-		Color[] colors = { Color.red, Color.blue, Color.green, Color.yellow };
-		for (int i = 0; i < aPlayers; i++)
-			players[i] = new CPlayerAssign { character = CGlobalValues.GetCharacter(i), joystickNum = i - 1 - (i == 0 ? 1 : 0), isKeyboard = i == 0, color = colors[i], team = i };
-		CGlobalValues.Inst.SetPlayers(players);
-		CMode mode = CGlobalValues.Modes[aMode];
-		MatchData data = new MatchData
-		{
-			special = mode.special, team = MatchData.TeamType.SINGLE, numberOfTeams = aPlayers, useLives = mode.useLives, lives = 1,
-			useTime = mode.useTime, time = mode.defaultTime, wins = aWins, suddenDeath = mode.suddenDeath, extraRules = new CExtraRules()
-		};
-		CGlobalValues.GetTeamColors(out data.teamColors);
-		CGlobalValues.Inst.SetMatchData(data);
-		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[0]);
+		MatchData data = World.Match(aMode, aPlayers);
+		data.lives = 1;
+		data.wins = aWins;
 		return data;
 	}
 
 	static CGameManager GM { get { return CGameManager.Inst; } }
 
-	static string State { get { return Engine.Get(GM, "_state").ToString(); } }
-
-	static string Say(string aKey)
-	{
-		return CGameStrings.Inst.GetGeneral(aKey);
-	}
-
-	/// <summary>
-	/// Loads the set stage, dismisses the tips and runs to the first PLAYING frame.
-	/// </summary>
-	static void Play()
-	{
-		CGlobalValues.Inst.LoadStage();
-		Assert.True(Engine.RunUntil(() => GM != null && State == "INTRO", 10));
-		Engine.Run(70);
-		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400), State);
-	}
+	static string State { get { return World.MatchState; } }
 
 	/// <summary>
 	/// Drops each fighter far below the stage, credited to aBy (null: a fall; itself: a suicide).
@@ -90,7 +49,7 @@ public class ResultsTests : System.IDisposable
 		Engine.Press(KeyCode.Return);
 		if (State == "END_GAME")
 			return;
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("CONTINUE")), 300));
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 	}
@@ -111,7 +70,7 @@ public class ResultsTests : System.IDisposable
 	public void AfterAThreePlayerMatchTheCardsAndPodiumShowThePlacesAndReplayMainMenuAndNextLeave()
 	{
 		MatchData data = SetUp(3, 2);
-		Play();
+		World.Play();
 		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
 		KnockOut(p2, 0);
 		KnockOut(null, 2);
@@ -162,7 +121,7 @@ public class ResultsTests : System.IDisposable
 		CGlobalValues.ArcadeModeOn = true;
 		CGlobalValues.Inst.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
 		World.RunToScene(Scenes.GAME, 10);
-		Play();
+		World.Play();
 		KnockOut(null, 1, 2);
 		EndRound();
 		ToResults();
@@ -183,7 +142,7 @@ public class ResultsTests : System.IDisposable
 	public void AKillIsReplayedAtTheRoundsEndThenTheScoreScreenAndAcceptSkipsTheNextReplay()
 	{
 		SetUp(2, 2);
-		Play();
+		World.Play();
 		CPlayer p1 = GM.GetPlayer(0);
 		KnockOut(p1, 1);
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
@@ -199,7 +158,7 @@ public class ResultsTests : System.IDisposable
 		RawImage image = display.GetComponent<RawImage>();
 		Assert.True(Engine.RunUntil(() => { if (shown.Count == 0 || shown[shown.Count - 1] != image.texture) shown.Add(image.texture); return ActiveMenu is CScoreTransition; }, 3000));
 		Assert.InRange(shown.Count, 2 * replay.sequence.Length - 2, 2 * replay.sequence.Length + 2);
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("CONTINUE")), 300));
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("CONTINUE")), 300));
 		Engine.Press(KeyCode.Return);
 		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
 		Assert.True(GM.IsReplaysEmpty());
@@ -217,7 +176,7 @@ public class ResultsTests : System.IDisposable
 	{
 		SetUp(2, 2);
 		CGlobalValues.Inst.Set("_replaysActivated", false);
-		Play();
+		World.Play();
 		KnockOut(GM.GetPlayer(0), 1);
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.IsType<CScoreTransition>(ActiveMenu);
@@ -225,7 +184,7 @@ public class ResultsTests : System.IDisposable
 		// A time-attack round that runs out with nobody knocked out.
 		MatchData data = SetUp(2, 2, 0);
 		data.time = 1;
-		Play();
+		World.Play();
 		GM.Set("_roundTime", 59.5f);
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 120));
 		Assert.True(GM.IsReplaysEmpty());
@@ -244,10 +203,10 @@ public class ResultsTests : System.IDisposable
 		CMatchDataCollection.Inst.playTime = 3599f;
 		CMatchDataCollection.Inst.numberOfMatches = 4;
 		CUnlockables.Item[] items = CGlobalValues.Unlockables.unlockables;
-		Play();
+		World.Play();
 		KnockOut(null, 1);
 		EndRound();
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(Say("NEW_PALETTE")), 900));
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("NEW_PALETTE")), 900));
 		Assert.Equal(new[] { items[2], items[0] }, CGlobalValues.currentUnlock);
 		CPaletteSwapper swapper = (CPaletteSwapper)Engine.Get(Victory, "_unlockedPaletteSwapper");
 		Engine.Run(2);
