@@ -77,7 +77,7 @@ public static partial class Scenes
 	/// <summary>
 	/// A menu panel; all but the manager's default menu start hidden.
 	/// </summary>
-	static T Panel<T>(string aName, Transform aParent, bool aShown = false) where T : Component
+	static T Panel<T>(string aName, Transform aParent, bool aShown) where T : Component
 	{
 		GameObject panel = UI(aName, aParent, typeof(T));
 		panel.SetActive(aShown);
@@ -111,7 +111,7 @@ public static partial class Scenes
 		CMainMenu main = UI("MainMenu", root).AddComponent<CMainMenu>();
 		manager._mainMenuPanel = main;
 		manager._optionsPanel = BuildOptions(root);
-		manager._creditsPanel = Panel<CCreditsMenu>("Credits", root);
+		manager._creditsPanel = Panel<CCreditsMenu>("Credits", root, false);
 		manager._colorsMenu = BuildColors(root);
 		manager._udpControllerMenu = BuildPhones(root);
 		manager.Set("_defaultMenu", main);
@@ -252,7 +252,7 @@ public static partial class Scenes
 	/// </summary>
 	static CColorsMenu BuildColors(Transform aRoot)
 	{
-		CColorsMenu colors = Panel<CColorsMenu>("Colors", aRoot);
+		CColorsMenu colors = Panel<CColorsMenu>("Colors", aRoot, false);
 		Localized("Title", colors.transform, "[COLORS]");
 		CColorButton[] buttons = new CColorButton[4];
 		Selectable[] slots = new Selectable[buttons.Length];
@@ -282,7 +282,7 @@ public static partial class Scenes
 	/// </summary>
 	static CUdpControllerMenu BuildPhones(Transform aRoot)
 	{
-		CUdpControllerMenu phones = Panel<CUdpControllerMenu>("PhoneControllers", aRoot);
+		CUdpControllerMenu phones = Panel<CUdpControllerMenu>("PhoneControllers", aRoot, false);
 		Localized("Title", phones.transform, "[CONTROLLERS]");
 		CUdpControllerUIElement[] slots = new CUdpControllerUIElement[UDPController.CReceiver.Inst.GetMaxControllers()];
 		for (int i = 0; i < slots.Length; i++)

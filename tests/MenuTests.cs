@@ -95,6 +95,8 @@ public class MenuTests : IDisposable
 	{
 		Boot();
 		Assert.DoesNotContain("VERSUS", Screen());
+		// The other panels start hidden.
+		Assert.DoesNotContain("CREDITS", Screen());
 		ToMenu();
 		Assert.Equal("VERSUS", Selected());
 		Assert.Contains("VERSUS", Screen());
