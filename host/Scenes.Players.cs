@@ -40,7 +40,9 @@ public static partial class Scenes
 	{
 		Camera camera = MainCamera();
 		AddEventSystem();
-		Canvas canvas = MainCanvas(camera);
+		// The scene's container: hidden while a stage is played over it.
+		GameObject container = new GameObject("PlayersScene");
+		Canvas canvas = MainCanvas(camera, container.transform);
 		CPlayersMenu manager = canvas.gameObject.AddComponent<CPlayersMenu>();
 		Transform root = canvas.transform;
 
@@ -68,7 +70,7 @@ public static partial class Scenes
 		// The match's canvas waits under the menus (the players scene hides it once it has started);
 		// the ready rooms' fighters use its HUD.
 		GameCanvas(new GameObject("GameCanvas").transform, camera);
-		new GameObject("PlayersScene").AddComponent<CPlayersScene>().Set("_menu", manager);
+		container.AddComponent<CPlayersScene>().Set("_menu", manager);
 
 	}
 
