@@ -243,6 +243,8 @@ public class MatchTests : System.IDisposable
 		Assert.Null(GM);
 		Throw(1);
 		Assert.True(Engine.RunUntil(() => GM != null, 120));
+		// The players scene, ready room and all, is hidden under the stage.
+		Assert.Null(Object.FindObjectOfType<CReadyTarget>());
 		Assert.Equal(Color.red, GM.GetPlayer(0).GetColor());
 		Assert.Equal(Color.blue, GM.GetPlayer(1).GetColor());
 		Assert.Single(Object.FindObjectsOfType<CGameCanvas>());
