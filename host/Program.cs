@@ -5,8 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The start: registers the scene builders, builds the boot scene and runs frames of 1/60 s. Each line
 /// on standard input is one instruction: a KeyCode name presses that key for one frame, "wait N" runs
-/// N frames, "screen" prints the texts on screen, "axis NAME VALUE" sets an input axis, "pads NAME,..."
-/// plugs joysticks of those names in; the end of the input quits.
+/// N frames, "screen" prints the texts on screen, "hold KEY" / "release KEY" hold a key down until
+/// released, "axis NAME VALUE" sets an input axis, "pads NAME,..." plugs joysticks of those names in;
+/// the end of the input quits.
 /// </summary>
 public static class Program
 {
@@ -41,6 +42,14 @@ public static class Program
 				int frames = parts.Length > 1 ? int.Parse(parts[1]) : 1;
 				for (int i = 0; i < frames && !Engine.quitRequested; i++)
 					step();
+			}
+			else if ((parts[0] == "hold" || parts[0] == "release") && parts.Length > 1 && Enum.TryParse(parts[1], true, out key))
+			{
+				// A key held from the next frame on, until released (walking, holding to scroll).
+				if (parts[0] == "hold")
+					Engine.Hold(key);
+				else
+					Engine.Release(key);
 			}
 			else if (parts[0] == "axis" && parts.Length > 2)
 			{
