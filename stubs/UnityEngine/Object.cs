@@ -6,6 +6,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message) { }
+	}
+
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
@@ -242,8 +247,14 @@ namespace UnityEngine
 	{
 		internal GameObject _gameObject;
 
-		public GameObject gameObject { get { return _gameObject; } }
-		public Transform transform { get { return _gameObject._transform; } }
+		public GameObject gameObject { get { Alive(); return _gameObject; } }
+		public Transform transform { get { Alive(); return _gameObject._transform; } }
+
+		/// <summary>As in Unity, a destroyed component's object can no longer be reached.</summary>
+		void Alive()
+		{
+			if (_destroyed) throw new MissingReferenceException("The object of type '" + GetType().Name + "' has been destroyed but you are still trying to access it.");
+		}
 		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 		public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
 
