@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Vectrosity;
+using GartaLio;
 
 /// <summary>
 /// The match: the fighter and item prefabs, the game canvas (HUD and every panel of the match),
@@ -107,7 +108,8 @@ public static partial class Scenes
 	/// <summary>
 	/// The fighter: a trigger box from the feet up (items test it as a trigger; the controller's rays
 	/// skip triggers, so fighters pass through each other), the sprite with its outline, the shield
-	/// and grab areas, the number marker and its effects.
+	/// and grab areas, the number marker and its effects. A full jump (jump held 0.3 s) rises about 4.5
+	/// units at the stage gravity, over the ledges, the hill and the arcade portals' ledges.
 	/// </summary>
 	static GameObject Player()
 	{
@@ -121,6 +123,7 @@ public static partial class Scenes
 		Node("Outline", sprite.transform, typeof(SpriteRenderer), typeof(CReskinWithReference));
 		Node("Shield", player.transform).AddComponent<CPlayerShield>().Set("_radius", 1f).Set("_offset", new Vector2(0f, 0.6f));
 		GameObject grab = Node("GrabArea", player.transform);
+		grab.layer = PlayerLayer;
 		Box(grab.AddComponent<BoxCollider2D>(), new Vector2(1.8f, 1.4f), new Vector2(0f, 0.6f), true);
 		CPlayerGrabArea grabArea = grab.AddComponent<CPlayerGrabArea>();
 
@@ -135,13 +138,19 @@ public static partial class Scenes
 			.Set("_renderers", new Renderer[] { mesh.GetComponent<MeshRenderer>() });
 
 		CPlayer cplayer = player.AddComponent<CPlayer>()
+			.Set("_jumpSpeed", 13.5f)
 			.Set("_sprite", sprite.GetComponent<SpriteRenderer>())
 			.Set("_grabArea", grabArea)
 			.Set("_playerIndicator", marker)
 			.Set("_itemPos", new Vector3(0.6f, 0.2f, 0f))
 			.Set("_shieldBarPrefab", Resources.Load<GameObject>("pref_shield_bar"))
 			.Set("_trailPrefab", Resources.Load<GameObject>("fx_trail"))
-			.Set("_bombclonePrefab", Resources.Load<GameObject>("fx_bomb_clone"));
+			.Set("_bombclonePrefab", Resources.Load<GameObject>("fx_bomb_clone"))
+			.Set("_preSpawnRumble", new CVibration { intensity = 0.2f, decay = 0.5f })
+			.Set("_spawnRumble", new CVibration { intensity = 0.5f, decay = 2f })
+			.Set("_vibrationShoot", new CVibration { intensity = 0.6f, decay = 3f })
+			.Set("_vibrationCharge", new CVibration { intensity = 0.3f, decay = 1f })
+			.Set("_vibrationDie", new CVibration { intensity = 1f, decay = 2f, delay = 0.2f });
 		foreach (string field in new[] { "_parMovement", "_parFeedback", "_throwParticles", "_throwParticlesSmall", "_damageParticles", "_parShield" })
 			cplayer.Set(field, Particles(field, player.transform));
 		foreach (string field in new[] { "_parJump", "_parGlassJump", "_parGrabPsychic", "_parChargePsychic", "_parTrailPsychic", "_parCrashPsychic",
@@ -445,6 +454,8 @@ public static partial class Scenes
 			.Set("_messageStartPoint", UI("MessageStart", hud.transform).GetComponent<RectTransform>())
 			.Set("_extraRulesContainer", UI("Rules", hud.transform).GetComponent<RectTransform>());
 		hud.gameObject.AddComponent<CMessagePool>().Set("_killMessagePref", Resources.Load<GameObject>("pref_kill_message"));
+		for (int i = 0; i < 4; i++)
+			PlayerHud(hud.transform, i);
 
 		CStartRoundCountdown startRound = Panel<CStartRoundCountdown>("StartRound", canvas);
 		Text round = Label("TextRound", startRound.transform);
@@ -512,6 +523,27 @@ public static partial class Scenes
 			.Set("_wavesPanel", waves)
 			.Set("_livesPanel", lives);
 		return canvasNode.GetComponent<CGameCanvas>();
+	}
+
+	/// <summary>
+	/// A player's panel on the HUD: number, portrait, damage tint, the offline overlay while the
+	/// fighter is down, and the shakes of its hits and deaths.
+	/// </summary>
+	static CPlayerHUD PlayerHud(Transform aHud, int aSlot)
+	{
+		GameObject panel = UI("PlayerHud" + aSlot, aHud);
+		panel.transform.localPosition = new Vector3(-720f + 480f * aSlot, -480f, 0f);
+		GameObject content = UI("Content", panel.transform, typeof(CShaker2D));
+		return panel.AddComponent<CPlayerHUD>()
+			.Set("_content", content)
+			.Set("_playerNumber", Label("Number", content.transform).gameObject.AddComponent<CText>())
+			.Set("_noiseLayer", UI("Noise", content.transform, typeof(Image)))
+			.Set("_damagePanel", UI("Damage", content.transform, typeof(Image)).AddComponent<CImage>())
+			.Set("_offlinePanel", GameText("Offline", content.transform, "[OFFLINE]").GetComponent<CGameText>())
+			.Set("_colorables", new MaskableGraphic[] { UI("Frame", content.transform, typeof(Image)).GetComponent<Image>() })
+			.Set("_portrait", UI("Portrait", content.transform, typeof(Image)).GetComponent<Image>())
+			.Set("_hitShake", new CVibration { intensity = 10f, decay = 40f })
+			.Set("_dieShake", new CVibration { intensity = 20f, decay = 40f });
 	}
 
 	static Button PauseButton(CPausePanel aPanel, string aName, string aText, UnityAction aAction)

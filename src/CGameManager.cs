@@ -155,6 +155,7 @@ public class CGameManager : CScene
 	private float[] _spawnPointUse;
 	private List<GameObject> _purge = new List<GameObject>();
 	private Transform _playerParticles;
+	private CPlayerHUD[] _playerHUDs = new CPlayerHUD[0];
 
 	private float _cameraLeft, _cameraRight, _cameraTop, _cameraBottom;
 
@@ -270,6 +271,7 @@ public class CGameManager : CScene
 		lCanvas.gameObject.SetActive(true);
 		CGameCanvas.Inst.APIInit();
 		CGameCanvas.Inst.ShowHUD();
+		InitPlayerHUDs();
 
 		if (_music != null)
 		{
@@ -291,6 +293,10 @@ public class CGameManager : CScene
 
 		CCamera.Inst.APIUpdate();
 		UpdateCameraBorders();
+		for (int i = 0; i < _playerHUDs.Length && i < _amountOfPlayers; i++)
+		{
+			_playerHUDs[i].APIUpdate();
+		}
 
 		if (_state == State.INTRO)
 		{
@@ -338,6 +344,28 @@ public class CGameManager : CScene
 		}
 
 		_stateTime += Time.deltaTime;
+	}
+
+	/// <summary>
+	/// The game canvas's panel of each player in play follows that player, its damage tinted from
+	/// green to red as the HUD's damage texts are; the other slots are hidden.
+	/// </summary>
+	private void InitPlayerHUDs()
+	{
+		_playerHUDs = CGameCanvas.Inst.GetComponentsInChildren<CPlayerHUD>(true);
+		for (int i = 0; i < _playerHUDs.Length; i++)
+		{
+			if (i < _amountOfPlayers)
+			{
+				_playerHUDs[i].SetPlayer(i, Color.green, Color.red);
+				_playerHUDs[i].APIInit();
+				_playerHUDs[i].Show();
+			}
+			else
+			{
+				_playerHUDs[i].Hide();
+			}
+		}
 	}
 
 	/// <summary>

@@ -90,6 +90,17 @@ public class ArcadeTests
 		NoErrors();
 	}
 
+	/// <summary>
+	/// The fighters stand still: the first walker walks into one and knocks it about.
+	/// </summary>
+	[Fact]
+	public void AWalkerWalksIntoAStandingFighterAndKnocksIt()
+	{
+		SetUp(0);
+		Assert.True(Engine.RunUntil(() => (bool)Engine.Get(GM.GetPlayer(0), "_hitByEnemy") || (bool)Engine.Get(GM.GetPlayer(1), "_hitByEnemy"), 900));
+		NoErrors();
+	}
+
 	static void NoErrors()
 	{
 		Assert.Empty(Engine.errors);

@@ -284,20 +284,81 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void OnTheHillAStandingFighterScoresAndTheBestScoreWinsTheRound()
+	public void AFighterJumpsOntoTheHillScoresStandingThereAndTheBestScoreWinsTheRound()
 	{
 		MatchData data = World.Match(3);
 		data.time = 1;
 		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[2]);
 		World.Play();
-		GM.GetPlayer(0).SetPos(new Vector3(0f, 0f, 0f));
+		// Player 1 walks to the floor's edge, jumps and steers onto the hill, as typed keys would.
+		Engine.Hold(KeyCode.RightArrow);
+		Engine.Run(44);
+		Engine.Release(KeyCode.RightArrow);
+		Engine.Hold(KeyCode.Space);
+		Engine.Run(40);
+		Engine.Hold(KeyCode.RightArrow);
+		Engine.Run(20);
+		Engine.Release(KeyCode.RightArrow);
+		Engine.Release(KeyCode.Space);
 		Engine.Run(60);
+		Assert.True(GM.GetPlayer(0).IsGrounded());
 		float[] scores = (float[])Engine.Get(GM, "_roundScores");
-		Assert.InRange(scores[0], 0.5f, 1f);
+		Assert.InRange(scores[0], 0.5f, 1.5f);
 		Assert.Equal(0f, scores[1]);
 		Assert.True(Engine.RunUntil(() => State == "END_ROUND", 3700));
 		Assert.Equal(1, GM.GetScore(0));
 		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void EachFighterInPlayHasAHudPanelTintedByItsDamageAndOfflineWhileDown()
+	{
+		World.Match(1);
+		World.Play();
+		CPlayerHUD[] huds = CGameCanvas.Inst.GetComponentsInChildren<CPlayerHUD>(true);
+		Assert.Equal(new[] { true, true, false, false }, huds.Select(h => ((GameObject)Engine.Get(h, "_content")).activeSelf));
+		UnityEngine.UI.Image tint = ((CImage)Engine.Get(huds[1], "_damagePanel")).GetComponent<UnityEngine.UI.Image>();
+		Assert.Equal(Color.green, tint.color);
+		GM.GetPlayer(1).Hit(new Vector3(5f, 0f, 0f), GM.GetPlayer(0));
+		Engine.Step();
+		Assert.NotEqual(Color.green, tint.color);
+
+		KnockOut(1);
+		Engine.Run(5);
+		Assert.Contains(World.Say("OFFLINE"), Engine.ScreenTexts());
+		Assert.True(Engine.RunUntil(() => !GM.GetPlayer(1).IsDead(), 400));
+		Engine.Step();
+		Assert.DoesNotContain(World.Say("OFFLINE"), Engine.ScreenTexts());
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// Player 2 on an XInput pad: a hit rumbles it; knocked out, the death's rumble takes over and
+	/// runs down to still motors; the respawn rumbles again.
+	/// </summary>
+	[Fact]
+	public void AnXInputPadRumblesOnHitDeathAndRespawnAndStopsAfterAKnockOut()
+	{
+		World.Match(1);
+		XInputDotNetPure.GamePad.SetState(XInputDotNetPure.PlayerIndex.One, new XInputDotNetPure.GamePadState { IsConnected = true });
+		try
+		{
+			World.Play();
+			System.Func<float> motor = () => XInputDotNetPure.GamePad.GetVibration(XInputDotNetPure.PlayerIndex.One)[0];
+			GM.GetPlayer(1).Hit(new Vector3(-20f, 0f, 0f), GM.GetPlayer(0));
+			Engine.Run(2);
+			Assert.True(motor() > 0f);
+			KnockOut(1);
+			Engine.Run(2);
+			Assert.True(motor() > 0f);
+			Assert.True(Engine.RunUntil(() => motor() == 0f, 120));
+			Assert.True(Engine.RunUntil(() => motor() > 0f, 400));
+			Assert.Empty(Engine.errors);
+		}
+		finally
+		{
+			XInputDotNetPure.GamePad.Reset();
+		}
 	}
 
 	[Fact]
