@@ -6,8 +6,9 @@ using UnityEngine;
 /// The start: registers the scene builders, builds the boot scene and runs frames of 1/60 s. Each line
 /// on standard input is one instruction: a KeyCode name presses that key for one frame, "wait N" runs
 /// N frames, "screen" prints the texts on screen, "hold KEY" / "release KEY" hold a key down until
-/// released, "axis NAME VALUE" sets an input axis, "pads NAME,..." plugs joysticks of those names in;
-/// the end of the input quits.
+/// released, "axis NAME VALUE" sets an input axis, "pads NAME,..." plugs joysticks of those names in,
+/// "scene N" loads the scene of build index N, "click CAPTION" clicks an OnGUI button; the end of the
+/// input quits.
 /// </summary>
 public static class Program
 {
@@ -59,6 +60,18 @@ public static class Program
 			{
 				// Names of the plugged joysticks, comma-separated ("pads USB Gamepad"): Unity lists them so.
 				Engine.SetJoystickNames(line.Trim().Substring(4).Trim().Split(','));
+			}
+			else if (parts[0] == "scene" && parts.Length > 1)
+			{
+				// Opens the scene of that build index (the demo menu 11, statistics 12), as a load does.
+				UnityEngine.SceneManagement.SceneManager.LoadScene(int.Parse(parts[1]));
+				step();
+			}
+			else if (parts[0] == "click" && parts.Length > 1)
+			{
+				// Clicks the OnGUI button with that caption (the input tool's buttons).
+				Engine.ClickGUI(line.Trim().Substring(5).Trim());
+				step();
 			}
 			else if (parts[0] == "screen")
 			{

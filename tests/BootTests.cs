@@ -66,6 +66,14 @@ public class BootTests
 	}
 
 	[Fact]
+	public void TheSceneInstructionOpensTheStatisticsScene()
+	{
+		string output = World.RunHost("wait 3\nscene " + Scenes.STATS + "\nwait 3\nscreen\n", World.Boot(false));
+		Assert.Contains("scene " + Scenes.STATS, output);
+		Assert.Contains("| Total kills: 0", output);
+	}
+
+	[Fact]
 	public void AMissingOrBrokenSaveLeavesTheDataAsItWas()
 	{
 		string data = World.Boot(false);
