@@ -296,12 +296,26 @@ public static partial class Scenes
 	}
 
 	/// <summary>
+	/// Hides its object at its start, after the objects under it have woken (a scene object saved
+	/// hidden would never wake).
+	/// </summary>
+	public class HiddenAtStart : MonoBehaviour
+	{
+		void Start()
+		{
+			gameObject.SetActive(false);
+		}
+	}
+
+	/// <summary>
 	/// The demo: choose 2 to 4 players (the keyboard may take the last slot), then the ready room.
 	/// </summary>
 	static void BuildDemo()
 	{
 		SceneController("Demo");
 		Canvas canvas = MenuCanvas();
+		// The ready room's fighters use the match's canvas (its HUD); hidden once awake, a match shows it.
+		GameCanvas(new GameObject("GameCanvas").transform, canvas.worldCamera).transform.parent.gameObject.AddComponent<HiddenAtStart>();
 		CDemoMenu demo = canvas.gameObject.AddComponent<CDemoMenu>();
 		Transform root = canvas.transform;
 

@@ -278,6 +278,25 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TwoPadsStartTheDemoReadyUpInTheReadyRoomAndTheStageLoads()
+	{
+		World.Boot();
+		Engine.SetJoystickNames("USB Gamepad", "USB Gamepad");
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.DEMO);
+		World.RunToScene(Scenes.DEMO, 5);
+		Engine.Run(5);
+		Key(KeyCode.Return, 120);
+		// Each pad grabs the item at hand and throws it at its target.
+		foreach (KeyCode grab in new[] { KeyCode.Joystick1Button2, KeyCode.Joystick2Button2 })
+		{
+			Key(grab, 10);
+			Key(grab, 30);
+		}
+		Assert.True(Engine.RunUntil(() => CGameManager.Inst != null, 200));
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
 	public void KonamiCodeOnTheTitleUnlocksTheTemporaryItemsForThisRunOnly()
 	{
 		Boot();
