@@ -120,6 +120,24 @@ public class InputTests : IDisposable
 	}
 
 	[Fact]
+	public void TheInputToolsPadListOpensOnAClickAndItsItemChoosesThePadShown()
+	{
+		GamePad.SetState(PlayerIndex.One, new GamePadState { IsConnected = true });
+		Engine.SetJoystickNames("USB Gamepad");
+		Engine.LoadSceneNow(Scenes.INPUT_CONFIG);
+		Engine.Run(2);
+		Assert.Contains("1: XInput 1: XBox 360", Engine.ScreenTexts());
+		// The list's header shows the chosen pad's map, as does the list's first item.
+		foreach (string click in new[] { "XBox 360", "Generic" })
+		{
+			Engine.ClickGUI(click);
+			Engine.Step();
+		}
+		Engine.Step();
+		Assert.Contains("2: USB Gamepad: Generic", Engine.ScreenTexts());
+	}
+
+	[Fact]
 	public void APhoneGetsAFreeSlotAndItsButtonsPressAndReleaseItsJoystick()
 	{
 		CReceiver receiver = CReceiver.Inst;

@@ -173,7 +173,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>Immediate-mode GUI: what OnGUI draws this frame is kept as the screen's text. A button
-	/// reports a click when the start or a test clicked the button with that caption.</summary>
+	/// reports a click when the start or a test clicked the button with that caption; a click is taken
+	/// by the first button drawn with it only.</summary>
 	public static partial class GUI
 	{
 		static List<string> _texts = new List<string>();
@@ -220,7 +221,7 @@ namespace UnityEngine
 		public static void Box(Rect r, string text) { Add(text); }
 		public static void Box(Rect r, string text, GUIStyle style) { Add(text); }
 		public static void Box(Rect r, GUIContent content, GUIStyle style) { Add(content.text); }
-		public static bool Button(Rect r, string text) { Add(text); return _clicksThisFrame.Contains(text); }
+		public static bool Button(Rect r, string text) { Add(text); return _clicksThisFrame.Remove(text); }
 		public static bool Button(Rect r, string text, GUIStyle style) { return Button(r, text); }
 		public static bool Button(Rect r, GUIContent content, GUIStyle style) { return Button(r, content.text); }
 		public static void DrawTexture(Rect r, Texture t) { }
