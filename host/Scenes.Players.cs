@@ -218,6 +218,7 @@ public static partial class Scenes
 			.Set("_extrRulePrefab", Resources.Load<GameObject>(PLAYERS_RULE_ICON))
 			.Set("_defaultSelected", modes);
 		start.onClick.AddListener(panel.StartMatch);
+		PlayersLink(modes, "_onValueChange", panel.UpdateMode);
 		return panel;
 	}
 
@@ -307,6 +308,9 @@ public static partial class Scenes
 	{
 		GameObject node = UI("RuleCategory", null);
 		GameObject content = UI("Content", node.transform, typeof(GridLayoutGroup));
+		// Two rows of five toggles (cells of 100) under the title.
+		((RectTransform)node.transform).sizeDelta = new Vector2(500, 300);
+		((RectTransform)content.transform).sizeDelta = new Vector2(500, 200);
 		node.AddComponent<CToggleCategory>().Set("_title", Label("Title", node.transform)).Set("_contentPanel", content.transform);
 		return node;
 	}

@@ -242,6 +242,24 @@ public class PlayersTests
 	}
 
 	[Fact]
+	public void TheVariantsAreSetAndSavedForTheModeScrolledTo()
+	{
+		ToModeSelect();
+		Press(KeyCode.RightArrow);
+		int mode = CGlobalValues.ModesOrder[1];
+		Assert.Equal(mode, CGlobalValues.currentMode);
+		Down(4);
+		Press(KeyCode.Return);
+		// Down from Random past a save and a load slot to the first row of rules (Slow), then right.
+		Down(3);
+		Press(KeyCode.RightArrow, 10);
+		Press(KeyCode.Return, 10);
+		Press(KeyCode.Escape);
+		Assert.Equal(CExtraRules.Rules.SloMo, CGameSaveData.Inst.GetRules(mode).rules.rulesMask);
+		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
 	public void VersusStagesStartWithRandomAndGoToTheReadyRoom()
 	{
 		ToModeSelect();

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: RectTransform, Canvas, Event and UnityEngine.UI. UI keeps plain state
-// (texts, colours, sprites, values); no layout or drawing. The active texts are the screen's text.
+// (texts, colours, sprites, values); no drawing, and no layout but the grid's cells. The active texts
+// are the screen's text.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -258,11 +259,27 @@ namespace UnityEngine.UI
 	public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup { }
 
+	/// <summary>Places its active children in cells at the end of each frame: row by row from the upper
+	/// left, as many columns as its width holds (at least one).</summary>
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public Vector2 cellSize = new Vector2(100f, 100f);
 		public Vector2 spacing;
 		public int constraintCount = 2;
+
+		void LateUpdate()
+		{
+			Rect r = ((RectTransform)transform).rect;
+			int columns = Mathf.Max(1, Mathf.FloorToInt((r.width - padding.left - padding.right + spacing.x) / (cellSize.x + spacing.x)));
+			int cell = 0;
+			foreach (Transform child in transform)
+			{
+				if (!child.gameObject.activeSelf) continue;
+				child.localPosition = new Vector3(r.xMin + padding.left + (cell % columns) * (cellSize.x + spacing.x) + cellSize.x / 2f,
+					r.yMax - padding.top - (cell / columns) * (cellSize.y + spacing.y) - cellSize.y / 2f, child.localPosition.z);
+				cell++;
+			}
+		}
 	}
 
 	public class ContentSizeFitter : UIBehaviour { }
