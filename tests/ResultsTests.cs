@@ -223,6 +223,29 @@ public class ResultsTests
 		Assert.Empty(Engine.errors);
 	}
 
+	/// <summary>
+	/// data/CUnlockables: VOLT (character 2) is locked until the arcade is cleared.
+	/// </summary>
+	[Fact]
+	public void AMatchAfterClearingTheArcadeRevealsTheLockedCharacterWhichThenJoinsTheCharacterSelect()
+	{
+		SetUp(2, 1);
+		Assert.False(CGlobalValues.Unlockables.IsUnlocked(CUnlockables.Type.Character, 2));
+		CProgress.Inst.arcadeCleared = true;
+		World.Play();
+		KnockOut(null, 1);
+		EndRound();
+		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("NEW_CHARACTER")), 900));
+		Engine.Run(5);
+		Engine.Press(KeyCode.Return);
+		ToResults();
+
+		CGlobalValues.Inst.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
+		World.RunToScene(Scenes.GAME, 10);
+		Engine.Run(5);
+		Assert.Contains(2, (System.Collections.Generic.List<int>)Engine.Get(CCharacterSelect.Inst, "_characterList"));
+	}
+
 	[Fact]
 	public void ConditionsUnlockWhenMetAndEveryFifthMatchUnlocksFirstTheUnlockFirstItemsThenRandomOnesUntilNoneIsLeft()
 	{
