@@ -127,9 +127,10 @@ public static partial class Scenes
 			.Set("_cameraShakeData", Resources.Load<CCameraShakeData>("data/CCameraShakeData"))
 			.Set("_unlockables", Resources.Load<CUnlockables>("data/CUnlockables"))
 			.tips = Resources.Load<CTips>("data/CTips");
-		managers.AddComponent<CGameStrings>();
 		AddInputManagers(managers);
+		// The platform starts before the first language load, whose option defaults ask its language.
 		AddDataManagers(managers);
+		managers.AddComponent<CGameStrings>();
 
 		AudioMixer mixer = new AudioMixer();
 		mixer.name = "MasterMixer";

@@ -183,7 +183,8 @@ public class DataTests
 		SteamPlatform.Start("Ana", "spanish");
 		try
 		{
-			Boot();
+			// The first boot's options, made when the language tables first load.
+			World.Boot();
 			Assert.Equal(CIntegration.Lang.ES, CGameOptions.Inst.language);
 		}
 		finally
