@@ -330,14 +330,14 @@ public class CCharacterSelect : CMenu {
 	}
 
 	public void RefreshCharacters() {
-		for( int i = 0; i < _numOfPlayers; i++ ) {
+		for( int i = 0; i < _names.Length; i++ ) {
 			CCharacterName name = _names[i];
 			name.CheckAvailable();
 		}
 	}
 
 	public bool CharAvailable( int aChar ) {
-		for( int i = 0; i < _numOfPlayers; i++ ) {
+		for( int i = 0; i < _names.Length; i++ ) {
 			CCharacterName name = _names[i];
 			if( name.GetCharNum() == aChar && name.IsReady() ) return false;
 		}
@@ -356,8 +356,8 @@ public class CCharacterSelect : CMenu {
 		else if( newChar < 0 ) {
 			newChar = _characterList.Count - 1;
 		}
-		for( int i = 0; i < _numOfPlayers; i++ ) {
-			if( i != aPlayer && _names[i].GetCharNum() == newChar ) {
+		for( int i = 0; i < _names.Length; i++ ) {
+			if( i != aPlayer && !_names[i].IsEmpty() && _names[i].GetCharNum() == newChar ) {
 				newChar++;
 				if( newChar >= _characterList.Count ) {
 					newChar = 0;

@@ -157,8 +157,8 @@ public class CControllerScheme : object {
     }
 
     /// <summary>
-    /// Walks every value of CJoystick.Axis and adds a value as soon as one of the checks below
-    /// returns true; continue stops it from being added twice.
+    /// Walks every value of CJoystick.Axis and adds a value that none of the binding lists below
+    /// holds; continue skips a value as soon as one list holds it.
     /// </summary>
     public void GetUselessKeys()
     {
@@ -170,71 +170,62 @@ public class CControllerScheme : object {
         {
             CJoystick.Axis curBtn = allbtn[i];
 
-            if (CompareAxes(curBtn, jumpController))
+            if (!CompareAxes(curBtn, jumpController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, grabController))
+            if (!CompareAxes(curBtn, grabController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, shieldController))
+            if (!CompareAxes(curBtn, shieldController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, tauntController))
+            if (!CompareAxes(curBtn, tauntController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, shieldController))
+            if (!CompareAxes(curBtn, shieldController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, hAxisController))
+            if (!CompareAxes(curBtn, hAxisController))
             {
-                useless.Add(curBtn);
                 continue;
             }
     
-            if (CompareAxes(curBtn, vAxisController))
+            if (!CompareAxes(curBtn, vAxisController))
             {
-                useless.Add(curBtn);
                 continue;
             }
   
-            if (CompareAxes(curBtn, leftController))
+            if (!CompareAxes(curBtn, leftController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, rightController))
+            if (!CompareAxes(curBtn, rightController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, upController))
+            if (!CompareAxes(curBtn, upController))
             {
-                useless.Add(curBtn);
                 continue;
             }
 
-            if (CompareAxes(curBtn, downController))
+            if (!CompareAxes(curBtn, downController))
             {
-                useless.Add(curBtn);
                 continue;
             }
+
+            useless.Add(curBtn);
         }
 
         uselessButtons = useless.ToArray();

@@ -137,6 +137,7 @@ public class CGameManager : CScene
 	private int _winnerTeam = -1;
 
 	private bool _suddenDeathRound;
+	private bool _suddenDeathNext;
 	private bool _suddenDeathActive;
 	private bool _crumbling;
 	private int _countdownSecond;
@@ -398,6 +399,8 @@ public class CGameManager : CScene
 	{
 		_round++;
 		_roundTime = 0;
+		_suddenDeathRound = _suddenDeathNext;
+		_suddenDeathNext = false;
 		_countdownSecond = int.MaxValue;
 		_suddenDeathActive = false;
 		_crumbling = false;
@@ -446,7 +449,7 @@ public class CGameManager : CScene
 	/// </summary>
 	public void StartSuddenDeathRound()
 	{
-		_suddenDeathRound = true;
+		_suddenDeathNext = true;
 	}
 
 	public bool IsInPlay()
@@ -544,7 +547,6 @@ public class CGameManager : CScene
 			TakeGraffitiSample();
 		}
 		int lWinner = RoundWinner();
-		_suddenDeathRound = false;
 
 		if (lWinner < 0)
 		{
@@ -1649,14 +1651,12 @@ public class CGameManager : CScene
 
 	/// <summary>
 	/// The round's painted cells, indexed [sample, team]: exactly GraffitiSampleAmount samples
-	/// spread over the round, the last one the final count, and a column for every team and at
-	/// least one per player, as the score graph reads them.
+	/// spread over the round, the last one the final count, and a column for every team.
 	/// </summary>
 	public int[,] GetGraffitiProgress()
 	{
 		int lAmount = CGlobalValues.GraffitiSampleAmount;
-		int lColumns = Mathf.Max(GetNumberOfTeams(), _amountOfPlayers);
-		int[,] lData = new int[lAmount, lColumns];
+		int[,] lData = new int[lAmount, GetNumberOfTeams()];
 		int lCount = _graffitiSamples.Count;
 		if (lCount == 0)
 		{

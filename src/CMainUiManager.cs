@@ -62,7 +62,6 @@ public class CMainUiManager : CGameMenuManager {
 
 		if (CGlobalValues.SceneLoaded() && GetActiveMenu()) {
 			GetActiveMenu().Show();
-			SelectNothing();
 		}
 		CInputModule.Inst.UnsetSingleController();
 		CGlobalValues.Inst.RemoveRemainingStages();

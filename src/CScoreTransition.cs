@@ -413,9 +413,7 @@ public class CScoreTransition : CMenu
                 // Not done, move lerped line
                 if (percentageDone < 1f)
                 {
-                    // Lines are indexed by player count here but by team count in setup; the two
-                    // must agree or the indexing goes out of range.
-                    for (int lineIndex = 0; lineIndex < CGameManager.Inst.GetAmountOfPlayers(); lineIndex++)
+                    for (int lineIndex = 0; lineIndex < CGameManager.Inst.GetNumberOfTeams(); lineIndex++)
                     {
                         VectorObject2D graffitiLine = _graphLines[lineIndex];
                         // points2[_lineIndex] is the previous sample's final point, so each
@@ -430,7 +428,7 @@ public class CScoreTransition : CMenu
                 // Done, add new vector (to avoid triggering the List.add )
                 else
                 {
-                    for (int lineIndex = 0; lineIndex < CGameManager.Inst.GetAmountOfPlayers(); lineIndex++)
+                    for (int lineIndex = 0; lineIndex < CGameManager.Inst.GetNumberOfTeams(); lineIndex++)
                     {
                         VectorObject2D graffitiLine = _graphLines[lineIndex];
                         Vector2 graphPoint = _graphScores[_lineIndex, lineIndex];

@@ -79,9 +79,9 @@ public class CStagePanel : CGUIObject
 					if (!aChallenge)
 					{
 						_challengeText.gameObject.SetActive(true);
-						// Only DAMAGE has hint text; with any other challenge the label is shown
+						// Only NO_DEATHS has hint text; with any other challenge the label is shown
 						// with whatever text it already had.
-						if (aChallengeVal == CProgress.Challenge.DAMAGE)
+						if (aChallengeVal == CProgress.Challenge.NO_DEATHS)
 						{
 							_challengeText.text = CGameStrings.Inst.GetStages("CHALLENGE_NO_DIE");
 						}

@@ -7,10 +7,11 @@ public class CTimer : CText
 
   /// <summary>
   /// With _useHours, 3725 s gives "01:02:05"; without it, minutes are not wrapped, so 3725 s gives
-  /// "62:05". Seconds are rounded up, so 59.2 s shows "00:60".
+  /// "62:05". The time is rounded up to whole seconds first, so 59.2 s shows "01:00".
   /// </summary>
   public void SetTime(float aTime)
   {
+    aTime = Mathf.Ceil(aTime);
     int lHours = Mathf.FloorToInt(aTime / 3600.0f);
 
     int lMinutes = 0;

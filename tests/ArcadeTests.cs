@@ -200,6 +200,10 @@ public class ArcadeTests
 		Assert.False(((GameObject)Engine.Get(panels[2], "_lock")).activeSelf);
 		Assert.Equal(new[] { 1f, 0f, 1f }, panels.Select(p => ((Material)Engine.Get(p, "_timeMat")).GetFloat("_EffectAmount")));
 		Assert.Equal(new[] { 1f, 0f, 1f }, panels.Select(p => ((Material)Engine.Get(p, "_challengeMat")).GetFloat("_EffectAmount")));
+		// Cleared in time but not without dying: the hint tells how to earn the last medal.
+		CProgress.Inst.clearedChallenges[1] = false;
+		select.Show();
+		Assert.Equal(CGameStrings.Inst.GetStages("CHALLENGE_NO_DIE"), ((UnityEngine.UI.Text)Engine.Get(panels[1], "_challengeText")).text);
 		Assert.Empty(Engine.errors);
 	}
 

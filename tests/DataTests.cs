@@ -91,6 +91,22 @@ public class DataTests
 	}
 
 	[Fact]
+	public void ThatKeyUnlocksOnAPadButtonBoundToNothingAndNotOnGrab()
+	{
+		World.Match(1);
+		Engine.SetJoystickNames("USB Gamepad");
+		World.Play();
+		Engine.Run(10);
+		Engine.Press(KeyCode.Joystick1Button2);
+		Engine.Run(2);
+		Assert.False(CPlatformData.GetAchievement(CAchievements.Achievement.That_key).unlocked);
+		// L3 is bound to no action.
+		Engine.Press(KeyCode.Joystick1Button10);
+		Engine.Run(2);
+		Assert.True(CPlatformData.GetAchievement(CAchievements.Achievement.That_key).unlocked);
+	}
+
+	[Fact]
 	public void TheIntegrationAnswersOfflineUntilThePlatformRunsAndStagePicksReachAnalytics()
 	{
 		Boot();

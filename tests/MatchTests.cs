@@ -168,6 +168,8 @@ public class MatchTests
 
 		KnockOut(1);
 		Assert.True(Engine.RunUntil(() => State == "END_GAME", 120));
+		// The timer keeps the sudden-death countdown (from 5 s) once the round is over.
+		Assert.Contains("00:04", Engine.ScreenTexts());
 		Assert.Equal(2, GM.GetScore(0));
 		Assert.Equal(1, GM.GetPlayerPlace(0));
 		Assert.Equal(2, GM.GetPlayerPlace(1));
@@ -262,9 +264,9 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedWinsWithAGraph()
+	public void InGraffitiMovesAndHitsPaintTheGridAndTheMostPaintedTeamWinsWithAGraph()
 	{
-		World.Match(2);
+		World.Match(2, 3, true);
 		World.Play();
 		GrabAndThrow();
 		Assert.True(Engine.RunUntil(() => GM.GetPlayer(1).GetDamage() > 0, 30));
@@ -306,7 +308,9 @@ public class MatchTests
 		MatchData data = World.Match(0);
 		data.time = 1;
 		World.Play();
-		Engine.Run(120);
+		Engine.Run(10);
+		Assert.Contains("01:00", Engine.ScreenTexts());
+		Engine.Run(110);
 		Assert.Contains("00:58", Engine.ScreenTexts());
 		KnockOut(1);
 		Engine.Run(30);

@@ -137,6 +137,13 @@ public class MenuTests : IDisposable
 		Choose("VERSUS");
 		Assert.Equal(Scenes.GAME, Engine.activeScene);
 		Assert.False(CGlobalValues.ArcadeModeOn);
+
+		// Back held in character select comes back to the menu, its entries driven by the keys.
+		Engine.Hold(KeyCode.Escape);
+		World.RunToScene(Scenes.MAIN_MENU, 300);
+		Engine.Release(KeyCode.Escape);
+		Key(KeyCode.DownArrow);
+		Assert.Equal("ARCADE", Selected());
 	}
 
 	[Fact]

@@ -117,6 +117,23 @@ public class PlayersTests
 		Assert.Empty(Engine.errors);
 	}
 
+	[Fact]
+	public void ACharacterHeldInTheHighestSlotStaysTakenAfterALowerSlotEmpties()
+	{
+		Open(false, () => Engine.SetJoystickNames("USB Gamepad", "USB Gamepad"));
+		Press(KeyCode.Return);
+		Press(PAD_ACCEPT);
+		Press(KeyCode.Joystick2Button0);
+		Press(KeyCode.Joystick2Button0, 70);
+		Assert.True(Slot(2).IsReady());
+		// The keyboard leaves; the first pad moves to the second pad's character and cannot lock it.
+		Press(KeyCode.Escape);
+		PadStick(1);
+		Assert.Same(Slot(2).GetAssign().character, Slot(1).GetAssign().character);
+		Press(PAD_ACCEPT, 70);
+		Assert.False(Slot(1).IsReady());
+	}
+
 	/// <summary>
 	/// The keyboard (MERLA) and the pad (NOVA) join, ready up and go on to the mode select.
 	/// </summary>
