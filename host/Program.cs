@@ -1,26 +1,58 @@
 using System;
 using System.IO;
 using UnityEngine;
+using XInputDotNetPure;
 
 /// <summary>
 /// The start: registers the scene builders, builds the boot scene and runs frames of 1/60 s. Each line
 /// on standard input is one instruction: a KeyCode name presses that key for one frame, "wait N" runs
 /// N frames, "screen" prints the texts on screen, "hold KEY" / "release KEY" hold a key down until
 /// released, "axis NAME VALUE" sets an input axis, "pads NAME,..." plugs joysticks of those names in,
-/// "scene N" loads the scene of build index N, "click CAPTION" clicks an OnGUI button; the end of the
-/// input quits.
+/// "scene N" loads the scene of build index N, "click CAPTION" clicks an OnGUI button, "rumble"
+/// prints the XInput pads' motors; the end of the input quits.
 /// </summary>
 public static class Program
 {
+	/// <summary>
+	/// An XBox pad shows both in Unity's joystick list and in XInput: the buttons typed for that pad
+	/// (A, B, X, Y, the shoulders, Back and Start are its buttons 0 to 7) and its left stick reach its
+	/// XInput state too, as the pad's driver hands them on.
+	/// </summary>
+	static void FeedXInput()
+	{
+		string[] names = Input.GetJoystickNames();
+		int pad = 0;
+		for (int i = 0; i < names.Length && pad < 4; i++)
+		{
+			if (names[i].IndexOf("xbox", StringComparison.OrdinalIgnoreCase) < 0)
+				continue;
+			ButtonState[] buttons = new ButtonState[8];
+			for (int b = 0; b < buttons.Length; b++)
+				buttons[b] = Input.GetKey((KeyCode)((int)KeyCode.Joystick1Button0 + 20 * i + b)) ? ButtonState.Pressed : ButtonState.Released;
+			GamePadState state = new GamePadState { IsConnected = true };
+			state.Buttons = new GamePadButtons { A = buttons[0], B = buttons[1], X = buttons[2], Y = buttons[3],
+				LeftShoulder = buttons[4], RightShoulder = buttons[5], Back = buttons[6], Start = buttons[7] };
+			state.ThumbSticks.Left.X = Input.GetAxis("Joy" + (i + 1) + "Axis1");
+			state.ThumbSticks.Left.Y = -Input.GetAxis("Joy" + (i + 1) + "Axis2");
+			GamePad.SetState((PlayerIndex)pad++, state);
+		}
+		for (; pad < 4; pad++)
+			GamePad.SetState((PlayerIndex)pad, new GamePadState());
+	}
+
 	public static int Main(string[] aArgs)
 	{
 		Engine.persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_DIR")
 			?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "arena-game");
+		// Unity seeds its random numbers anew each run; a fixed seed plays the same typed lines the same
+		// way each time (the camera's shakes move the borders a fighter or enemy dies at).
+		UnityEngine.Random.InitState(0);
 		Scenes.RegisterAll();
 		Engine.LoadSceneNow(Scenes.BOOT);
 		int lastScene = -1;
 		Action step = () =>
 		{
+			FeedXInput();
 			Engine.Step();
 			if (Engine.activeScene != lastScene)
 			{
@@ -72,6 +104,17 @@ public static class Program
 				// Clicks the OnGUI button with that caption (the input tool's buttons).
 				Engine.ClickGUI(line.Trim().Substring(5).Trim());
 				step();
+			}
+			else if (parts[0] == "rumble")
+			{
+				for (int i = 0; i < 4; i++)
+				{
+					if (GamePad.GetState((PlayerIndex)i).IsConnected)
+					{
+						float[] motors = GamePad.GetVibration((PlayerIndex)i);
+						Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "rumble {0}: {1:0.00} {2:0.00}", i + 1, motors[0], motors[1]));
+					}
+				}
 			}
 			else if (parts[0] == "screen")
 			{

@@ -101,6 +101,23 @@ public class ArcadeTests
 		NoErrors();
 	}
 
+	/// <summary>
+	/// The README's arcade run typed into the start: the keyboard player alone clears SEWERS by
+	/// throwing at every wave's enemies (the mole from above, the turret and the bomber from their
+	/// ledges), in time and without dying, so the next stage opens with both medals earned.
+	/// </summary>
+	[Fact]
+	public void FromTheStartOnePlayerWinsTheSewersByThrowingAtEveryWaveAndEarnsBothMedals()
+	{
+		string output = World.RunHost(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "arcade-sewers.txt")), World.Boot());
+		Assert.Contains("| NEXT", output);
+		World.NewRun();
+		CProgress.Load();
+		Assert.Equal(1, CProgress.Inst.clearedArcadeStages);
+		Assert.True(CProgress.Inst.clearedTimeTrials[0]);
+		Assert.True(CProgress.Inst.clearedChallenges[0]);
+	}
+
 	static void NoErrors()
 	{
 		Assert.Empty(Engine.errors);
