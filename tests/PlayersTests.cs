@@ -62,14 +62,8 @@ public class PlayersTests
 	[Fact]
 	public void TwoPlayersJoinPickFreeUnlockedCharactersAndSkinsAndGoOn()
 	{
-		// VOLT is locked; NOVA's second palette is unlocked.
-		Open(false, () =>
-		{
-			CUnlockables unlockables = CGlobalValues.Unlockables;
-			unlockables.unlockables = unlockables.unlockables.Append(new CUnlockables.Item { type = CUnlockables.Type.Character, index = 2, condition = CUnlockables.Condition.ClearArcade }).ToArray();
-			unlockables.CacheData();
-			unlockables.UnlockItem(CUnlockables.Type.Palette, 1, 1);
-		});
+		// VOLT is locked until the arcade is cleared; NOVA's second palette is unlocked.
+		Open(false, () => CGlobalValues.Unlockables.UnlockItem(CUnlockables.Type.Palette, 1, 1));
 		Press(KeyCode.Return);
 		Press(PAD_ACCEPT);
 		Assert.Equal(-2, Slot(0).GetJoystick());
