@@ -22,6 +22,7 @@ public static partial class Scenes
 
 	static int PlayerLayer { get { return LayerMask.NameToLayer("Player"); } }
 	static int ItemLayer { get { return LayerMask.NameToLayer(CGameConstants.LAYERNAME_ITEMS); } }
+	static int MovingPlatformLayer { get { return LayerMask.NameToLayer("MovingPlatform"); } }
 	/// <summary>
 	/// What fighters and items stand on: everything but fighters, items and ignored objects.
 	/// </summary>
@@ -108,8 +109,8 @@ public static partial class Scenes
 	/// <summary>
 	/// The fighter: a trigger box from the feet up (items test it as a trigger; the controller's rays
 	/// skip triggers, so fighters pass through each other), the sprite with its outline, the shield
-	/// and grab areas, the number marker and its effects. A full jump (jump held 0.3 s) rises about 4.5
-	/// units at the stage gravity, over the ledges, the hill and the arcade portals' ledges.
+	/// and grab areas, the number marker and its effects. A full jump (jump held 19 frames or more) rises
+	/// about 4.4 units at the stage gravity, over the ledges, the hill and the arcade portals' ledges.
 	/// </summary>
 	static GameObject Player()
 	{
@@ -139,6 +140,7 @@ public static partial class Scenes
 
 		CPlayer cplayer = player.AddComponent<CPlayer>()
 			.Set("_jumpSpeed", 13.5f)
+			.Set("_movingPlatformsMask", (LayerMask)(1 << MovingPlatformLayer))
 			.Set("_sprite", sprite.GetComponent<SpriteRenderer>())
 			.Set("_grabArea", grabArea)
 			.Set("_playerIndicator", marker)
@@ -249,6 +251,7 @@ public static partial class Scenes
 			high.transform.position = new Vector3(0f, 2f, 0f);
 			low.Set("_next", high);
 			GameObject platform = Solid("Platform", stage, low.transform.position, new Vector2(2.5f, 0.4f));
+			platform.layer = MovingPlatformLayer;
 			platform.AddComponent<COscilatingPlatform>().Set("_waitTime", 1f).Set("_velocity", 1.5f)._firstNode = low;
 		}
 		else
@@ -313,6 +316,7 @@ public static partial class Scenes
 
 		return aStage.gameObject.AddComponent<T>()
 			.Set("_spawnPoints", aSpawns)
+			.Set("_borderMargin", new Vector2(1f, 3f))
 			.Set("_mainCamera", aCamera)
 			.Set("_lights", new GameObject[0])
 			.Set("_dieParticles", Fx())

@@ -14,7 +14,7 @@ public static partial class Scenes
 	/// <summary>
 	/// The characters' face3d names in data/CCharactersList (registered before the list is read).
 	/// </summary>
-	static readonly string[] FACES = { "merla", "nova", "volt", "hex" };
+	static readonly string[] FACES = { "merla", "nova", "volt", "hex", "echo" };
 
 	static partial void RegisterResultsScenes()
 	{

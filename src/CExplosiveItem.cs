@@ -37,9 +37,9 @@ public class CExplosiveItem : CSpecialItem
 
     public override void Kill(bool aPlayfx = true, bool aShowCrashParticles = true)
     {
-        // The caller's aPlayfx is ignored: effects and the explosion happen only when the item
-        // dies inside the bounds.
-        aPlayfx = !IsOutOfBounds();
+        // The caller's aPlayfx is ignored: effects and the explosion happen only when a live item
+        // dies inside the bounds, so a spent item does not explode again.
+        aPlayfx = !IsDead() && !IsOutOfBounds();
 
         base.Kill(aPlayfx, aShowCrashParticles);
             

@@ -80,6 +80,20 @@ public class InputTests : IDisposable
 	}
 
 	[Fact]
+	public void ARumbleRunsDownToStillMotorsAndNeverBelowZero()
+	{
+		GamePad.SetState(PlayerIndex.One, new GamePadState { IsConnected = true });
+		Engine.SetJoystickNames("USB Gamepad");
+		Engine.Step();
+		CGameInput.Vibrate(0, 0.5f, 2.2f, 0);
+		Engine.Step();
+		Assert.True(GamePad.GetVibration(PlayerIndex.One)[0] > 0f);
+		float least = 1f;
+		Assert.True(Engine.RunUntil(() => { least = Mathf.Min(least, GamePad.GetVibration(PlayerIndex.One)[0]); return least <= 0f; }, 60));
+		Assert.Equal(0f, least);
+	}
+
+	[Fact]
 	public void TheInputToolShowsThePadLiveAndSavesAMapThatLoadsBackTheSame()
 	{
 		Engine.SetJoystickNames("USB Gamepad");

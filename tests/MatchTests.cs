@@ -93,6 +93,8 @@ public class MatchTests
 
 	static CGameManager GM { get { return CGameManager.Inst; } }
 
+	const float FLOOR = -3.5f;
+
 	static string State { get { return World.MatchState; } }
 
 
@@ -135,6 +137,77 @@ public class MatchTests
 		Assert.False(p2.IsDead());
 		Assert.Equal(0f, p2.GetDamage());
 		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// On the rooftop the left ledge's spawner holds the explosive (the random pick under this seed).
+	/// Thrown from the floor it blows the other fighter out; spent, its time to live runs out where
+	/// it hit, next to the respawned fighter, and it must not blow again.
+	/// </summary>
+	[Fact]
+	public void AThrownExplosiveExplodesOnceAndItsSpentShellLeavesTheRespawnAlone()
+	{
+		World.Match(1);
+		Random.InitState(3);
+		World.Play();
+		CPlayer p1 = GM.GetPlayer(0), p2 = GM.GetPlayer(1);
+		CThrownItem bomb = (CThrownItem)Engine.Get(Engine.Get(Object.FindObjectOfType<CSpecialItemSpawner>(), "_token"), "item");
+		Assert.IsType<CExplosiveItem>(bomb);
+		p1.SetPos(new Vector3(-4.1f, 0.5f, 0f));
+		Engine.Run(5);
+		Engine.Press(KeyCode.Z);
+		Engine.Run(10);
+		Assert.True(p1.IsGrabbing());
+		p1.SetPos(new Vector3(-1.7f, FLOOR, 0f));
+		Engine.Run(10);
+		Engine.Press(KeyCode.Z);
+		Assert.True(Engine.RunUntil(() => p2.IsDead(), 60));
+		Assert.True(bomb.IsDead());
+		Assert.True(Engine.RunUntil(() => !p2.IsDead(), 400));
+		Engine.Run(300);
+		Assert.Equal(0f, p2.GetDamage());
+		Assert.Equal(1, CMatchDataCollection.Inst.matchKills[0]);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// The foundry's moving platform at its top, the highest place a fighter stands on a stage.
+	/// </summary>
+	static CPlayer OnFoundryPlatform()
+	{
+		World.Match(1);
+		CGlobalValues.Inst.SetStage(CGlobalValues.Stages[1]);
+		World.Play();
+		Transform platform = GameObject.Find("Platform").transform;
+		Assert.True(Engine.RunUntil(() => platform.position.y >= 2f, 600));
+		CPlayer p1 = GM.GetPlayer(0);
+		p1.SetPos(platform.position + new Vector3(0f, 0.2f, 0f));
+		Engine.Run(5);
+		Assert.True(p1.IsGrounded());
+		return p1;
+	}
+
+	[Fact]
+	public void AFullJumpFromTheFoundryPlatformsTopStaysUnderTheTopBorderAndLands()
+	{
+		CPlayer p1 = OnFoundryPlatform();
+		Engine.Hold(KeyCode.Space);
+		Engine.Run(30);
+		Engine.Release(KeyCode.Space);
+		Assert.True(p1.GetPosY() > 5f);
+		Assert.True(Engine.RunUntil(() => p1.IsDead() || p1.IsGrounded(), 120));
+		Assert.False(p1.IsDead());
+	}
+
+	[Fact]
+	public void AFighterRidesTheFoundryPlatformDownWithoutLeavingIt()
+	{
+		CPlayer p1 = OnFoundryPlatform();
+		Transform platform = GameObject.Find("Platform").transform;
+		Assert.True(Engine.RunUntil(() => platform.position.y < 1.5f, 120));
+		Assert.True(Engine.RunUntil(() => !p1.IsGrounded() || platform.position.y <= -1f, 300));
+		Assert.True(p1.IsGrounded());
+		Assert.Equal(platform.position.y + 0.2f, p1.GetPosY(), 1);
 	}
 
 	[Fact]

@@ -314,6 +314,7 @@ public class MenuTests : IDisposable
 		Assert.DoesNotContain(items, id => CProgress.Inst.IsUnlocked(id));
 		Key(KeyCode.E, 1);
 		Assert.All(items, id => Assert.True(CProgress.Inst.IsUnlocked(id)));
+		Assert.True(CGlobalValues.Unlockables.IsUnlocked(CUnlockables.Type.Character, 4));
 		// Still on the title; nothing was saved.
 		Assert.Contains("PRESS START", Screen());
 		CProgress.Load();

@@ -62,7 +62,7 @@ public class PlayersTests
 	[Fact]
 	public void TwoPlayersJoinPickFreeUnlockedCharactersAndSkinsAndGoOn()
 	{
-		// VOLT is locked until the arcade is cleared; NOVA's second palette is unlocked.
+		// NOVA's second palette is unlocked; HEX is the last character a fresh save offers.
 		Open(false, () => CGlobalValues.Unlockables.UnlockItem(CUnlockables.Type.Palette, 1, 1));
 		Press(KeyCode.Return);
 		Press(PAD_ACCEPT);
@@ -70,16 +70,18 @@ public class PlayersTests
 		Assert.Equal(0, Slot(1).GetJoystick());
 		Assert.Equal(1, Slot(1).GetAssign().character.id);
 
-		// Left from the first character wraps past the locked VOLT to HEX, which the keyboard locks in.
+		// Left from the first character wraps past the locked ECHO to HEX, which the keyboard locks in.
 		Press(KeyCode.LeftArrow);
 		Assert.Equal(3, Slot(0).GetAssign().character.id);
 		Press(KeyCode.Return, 70);
 		Assert.True(Slot(0).IsReady());
-		// The pad cannot lock HEX too.
+		// The pad, past VOLT, cannot lock HEX too.
+		PadStick(1);
 		PadStick(1);
 		Assert.Equal(3, Slot(1).GetAssign().character.id);
 		Press(PAD_ACCEPT, 70);
 		Assert.False(Slot(1).IsReady());
+		PadStick(-1);
 		PadStick(-1);
 		Press(PAD_ACCEPT, 70);
 		Assert.True(Slot(1).IsReady());
@@ -106,6 +108,26 @@ public class PlayersTests
 		Assert.Equal(new[] { -2, 0 }, players.Select(p => p.joystickNum));
 		Assert.Equal(new[] { 3, 1 }, players.Select(p => p.character.id));
 		Assert.NotNull(CGlobalValues.Inst.GetMatchData());
+		Engine.Run(30);
+		Assert.True(Menu<CModeSelectPanel>().gameObject.activeSelf);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// A fresh save offers the four characters a full lobby needs; the fifth is the locked one.
+	/// </summary>
+	[Fact]
+	public void FourPlayersOnAFreshSaveReadyFourCharactersAndGoOn()
+	{
+		Open(false, () => Engine.SetJoystickNames("USB Gamepad", "USB Gamepad", "USB Gamepad"));
+		KeyCode[] accepts = { KeyCode.Return, PAD_ACCEPT, KeyCode.Joystick2Button0, KeyCode.Joystick3Button0 };
+		foreach (KeyCode accept in accepts)
+			Press(accept);
+		foreach (KeyCode accept in accepts)
+			Press(accept, 70);
+		Assert.All(Enumerable.Range(0, 4), i => Assert.True(Slot(i).IsReady()));
+		Press(PAD_START);
+		Assert.Equal(new[] { 0, 1, 2, 3 }, CGlobalValues.Inst.GetPlayersAssign().Select(p => p.character.id));
 		Engine.Run(30);
 		Assert.True(Menu<CModeSelectPanel>().gameObject.activeSelf);
 		Assert.Empty(Engine.errors);

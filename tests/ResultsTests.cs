@@ -224,13 +224,13 @@ public class ResultsTests
 	}
 
 	/// <summary>
-	/// data/CUnlockables: VOLT (character 2) is locked until the arcade is cleared.
+	/// data/CUnlockables: ECHO (character 4) is locked until the arcade is cleared.
 	/// </summary>
 	[Fact]
 	public void AMatchAfterClearingTheArcadeRevealsTheLockedCharacterWhichThenJoinsTheCharacterSelect()
 	{
 		SetUp(2, 1);
-		Assert.False(CGlobalValues.Unlockables.IsUnlocked(CUnlockables.Type.Character, 2));
+		Assert.False(CGlobalValues.Unlockables.IsUnlocked(CUnlockables.Type.Character, 4));
 		CProgress.Inst.arcadeCleared = true;
 		World.Play();
 		KnockOut(null, 1);
@@ -243,7 +243,7 @@ public class ResultsTests
 		CGlobalValues.Inst.LoadMenu(CMainUiManager.Menu.CHARACTER_SELECT);
 		World.RunToScene(Scenes.GAME, 10);
 		Engine.Run(5);
-		Assert.Contains(2, (System.Collections.Generic.List<int>)Engine.Get(CCharacterSelect.Inst, "_characterList"));
+		Assert.Contains(4, (System.Collections.Generic.List<int>)Engine.Get(CCharacterSelect.Inst, "_characterList"));
 	}
 
 	[Fact]

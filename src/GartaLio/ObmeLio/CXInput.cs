@@ -420,17 +420,17 @@ public class CXInput {
 	}
 
 	/// <summary>
-	/// Intensity stays flat until time reaches delay, then falls by decay per second; at zero or
-	/// below the motor stops.
+	/// Intensity stays flat until time reaches delay, then falls by decay per second down to zero,
+	/// where the motor stops.
 	/// </summary>
 	private static void DoVibration(CVibration aData) {
 		if (aData.active) {
 			if (aData.intensity > 0) {
 				if (aData.time >= aData.delay){
-					aData.intensity -= aData.decay * Time.unscaledDeltaTime;
+					// Never below zero: the value is sent to the motor in this same frame.
+					aData.intensity = Mathf.Max(0, aData.intensity - aData.decay * Time.unscaledDeltaTime);
 				}
 			} else {
-				// Clamp to zero so a negative value never reaches the motor.
 				aData.intensity = 0;
 				aData.active = false;
 			}
