@@ -303,7 +303,9 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The stage's manager; loaded over the players scene, the stage uses the canvas, pool and event
-	/// system there, started on its own it brings them.
+	/// system there, started on its own it brings them. The borders lie 3 units above and below the
+	/// camera, so a full jump from the highest place a fighter stands (the foundry platform's top, the
+	/// arcade's top ledge) comes down again.
 	/// </summary>
 	static T StageManager<T>(Transform aStage, Camera aCamera, CSpawnPoint[] aSpawns) where T : CGameManager
 	{
