@@ -64,7 +64,7 @@ public class CGameInput : object {
                 pressed = true;
         }
 
-        return !pressed;
+        return pressed;
     }
 
     public static bool AcceptFirstPress(int aNum)

@@ -37,9 +37,8 @@ public class CInput
 
 	public static bool AxisMoved()
 	{
-		// True only when both axes are nonzero, so a purely horizontal or vertical move does not
-		// count.
-		return Horizontal() != 0 && Vertical() != 0;
+		// True when either axis is nonzero.
+		return Horizontal() != 0 || Vertical() != 0;
 	}
 
 	public static bool Fire1Down()

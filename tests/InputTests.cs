@@ -80,6 +80,25 @@ public class InputTests : IDisposable
 	}
 
 	[Fact]
+	public void AHeldLeaveButtonAOneAxisMoveAndAHalfPulledXInputTriggerCount()
+	{
+		GamePadState pad = new GamePadState { IsConnected = true };
+		GamePad.SetState(PlayerIndex.One, pad);
+		Engine.Step();
+		Assert.False(CGameInput.EndGamePressed());
+		Assert.False(CInput.AxisMoved());
+		pad.Buttons.Start = ButtonState.Pressed;
+		pad.Triggers.Left = 0.8f;
+		GamePad.SetState(PlayerIndex.One, pad);
+		Engine.SetAxis("Horizontal", 1f);
+		Engine.Step();
+		Assert.True(CGameInput.EndGamePressed());
+		Assert.True(CInput.AxisMoved());
+		// L2 grabs past 0.7.
+		Assert.True(CGameInput.FirePressed(0, CControllerScheme.DefaultController));
+	}
+
+	[Fact]
 	public void ARumbleRunsDownToStillMotorsAndNeverBelowZero()
 	{
 		GamePad.SetState(PlayerIndex.One, new GamePadState { IsConnected = true });

@@ -55,8 +55,7 @@ namespace GartaLio.ObmeLio {
 
 		public override bool GetTrigger(Axis aAxis, float aThreshold = 1){
 			if(CInputControl.useXInput){
-				// In XInput mode the threshold argument is ignored and 1 is always passed.
-				return CXInput.GetTrigger(_playerIndex, aAxis, 1f);
+				return CXInput.GetTrigger(_playerIndex, aAxis, aThreshold);
 			}
 			return base.GetTrigger(aAxis, aThreshold);
 		}
