@@ -195,9 +195,16 @@ public class InputTests : IDisposable
 			Engine.Step();
 			Assert.IsType<CUdpJoystick>(CInputManager.Inst.GetJoystick(0));
 
+			// Only the paired phone presses its slot's buttons.
+			using (UdpClient stranger = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+			{
+				CConstants.SetButton(ref message, id, (int)CJoystick.Axis.BTN3, true);
+				stranger.Send(message, message.Length, game);
+			}
 			CConstants.SetButton(ref message, id, (int)CJoystick.Axis.BTN4, true);
 			phone.Send(message, message.Length, game);
 			Until(() => CInputControl.GetButton(0, CJoystick.Axis.BTN4));
+			Assert.False(CInputControl.GetButton(0, CJoystick.Axis.BTN3));
 			Assert.Equal(0, CInputControl.GetJoystickDown(CJoystick.Axis.BTN4));
 			Engine.Step();
 			Assert.Equal(-1, CInputControl.GetJoystickDown(CJoystick.Axis.BTN4));
@@ -205,6 +212,14 @@ public class InputTests : IDisposable
 			CConstants.SetButton(ref message, id, (int)CJoystick.Axis.BTN4, false);
 			phone.Send(message, message.Length, game);
 			Until(() => !CInputControl.GetButton(0, CJoystick.Axis.BTN4));
+
+			// Silent past the timeout, it loses its slot and its joystick.
+			int lost = -1;
+			receiver.SetOnDisconnection(aSlot => lost = aSlot);
+			receiver.Set("_timeout", 0.1f);
+			Until(() => lost == 0);
+			Engine.Step();
+			Assert.Null(CInputManager.Inst.GetJoystick(0));
 		}
 	}
 
@@ -286,6 +301,11 @@ public class InputTests : IDisposable
 			Assert.Equal((int)input, CConstants.GetButtonValue(message));
 		}
 		Assert.Equal(CConstants.Type.Broadcast, CConstants.GetType(new byte[] { 9, 0, 0, 0, 0, 0 }));
+		foreach (float stick in new[] { -1f, -0.5f, 0f, 1f })
+		{
+			CConstants.SetStickValue(ref message, stick);
+			Assert.Equal(stick, CConstants.GetStickValue(message[4], message[5], 0, 0));
+		}
 
 		CReceiver receiver = CReceiver.Inst;
 		receiver.SetPort(0);
@@ -293,6 +313,8 @@ public class InputTests : IDisposable
 		using (UdpClient phone = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
 		{
 			IPEndPoint game = new IPEndPoint(IPAddress.Loopback, receiver.GetPort());
+			CConstants.SetHandshake(ref message, 3);
+			phone.Send(message, message.Length, game);
 			foreach (bool press in new[] { true, false })
 			{
 				CConstants.SetButton(ref message, 3, (int)CJoystick.Axis.START, press);

@@ -108,18 +108,18 @@ namespace UDPController {
 
 		/// <summary>
 		/// BitConverter.ToInt32 reads four bytes, so the argument needs at least four bytes from
-		/// index 0. 128 means centre, e.g. 255 gives (255-128)/127 = 1.0.
+		/// index 0. 128 means centre, e.g. 255 gives (255-128)/127 = 1.0 and 0 gives -128/128 = -1.0.
 		/// </summary>
 		public static float GetStickValue(params byte[] aValue){
 			int value = BitConverter.ToInt32(aValue, 0);
-			if(value < 128) return -value/127.0f;
+			if(value < 128) return (value-128)/128.0f;
 			if(value == 128) return 0;
 			else return (value-128)/127f;
 		}
 
 		public static void SetStickValue(ref byte[] aByteList, float aValue){
-			//signed byte convention
-			int rawValue = Mathf.Clamp((int)Mathf.Sign(aValue)*Mathf.RoundToInt(aValue*127), 0, 255);
+			//128 is centre, as GetStickValue reads it
+			int rawValue = Mathf.Clamp(128 + Mathf.RoundToInt(aValue*(aValue < 0 ? 128 : 127)), 0, 255);
 
 			//convert to bytes
 			byte[] bytes  = BitConverter.GetBytes(rawValue);

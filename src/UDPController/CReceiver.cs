@@ -40,6 +40,10 @@ namespace UDPController
         float _broadcastFrequency = .1f;
 
         [SerializeField]
+        [Tooltip("In seconds")]
+        float _timeout = 3f;
+
+        [SerializeField]
         int _maxControllers = 4;
         float _keepAliveTimer = 0;
 
@@ -135,9 +139,8 @@ namespace UDPController
             else if (dataType == CConstants.Type.Button)
             {
                 var id = CConstants.GetID(aData) - 2;
-                // Button packets are checked only against the slot range, not against whether the
-                // slot is connected.
-                if (id >= 0 && id < _states.Length)
+                // Button packets count only from the endpoint that confirmed the slot.
+                if (id >= 0 && id < _states.Length && aEndPoint.Equals(_connectedControllers[id]))
                 {
                     int button = CConstants.GetButtonValue(aData);
                     bool state = CConstants.GetButtonState(aData);
@@ -147,7 +150,7 @@ namespace UDPController
             else if (dataType == CConstants.Type.KeepAlive)
             {
                 var id = CConstants.GetID(aData) - 2;
-                if (id >= 0 && id < _connectedControllers.Length && _connectedControllers[id] != null)
+                if (id >= 0 && id < _connectedControllers.Length && aEndPoint.Equals(_connectedControllers[id]))
                 {
                     _connectedTimes[id] = _connection.timeSinceStart;
                 }
@@ -191,14 +194,19 @@ namespace UDPController
         void CheckConnections()
         {
             // Keep-alives reuse _broadcastFrequency as their period, for example 0.1 s gives about
-            // ten per second to each connected endpoint.
+            // ten per second to each connected endpoint; one silent for _timeout is disconnected.
             if(_keepAliveTimer >= _broadcastFrequency)
             {
                 CConstants.SetKeepAlive(ref _message, 1);
                 for (int i = 0; i < _connectedControllers.Length; i++)
                 {
                     var ip = _connectedControllers[i];
-                    if (ip != null) _connection.SendData(_message, ip);
+                    if (ip != null && _connection.timeSinceStart - _connectedTimes[i] > _timeout * 1000)
+                    {
+                        _connectedControllers[i] = null;
+                        if (_onDisconnection != null) _buffer.Add(new Action { func = _onDisconnection, data = i });
+                    }
+                    else if (ip != null) _connection.SendData(_message, ip);
                 }
                 _keepAliveTimer = 0;
             }
