@@ -184,9 +184,8 @@ public class CInputModule : BaseInputModule {
 					}
 					if (_current is Toggle) {
 						Toggle tToggle = _current as Toggle;
-						// The value changed event is invoked here after setting isOn.
+						// Setting isOn invokes the value changed event.
 						tToggle.isOn = !tToggle.isOn;
-						tToggle.onValueChanged.Invoke (tToggle.isOn);
 					}
 					if(_actionSound != null) {
 						CAudioManager.Inst.PlayFX(_actionSound);

@@ -373,11 +373,14 @@ public class MenuTests : IDisposable
 	[Fact]
 	public void DisplayOptionsApplyAndAreSaved()
 	{
-		ToOptions();
+		COptionsMenu options = ToOptions();
 		string data = Engine.persistentDataPath;
 		Keys(KeyCode.DownArrow, 3);
+		int changes = 0;
+		((Toggle)Engine.Get(options, "_fullscreen")).onValueChanged.AddListener(aOn => changes++);
 		Key(KeyCode.Return);
 		Assert.False(UnityEngine.Screen.fullScreen);
+		Assert.Equal(1, changes);
 		// Alt+F toggles it anywhere.
 		Engine.Hold(KeyCode.LeftAlt);
 		Key(KeyCode.F);
