@@ -171,8 +171,9 @@ public class CAudioManager : MonoBehaviour
 		// target.
 		if(_pitchChangingFlag)
 		{
-			// The timer is never clamped, so once it passes _tempPitchTime the ratio goes above 1
-			// and Lerp holds at _finalPitch.
+			// The frame the timer reaches _tempPitchTime sets _finalPitch and ends the change, so
+			// the source, back in the pool, is not held at that pitch.
+			_pitchChangingFlag = _pitchTimer < _tempPitchTime;
 			_tempSource.SetPitch(Mathf.Lerp(_initialPitch, _finalPitch, _pitchTimer/_tempPitchTime), 0);
 			_pitchTimer += Time.deltaTime;
 		}
@@ -296,10 +297,10 @@ public class CAudioManager : MonoBehaviour
 		}
 
 		CAudioSource source = GetAudioSource();
-		source.Play(aClip, aLoops);
 		source.SetPos(aPos);
-		// A timescale of 0 falls back to pitch 1 rather than evaluating the curve; by default 0.5
-		// scale gives pitch 0.75.
+		// The pitch is set before Play, which takes the clip's length from it. A timescale of 0
+		// falls back to pitch 1 rather than evaluating the curve; by default 0.5 scale gives
+		// pitch 0.75.
 		if(_adjustPitchToTimescale && Time.timeScale > 0)
 		{
 			source.SetPitch(_pitchCurve.Evaluate(Time.timeScale), 0);
@@ -308,6 +309,7 @@ public class CAudioManager : MonoBehaviour
 		{
 			source.SetPitch(1, 0);
 		}
+		source.Play(aClip, aLoops);
 		return source;
 	}
 
@@ -347,7 +349,6 @@ public class CAudioManager : MonoBehaviour
 		}
 
 		//PLAY AUDIO
-		_musicSource.Play(aClip, aLoops);
 		_musicSource.SetPos(aPos);
 		if(_adjustPitchToTimescale && Time.timeScale > 0)
 		{
@@ -357,6 +358,7 @@ public class CAudioManager : MonoBehaviour
 		{
 			_musicSource.SetPitch(1, 0);
 		}
+		_musicSource.Play(aClip, aLoops);
 
 		return _musicSource;
 	}

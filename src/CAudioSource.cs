@@ -56,7 +56,7 @@ public class CAudioSource : CGameObject
 			{
 				// Length is taken from the pitch at Play time; later pitch changes do not update
 				// it.
-				_length = _source.clip.length * _source.pitch;
+				_length = _source.clip.length / _source.pitch;
 			}
 		}
 		else if (_state == State.STOP)

@@ -500,4 +500,31 @@ public class MenuTests : IDisposable
 		Assert.Equal(new[] { 5, 1, 2, 3 }, CGameOptions.Inst.colors);
 		Assert.Empty(Engine.errors);
 	}
+
+	[Fact]
+	public void AnEffectLastsItsClipAtItsPitchAndATimedPitchChangeEndsAtItsTarget()
+	{
+		World.Boot();
+		CAudioManager audio = CAudioManager.Inst;
+		AudioClip clip = new AudioClip();
+		CAudioSource source = audio.PlayFX(clip);
+		source.SetPitch(0.5f);
+		source.PlayClip();
+		Engine.Run(90);
+		Assert.False(source.IsDead());
+		// Back from the pool at pitch 1, it lasts the clip's second, not its last pitch's two.
+		source.Stop();
+		Engine.Step();
+		Assert.Same(source, audio.PlayFX(clip));
+		Engine.Run(80);
+		Assert.True(source.IsDead());
+
+		audio.SetPitch(source, 2f, 0.5f);
+		Engine.Run(40);
+		Assert.Equal(2f, source.GetPitch());
+		Assert.Same(source, audio.PlayFX(clip));
+		Engine.Step();
+		Assert.Equal(1f, source.GetPitch());
+		Assert.Empty(Engine.errors);
+	}
 }
