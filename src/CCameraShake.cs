@@ -53,6 +53,7 @@ public class CCameraShake : MonoBehaviour
                 {
                     _transform.rotation = _originRotation;
                     _transform.position = _originPosition;
+                    _translation = Vector3.zero;
                     _curve.active = false;
                     if(_enableChromaticAberration)
                     {
@@ -62,6 +63,7 @@ public class CCameraShake : MonoBehaviour
                 }
             case State.SHAKING:
                 {
+                    _curve.time = 0;
                     break;
                 }
             default: break;

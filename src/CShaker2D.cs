@@ -98,6 +98,8 @@ public class CShaker2D : MonoBehaviour
             dt = Time.deltaTime;
         }
 
+        // What moved the transform since the last update, taken before the constant shake moves it.
+        Vector3 lMoved = _transform.position - _lastPos;
         if (_constantState)
         {
             // The constant shake runs in every state, and during a fading shake the transform is
@@ -115,7 +117,7 @@ public class CShaker2D : MonoBehaviour
             case State.SHAKING:
 
                 // CORRECTION
-                _originPosition += _transform.position - _lastPos;
+                _originPosition += lMoved;
 
 
                 if (_vibration.intensity > 0)
@@ -151,16 +153,16 @@ public class CShaker2D : MonoBehaviour
             if (shakeX && shakeY)
             {
                 // When both axes shake, the offset is a random point inside the unit circle; one
-                // axis alone only gives values from 0 to 1, so that offset never goes negative.
+                // axis alone gives values from -1 to 1.
                 displacement = UnityEngine.Random.insideUnitCircle;
             }
             else if (shakeX)
             {
-                displacement = Vector3.right * UnityEngine.Random.value;
+                displacement = Vector3.right * UnityEngine.Random.Range(-1f, 1f);
             }
             else if (shakeY)
             {
-                displacement = Vector3.up * UnityEngine.Random.value;
+                displacement = Vector3.up * UnityEngine.Random.Range(-1f, 1f);
             }
             else
             {
@@ -175,7 +177,7 @@ public class CShaker2D : MonoBehaviour
             if(shakeRotation)
             {
                 float rotIntensity = aIntensity;
-                _transform.rotation = Quaternion.Euler(Vector3.forward * UnityEngine.Random.Range(-rotIntensity, rotIntensity));
+                _transform.rotation = _originRotation * Quaternion.Euler(Vector3.forward * UnityEngine.Random.Range(-rotIntensity, rotIntensity));
             }
         }
     }
@@ -240,6 +242,11 @@ public class CShaker2D : MonoBehaviour
     public void StopConstantShake()
     {
         _constantState = false;
+        // While still, no fading shake will put the transform back, so it goes back here.
+        if (_state == State.STILL)
+        {
+            SetState(State.STILL);
+        }
     }
     #endregion //GET_SET
     /*============================================================================================

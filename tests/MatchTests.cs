@@ -479,4 +479,37 @@ public class MatchTests
 		Assert.Contains(World.Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
+
+	[Fact]
+	public void ACameraShakeHoldsItsStrengthThroughItsDelay()
+	{
+		World.Match(1);
+		World.Play();
+		CCamera.Inst.Shake(CGlobalValues.PlayerDieShake);
+		Engine.Run(3);
+		GartaLio.CVibration curve = (GartaLio.CVibration)Engine.Get(CCamera.Inst.GetComponent<CCameraShake>(), "_curve");
+		Assert.Equal(CGlobalValues.PlayerDieShake.intensity * CGameOptions.Inst.screenShakeIntensity, curve.intensity);
+	}
+
+	[Fact]
+	public void AShakerTurnsAboutItsRestAndComesBackToItAfterBothShakes()
+	{
+		World.Boot(false);
+		CShaker2D shaker = new GameObject().AddComponent<CShaker2D>();
+		Transform t = shaker.transform;
+		t.rotation = Quaternion.Euler(0f, 0f, 90f);
+		shaker.workOnPause = true;
+		shaker.APIInit();
+		shaker.StartConstantShake(5f);
+		shaker.Shake(10f, 50f);
+		for (int i = 0; i < 30; i++)
+		{
+			Engine.Step();
+			shaker.APIUpdate();
+			Assert.InRange(t.eulerAngles.z, 79f, 101f);
+		}
+		shaker.StopConstantShake();
+		Assert.Equal(Vector3.zero, t.position);
+		Assert.Equal(90f, t.eulerAngles.z, 3);
+	}
 }
