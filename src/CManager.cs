@@ -68,7 +68,7 @@ public class CManager
 
         _objects.RemoveAt(aIndex);
 
-        if (!destroyWhenDead)
+        if (!destroyWhenDead && a != null)
         {
             a.gameObject.SetActive(false);
             _deadObjects.Add(a);

@@ -34,6 +34,8 @@ public class CObjectPool
         }
         else
         {
+            if (_availableRoot != null)
+                Object.Destroy(_availableRoot.gameObject);
             _availableRoot = new GameObject("Available").transform;
             _availableRoot.SetParent(_poolRoot);
 
@@ -49,6 +51,7 @@ public class CObjectPool
                 for (int i = 0; i < _objectList.Count; i++)
                 {
                     CGameObject go = _objectList[i];
+                    go.gameObject.SetActive(false);
                     go.SetParent(_availableRoot);
                     _availableList.Add(go);
                 }

@@ -189,6 +189,12 @@ public class CObjectsPool : MonoBehaviour
             {
                 GameObject obj = list[i];
 
+                // A copy its user destroyed is dropped, as Update does.
+                if (obj == null)
+                {
+                    pair.Value.RemoveAt(i);
+                    continue;
+                }
                 obj.SetActive(false);
                 pair.Value.RemoveAt(i);
                 _inst._availableObjects[pair.Key].Add(obj);

@@ -512,4 +512,24 @@ public class MatchTests
 		Assert.Equal(Vector3.zero, t.position);
 		Assert.Equal(90f, t.eulerAngles.z, 3);
 	}
+
+	[Fact]
+	public void ManagersAndPoolsInitialisedAgainKeepOnlyWhatIsLiveAndFree()
+	{
+		World.Boot(false);
+		CManager manager = new CManager { destroyWhenDead = false };
+		CGameObject gone = new GameObject().AddComponent<CGameObject>(), kept = new GameObject().AddComponent<CGameObject>();
+		manager.AddObjects(new[] { gone, kept });
+		Object.Destroy(gone.gameObject);
+		Engine.Step();
+		manager.APIInit();
+		Assert.Equal(1, manager.Length());
+
+		CObjectPool pool = new CObjectPool();
+		pool.SetInitialData(kept.gameObject, 2);
+		pool.APIInit(new GameObject().transform);
+		CGameObject handed = pool.GetObject();
+		pool.APIInit(handed.transform.parent, false);
+		Assert.False(handed.gameObject.activeSelf);
+	}
 }
