@@ -35,7 +35,8 @@ public class CFading : MonoBehaviour
 
 	void OnGUI()
 	{
-		if(_state)
+		// OnGUI runs for several events a frame; only the repaint advances and draws the fade.
+		if(_state && Event.current.type == EventType.Repaint)
 		{
 			// Unscaled time keeps the fade running while Time.timeScale is 0. At speed 0.8 one
 			// direction takes 1 / 0.8 = 1.25 seconds.

@@ -12,7 +12,7 @@ public class CTimeKeeper : MonoBehaviour {
     public static bool pause { get { return Inst._pause; } set { Inst.SetPause(value); } }
 
     float _timeScale = 1;
-    public static float timeScale { get { return Inst._timeScale; } set { Inst._timeScale = value; Time.timeScale = value; } }
+    public static float timeScale { get { return Inst._timeScale; } set { Inst._timeScale = value; if (!Inst._pause) Time.timeScale = value; } }
 
     void Awake()
     {
