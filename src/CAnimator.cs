@@ -50,7 +50,7 @@ public class CAnimator : MonoBehaviour
 		}
 		else if (_state == State.MOVING)
 		{
-			Vector3.Slerp(_transform.position, _target, _speed);
+			_transform.position = Vector3.Slerp(_transform.position, _target, _speed);
 			_animator.SetFloat(_speedVar, _speed);
 			// Squared distances are compared, so the threshold is squared too: 0.1 means 0.01.
 			if(CMath.SquareDist(_transform.position, _target) < _threshold*_threshold)

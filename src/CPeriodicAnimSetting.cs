@@ -40,6 +40,7 @@ public class CPeriodicAnimSetting : MonoBehaviour
 	{
 		_animVar = Animator.StringToHash(_variable);
 		_animator = GetComponent<Animator>();
+		SetState(State.WAITING);
 	}
 
 	private void SetState(State aState)

@@ -8,6 +8,7 @@ public class CPresenter : MonoBehaviour {
 
     public float _delayTime;
     float _timer;
+    bool _particleMoved;
 
     int _animationNumber;
 
@@ -25,20 +26,23 @@ public class CPresenter : MonoBehaviour {
     void OnEnable()
     {
         _timer = 0f;
+        _particleMoved = false;
 
         _animationNumber = 0;
         ChangeAnimation();
     }
 
     void Update () {
-        // The particle moves to the current spot 0.05s before the next jump.
-        if (_timer > _delayTime - 0.05f) {
+        // The particle moves to the current spot 0.05s before the next jump, once per jump.
+        if (!_particleMoved && _timer > _delayTime - 0.05f) {
+            _particleMoved = true;
             MoveParticle();
         }
 
         if (_timer > _delayTime){
             ChangeAnimation();
             _timer = 0;
+            _particleMoved = false;
         }else{
             // Unscaled time keeps it cycling while the game is paused.
             _timer += Time.unscaledDeltaTime;

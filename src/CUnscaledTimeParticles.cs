@@ -26,6 +26,11 @@ public class CUnscaledTimeParticles : MonoBehaviour
             _system.Simulate(Time.unscaledDeltaTime, true ,true);
             _playing = true;
         }
+        else
+        {
+            _system.Play();
+            _playing = true;
+        }
     }
 
     void Update()

@@ -492,6 +492,17 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void ATimeScaleSetWhilePausedTakesEffectOnResume()
+	{
+		World.Boot();
+		CTimeKeeper.pause = true;
+		CTimeKeeper.timeScale = 0.5f;
+		Assert.Equal(0f, Time.timeScale);
+		CTimeKeeper.pause = false;
+		Assert.Equal(0.5f, Time.timeScale);
+	}
+
+	[Fact]
 	public void AShakerTurnsAboutItsRestAndComesBackToItAfterBothShakes()
 	{
 		World.Boot(false);
@@ -531,5 +542,20 @@ public class MatchTests
 		CGameObject handed = pool.GetObject();
 		pool.APIInit(handed.transform.parent, false);
 		Assert.False(handed.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheAnimatorHelperMovesToItsTargetAndUnscaledParticlesPlayAtNormalTime()
+	{
+		World.Boot(false);
+		CAnimator mover = new GameObject().AddComponent<CAnimator>();
+		mover.MoveTo(new Vector3(2f, 0f, 0f), 0.5f);
+		Engine.Run(20);
+		Assert.True(Vector3.Distance(new Vector3(2f, 0f, 0f), mover.transform.position) < 0.1f);
+		Assert.Equal(0f, mover.GetComponent<Animator>().GetFloat("Speed"));
+
+		ParticleSystem particles = new GameObject().AddComponent<ParticleSystem>();
+		particles.gameObject.AddComponent<CUnscaledTimeParticles>().Play();
+		Assert.True(particles.isPlaying);
 	}
 }
