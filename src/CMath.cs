@@ -321,15 +321,15 @@ public static class CMath
 
     public static float EasingQuartBell(float aStr, float aPeak, float aTime)
     {
-        // aPeak must lie strictly between 0 and 1. Each side maps its span to 0 to 1, so aPeak 0.5
-        // and aTime 0.75 feed 0.5.
+        // aPeak must lie strictly between 0 and 1. Each side maps its span to 0 to 1 at the peak,
+        // so aPeak 0.5 and aTime 0.75 feed 0.5.
         if (aTime <= aPeak)
         {
             return EaseInQuart(aStr, aTime / aPeak);
         }
         else
         {
-            return EaseInQuart(aStr, ((aTime / aPeak) - 1) * (aPeak / (1 - aPeak)));
+            return EaseInQuart(aStr, (1 - aTime) / (1 - aPeak));
         }
     }
 

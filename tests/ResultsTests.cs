@@ -272,4 +272,10 @@ public class ResultsTests
 			CProgress.Inst.clearedTimeTrials[i] = true;
 		Assert.Equal(new[] { items[4] }, Unlock(26));
 	}
+
+	[Fact]
+	public void TheReplaysSlowMotionBellFallsAfterItsPeak()
+	{
+		Assert.True(CMath.EasingQuartBell(4f, 0.5f, 0.55f) > CMath.EasingQuartBell(4f, 0.5f, 0.95f));
+	}
 }
