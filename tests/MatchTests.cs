@@ -479,4 +479,83 @@ public class MatchTests
 		Assert.Contains(World.Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
+
+	[Fact]
+	public void ACameraShakeHoldsItsStrengthThroughItsDelay()
+	{
+		World.Match(1);
+		World.Play();
+		CCamera.Inst.Shake(CGlobalValues.PlayerDieShake);
+		Engine.Run(3);
+		GartaLio.CVibration curve = (GartaLio.CVibration)Engine.Get(CCamera.Inst.GetComponent<CCameraShake>(), "_curve");
+		Assert.Equal(CGlobalValues.PlayerDieShake.intensity * CGameOptions.Inst.screenShakeIntensity, curve.intensity);
+	}
+
+	[Fact]
+	public void ATimeScaleSetWhilePausedTakesEffectOnResume()
+	{
+		World.Boot();
+		CTimeKeeper.pause = true;
+		CTimeKeeper.timeScale = 0.5f;
+		Assert.Equal(0f, Time.timeScale);
+		CTimeKeeper.pause = false;
+		Assert.Equal(0.5f, Time.timeScale);
+	}
+
+	[Fact]
+	public void AShakerTurnsAboutItsRestAndComesBackToItAfterBothShakes()
+	{
+		World.Boot(false);
+		CShaker2D shaker = new GameObject().AddComponent<CShaker2D>();
+		Transform t = shaker.transform;
+		t.rotation = Quaternion.Euler(0f, 0f, 90f);
+		shaker.workOnPause = true;
+		shaker.APIInit();
+		shaker.StartConstantShake(5f);
+		shaker.Shake(10f, 50f);
+		for (int i = 0; i < 30; i++)
+		{
+			Engine.Step();
+			shaker.APIUpdate();
+			Assert.InRange(t.eulerAngles.z, 79f, 101f);
+		}
+		shaker.StopConstantShake();
+		Assert.Equal(Vector3.zero, t.position);
+		Assert.Equal(90f, t.eulerAngles.z, 3);
+	}
+
+	[Fact]
+	public void ManagersAndPoolsInitialisedAgainKeepOnlyWhatIsLiveAndFree()
+	{
+		World.Boot(false);
+		CManager manager = new CManager { destroyWhenDead = false };
+		CGameObject gone = new GameObject().AddComponent<CGameObject>(), kept = new GameObject().AddComponent<CGameObject>();
+		manager.AddObjects(new[] { gone, kept });
+		Object.Destroy(gone.gameObject);
+		Engine.Step();
+		manager.APIInit();
+		Assert.Equal(1, manager.Length());
+
+		CObjectPool pool = new CObjectPool();
+		pool.SetInitialData(kept.gameObject, 2);
+		pool.APIInit(new GameObject().transform);
+		CGameObject handed = pool.GetObject();
+		pool.APIInit(handed.transform.parent, false);
+		Assert.False(handed.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void TheAnimatorHelperMovesToItsTargetAndUnscaledParticlesPlayAtNormalTime()
+	{
+		World.Boot(false);
+		CAnimator mover = new GameObject().AddComponent<CAnimator>();
+		mover.MoveTo(new Vector3(2f, 0f, 0f), 0.5f);
+		Engine.Run(20);
+		Assert.True(Vector3.Distance(new Vector3(2f, 0f, 0f), mover.transform.position) < 0.1f);
+		Assert.Equal(0f, mover.GetComponent<Animator>().GetFloat("Speed"));
+
+		ParticleSystem particles = new GameObject().AddComponent<ParticleSystem>();
+		particles.gameObject.AddComponent<CUnscaledTimeParticles>().Play();
+		Assert.True(particles.isPlaying);
+	}
 }
