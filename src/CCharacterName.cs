@@ -517,9 +517,9 @@ public class CCharacterName : CGUIObject
 
     public void SetUnavailable()
     {
+        SetState(State.NOISE);
         _text.SetText(CGameStrings.Inst.GetGeneral("UNAVAILABLE"));
         SetTextState(true);
-        SetState(State.NOISE);
     }
 
     private void SetTextState(bool aState)

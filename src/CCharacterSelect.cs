@@ -237,9 +237,10 @@ public class CCharacterSelect : CMenu {
 		_colors.Insert( 0, assign.color );
 	}
 	public void ClearPlayers() {
-		int count = _numOfPlayers;
-		for( int i = 0; i < count; i++ ) {
-			RemovePlayer( i );
+		for( int i = 0; i < _names.Length; i++ ) {
+			if( !_names[i].IsEmpty() ) {
+				RemovePlayer( i );
+			}
 		}
 	}
 	/// <summary>
@@ -362,6 +363,8 @@ public class CCharacterSelect : CMenu {
 				if( newChar >= _characterList.Count ) {
 					newChar = 0;
 				}
+				// Checks every slot again against the new character.
+				i = -1;
 			}
 		}
 		return newChar;

@@ -150,6 +150,29 @@ public class PlayersTests
 		Assert.False(Slot(1).IsReady());
 	}
 
+	[Fact]
+	public void AJoinSkipsEveryHeldCharacterAndClearingEmptiesEverySlot()
+	{
+		Open(false, () => Engine.SetJoystickNames("USB Gamepad", "USB Gamepad"));
+		Press(KeyCode.Return);
+		Press(PAD_ACCEPT);
+		Press(KeyCode.Joystick2Button0);
+		// The keyboard wraps to the last character and the first pad steps onto the second pad's;
+		// joining again, the first pad steps past both.
+		Press(KeyCode.LeftArrow);
+		PadStick(1);
+		Press(PAD_BACK);
+		Press(PAD_ACCEPT);
+		Assert.Equal(new[] { 3, 0, 2 }, Enumerable.Range(0, 3).Select(i => Slot(i).GetCharNum()));
+
+		Press(PAD_BACK);
+		CCharacterSelect.Inst.ClearPlayers();
+		Assert.All(Enumerable.Range(0, 4), i => Assert.True(Slot(i).IsEmpty()));
+		Slot(0).SetUnavailable();
+		Assert.Contains(World.Say("UNAVAILABLE"), Engine.ScreenTexts());
+		Assert.Empty(Engine.errors);
+	}
+
 	/// <summary>
 	/// The keyboard (MERLA) and the pad (NOVA) join, ready up and go on to the mode select.
 	/// </summary>
