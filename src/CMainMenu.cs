@@ -119,6 +119,7 @@ public class CMainMenu : CMenu {
 			case State.MENU:
 				StopFX(ref _fxSplashTemp);
 				_splashTitle.anchoredPosition = _titleMenuPos;
+				_splashTitle.gameObject.SetActive(true);
 				_menu.SetActive(true);
 				_splashMenu.SetActive(false);
 				SelectDefault();

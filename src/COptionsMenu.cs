@@ -57,7 +57,8 @@ public class COptionsMenu : CMenu {
 
 		//Computer
 		_quality.SetValue(QualitySettings.GetQualityLevel());
-		_resolution.SetValue(Screen.currentResolution);
+		// The window's size: windowed, currentResolution is the desktop's.
+		_resolution.SetValue(new Resolution { width = Screen.width, height = Screen.height });
 	}
 
 	public void SetMasterVolume() {

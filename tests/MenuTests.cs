@@ -147,6 +147,19 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void ComingBackFromCharacterSelectTheMenuShowsTheTitle()
+	{
+		Boot();
+		ToMenu();
+		Choose("VERSUS");
+		Engine.Hold(KeyCode.Escape);
+		World.RunToScene(Scenes.MAIN_MENU, 300);
+		Engine.Release(KeyCode.Escape);
+		Engine.Run(5);
+		Assert.True(((RectTransform)Engine.Get(CMainUiManager.Inst._mainMenuPanel, "_splashTitle")).gameObject.activeInHierarchy);
+	}
+
+	[Fact]
 	public void TheLastMatchStandingsShowOnceAMatchWasPlayed()
 	{
 		string data = Boot();
@@ -408,6 +421,17 @@ public class MenuTests : IDisposable
 		Assert.Equal(new object[] { false, 1280, 720, 2, 0.8f, false }, new object[] { UnityEngine.Screen.fullScreen, UnityEngine.Screen.width,
 			UnityEngine.Screen.height, QualitySettings.GetQualityLevel(), CGameOptions.Inst.screenShakeIntensity, CGameOptions.Inst.chromaticAberration });
 		Assert.Empty(Engine.errors);
+	}
+
+	[Fact]
+	public void InAWindowTheOptionsKeepTheWindowsSize()
+	{
+		Boot();
+		UnityEngine.Screen.SetResolution(1280, 720, false);
+		ToMenu();
+		Choose("OPTIONS");
+		Key(KeyCode.Escape, 25);
+		Assert.Equal(1280, UnityEngine.Screen.width);
 	}
 
 	[Fact]

@@ -235,7 +235,8 @@ namespace UnityEngine
 		public static bool fullScreen { get { return PlayerPrefs.GetInt(FULL, 1) == 1; } set { SetResolution(width, height, value); } }
 		public static float dpi { get { return 96f; } }
 		public static Resolution[] resolutions { get { return (Resolution[])_resolutions.Clone(); } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		// Windowed, the desktop's (the largest listed), as Unity gives it.
+		public static Resolution currentResolution { get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : _resolutions[2]; } }
 
 		public static void SetResolution(int w, int h, bool full)
 		{
