@@ -196,9 +196,9 @@ public class CPlayersReady : CMenu
         if (_buttonHold.isDown)
         {
             CAudioManager.Inst.StopAllFX();
-            // The back check runs before the state logic, so one frame can both go back and
-            // advance the countdown.
+            // Going back ends the frame, so the countdown neither starts nor loads the stage.
             _manager.ShowPreviousMenu();
+            return;
         }
 
         // First, wait until all players go to and stay on their platforms.

@@ -98,8 +98,8 @@ public class CReadyTarget : CGameObject
 	{
 		_transitioning = true;
 		_time = 0f;
-		// Every fill starts from empty, so a hit never adds to the previous value.
-		_origin = 0f;
+		// Every fill starts from the meter as shown; a hit sets the value, never adds to it.
+		_origin = _meter.localScale.y;
 		_value = aValue;
 	}
 

@@ -299,8 +299,8 @@ public class CStageSelect : CMenu {
         else
             _selection = aPanel;
         // Centre of panel n measured from the strip's left edge, including the gaps; with size 300
-        // and spacing 20, panel 1 gives 1.5*320-20 = 460.
-        _position = (_selection + 0.5f) * (_stageSize + _spacing) - _spacing;
+        // and spacing 20, panel 1 gives 1.5*320-10 = 470.
+        _position = (_selection + 0.5f) * (_stageSize + _spacing) - _spacing * 0.5f;
         // Recovers the current centre from the anchored position so a slide interrupted mid-way
         // continues smoothly.
         _originalPosition = _halfWidth - _stagesRect.anchoredPosition.x;
