@@ -54,9 +54,8 @@ public class CColorButton : CGUIObject
             _buttons[i] = a;
         }
         var aConstraint = _colorGrid.constraintCount;
-        // Integer division. If the colour count is not a multiple of the column count, the partial
-        // last row is left out of the content height.
-        var aVertical = aLength / aConstraint;
+        // Rounded up, so a partial last row counts as a row.
+        var aVertical = (aLength + aConstraint - 1) / aConstraint;
         for (int i = 0; i < _buttons.Length; i++)
         {
             var aButton = _buttons[i].GetButton();

@@ -126,8 +126,6 @@ public class CCursorSelect : CGUIObject
 		{
 			if (this._sameParent)
 			{
-				this._transform.anchorMax = aRect.anchorMax;
-				this._transform.anchorMin = aRect.anchorMin;
 				this._anchorMax = aRect.anchorMax;
 				this._anchorMin = aRect.anchorMin;
 				this._anchoredPosition = aRect.anchoredPosition;
@@ -196,8 +194,7 @@ public class CCursorSelect : CGUIObject
 			}
 			else if (this._transform.position != this._target.position)
 			{
-				// Offsets by the rect centre so the cursor sits on the middle of the target.
-				this._transform.position = this._target.position + (Vector3)this._target.rect.center;
+				this._transform.position = this._target.position;
 			}
 		}
 		else if (this._state == CCursorSelect.State.SELECTING)

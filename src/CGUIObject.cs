@@ -52,8 +52,10 @@ public class CGUIObject : MonoBehaviour {
     public void PutOver(CGUIObject aObject) { PutOver(aObject.GetTransform()); }
 
     public void PutUnder(RectTransform aTransform) {
+        // Made the last sibling first, taking the target's index puts this just before it.
         _transform.SetParent(aTransform.parent);
-        _transform.SetSiblingIndex(aTransform.GetSiblingIndex() - 1);
+        _transform.SetAsLastSibling();
+        _transform.SetSiblingIndex(aTransform.GetSiblingIndex());
     }
     public void PutUnder(CGUIObject aObject) { PutUnder(aObject.GetTransform()); }
 

@@ -500,4 +500,44 @@ public class MenuTests : IDisposable
 		Assert.Equal(new[] { 5, 1, 2, 3 }, CGameOptions.Inst.colors);
 		Assert.Empty(Engine.errors);
 	}
+
+	[Fact]
+	public void AColourGridWithAPartialLastRowIsTallEnoughToScrollToIt()
+	{
+		Boot();
+		CMainUiManager manager = ToMenu();
+		GridLayoutGroup grid = (GridLayoutGroup)Engine.Get(((CColorButton[])Engine.Get(manager._colorsMenu, "_buttons"))[0], "_colorGrid");
+		grid.constraintCount = 3;
+		Choose("COLORS");
+		// Eight colours in rows of three: three rows.
+		Assert.Equal(3 * grid.cellSize.y, ((RectTransform)grid.transform).sizeDelta.y);
+	}
+
+	/// <summary>
+	/// PutUnder from another parent lands just before its target; a cursor glides from its own
+	/// anchors (same parent) or follows its target's position (world position).
+	/// </summary>
+	[Fact]
+	public void WidgetsLandWhereTheyArePutAndTheCursorGlidesFromWhereItIsToItsTarget()
+	{
+		World.Boot(false);
+		Transform parent = Scenes.UI("Panel", null).transform;
+		RectTransform target = (RectTransform)Scenes.UI("Target", parent).transform;
+		Scenes.UI("Moved", null).AddComponent<CSelectableObject>().PutUnder((RectTransform)Scenes.UI("Next", parent).transform);
+		Assert.Equal(new[] { "Target", "Moved", "Next" }, parent.Cast<Transform>().Select(t => t.name));
+
+		target.anchorMin = target.anchorMax = Vector2.one;
+		target.pivot = Vector2.zero;
+		target.position = new Vector3(40f, 30f, 0f);
+		CCursorSelect same = Scenes.UI("Same", parent).AddComponent<CCursorSelect>().Set("_sameParent", true);
+		same.Select(target);
+		CCursorSelect free = Scenes.UI("Free", null).AddComponent<CCursorSelect>();
+		free.Select(target);
+		Engine.Step();
+		Assert.Equal(Vector2.zero, same.GetTransform().anchorMin);
+		Engine.Run(40);
+		target.position = new Vector3(60f, 30f, 0f);
+		Engine.Step();
+		Assert.Equal(target.position, free.transform.position);
+	}
 }
