@@ -114,6 +114,8 @@ public class CCustomCrossSelect : CCursorSelect
 		this._rect8.height = num;
 		// A lower GUI.depth draws in front of IMGUI from scripts with higher depth values.
 		GUI.depth = this._drawDepth;
+		CGUI.DrawRect(this._rect1, this._color);
+		CGUI.DrawRect(this._rect2, this._color);
 		CGUI.DrawRect(this._rect3, this._color);
 		CGUI.DrawRect(this._rect4, this._color);
 		CGUI.DrawRect(this._rect5, this._color);

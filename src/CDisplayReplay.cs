@@ -101,9 +101,9 @@ public class CDisplayReplay : CGUIObject
             if (_frameTime >= _frameLength)
             {
                 _cursor++;
-                // The next frame's length is worked out before _cursor wraps, so on the wrap the
-                // eased value is computed for a position of 1.
-                _frameLength = GetFrameLength(_cursor);
+                // The next frame's length is worked out before _cursor wraps, so it is taken at the
+                // wrapped position: on the wrap, the first frame's.
+                _frameLength = GetFrameLength(_cursor % _replay.sequence.Length);
                 if (_cursor >= _replay.sequence.Length)
                 {
                     _cursor = 0;

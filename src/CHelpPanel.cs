@@ -70,11 +70,6 @@ public class CHelpPanel : CMenu {
 		case State.OFF:
 			break;
 		}
-		// Disables the panel whenever the time in the current state reaches _showTime, so a fade
-		// longer than _showTime ends early.
-		if( _stateTime >= _showTime ) {
-			Disable();
-		}
 		_stateTime += Time.deltaTime;
 	}
 }

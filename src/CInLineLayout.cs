@@ -145,12 +145,12 @@ public class CInLineLayout : MonoBehaviour
             {
                 direction *= -1;
             }
-            start = Vector2.right * _padding.right - Vector2.up * _padding.top;
+            start = Vector2.right * _padding.left - Vector2.up * _padding.top;
         }
         else if (_alignment == TextAnchor.LowerLeft)
         {
             // Lower left keeps the zero anchors and pivot and the default up or right direction.
-            start = Vector2.right * _padding.right + Vector2.up * _padding.bottom;
+            start = Vector2.right * _padding.left + Vector2.up * _padding.bottom;
         }
         else if (_alignment == TextAnchor.MiddleLeft)
         {
@@ -191,12 +191,14 @@ public class CInLineLayout : MonoBehaviour
 
         _sizes = new Vector2[_transform.childCount];
         _positions = new Vector2[_transform.childCount];
+        int activeCount = 0;
 
         for (int i = 0; i < _transform.childCount; i++)
         {
             RectTransform child = _transform.GetChild(i) as RectTransform;
             if (child.gameObject.activeSelf)
             {
+                activeCount++;
                 child.anchorMax = anchors;
                 child.anchorMin = anchorsMin;
                 child.pivot = pivot;
@@ -220,9 +222,9 @@ public class CInLineLayout : MonoBehaviour
                 }
             }
 
-            // Inactive children are recorded too, so their sizes still count toward the fitted
-            // size below.
-            _sizes[i] = child.sizeDelta;
+            // An inactive child is recorded with no size, so only active children count toward the
+            // fitted size below.
+            _sizes[i] = child.gameObject.activeSelf ? child.sizeDelta : Vector2.zero;
             _positions[i] = child.anchoredPosition;
         }
 
@@ -239,9 +241,9 @@ public class CInLineLayout : MonoBehaviour
                 }
                 tempDelta.x += size.x;
             }
-            // Spacing is added between neighbours only, e.g. 3 children of 50 with 10 spacing give
-            // 170; with no children it subtracts one spacing.
-            tempDelta.x += _spacing * (_sizes.Length - 1);
+            // Spacing is added between active neighbours only, e.g. 3 children of 50 with 10 spacing
+            // give 170; with no active children it subtracts one spacing.
+            tempDelta.x += _spacing * (activeCount - 1);
         }
         else
         {
@@ -254,7 +256,7 @@ public class CInLineLayout : MonoBehaviour
                 }
                 tempDelta.y += size.y;
             }
-            tempDelta.y += _spacing * (_sizes.Length - 1);
+            tempDelta.y += _spacing * (activeCount - 1);
         }
 
         // When expansion is off on an axis, that axis keeps the rect's current size.

@@ -85,6 +85,7 @@ public class CPlayerHUD : CGUIObject{
         else if (_state == State.DEAD)
         {
             _noiseLayer.SetActive(true);
+            _damagePanel.gameObject.SetActive(false);
             _offlinePanel.Show();
         }
     }

@@ -295,8 +295,8 @@ public class CScoreTransition : CMenu
             }
             // Normalize number
             Vector2 scale = Vector2.one;
-            // If every value is 0, max stays 0 and the y scale divides by zero.
-            scale.y = _graphSize.y / max;
+            // If every value is 0, max stays 0; dividing by at least 1 keeps the zeros at zero.
+            scale.y = _graphSize.y / Mathf.Max(max, 1);
             // X is scaled by GraffitiSampleAmount rather than the data length, so the graph width
             // is only fully used when the two are equal.
             scale.x = _graphSize.x / CGlobalValues.GraffitiSampleAmount;
@@ -319,6 +319,7 @@ public class CScoreTransition : CMenu
             if (_transitionFX != null)
             {
                 _transitionFX.Stop();
+                _transitionFX = null;
 
                 // End transition
                 CAudioManager.Inst.PlayFX(_endTransitionMusic, false, Vector3.zero);

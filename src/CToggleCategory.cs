@@ -44,9 +44,9 @@ public class CToggleCategory : CGUIObject
 		// use only n-1 gaps. For example, width 500, padding 0, cell 100 and spacing 20 give
 		// 520/120, so 4 columns.
 		int rectInCol = Mathf.FloorToInt((_contentPanel.sizeDelta.x - _grid.padding.left - _grid.padding.right + _grid.spacing.x) / (_grid.cellSize.x + _grid.spacing.x));
-		// Divides by zero if no column fits.
+		// Divides by zero if no column fits. No rows take no height and no spacing.
 		int rows = Mathf.CeilToInt((float)activeChildCount / (float)rectInCol);
-		return rows*_grid.cellSize.y + _grid.spacing.y * (rows-1);
+		return rows*_grid.cellSize.y + _grid.spacing.y * Mathf.Max(rows-1, 0);
 	}
 	
 	public void SetHeight(float aHeight)
