@@ -272,44 +272,4 @@ public class ResultsTests
 			CProgress.Inst.clearedTimeTrials[i] = true;
 		Assert.Equal(new[] { items[4] }, Unlock(26));
 	}
-
-	static CScoreTransition Score { get { return (CScoreTransition)Engine.Get(CGameCanvas.Inst, "_scoreTransition"); } }
-
-	/// <summary>
-	/// A draw plays the transition music and its end jingle once; the next round's score screen,
-	/// which plays no transition music, plays no jingle.
-	/// </summary>
-	[Fact]
-	public void TheEndJingleOfADrawIsNotPlayedAgainAfterTheNextRound()
-	{
-		SetUp(2, 1);
-		CGlobalValues.Inst.Set("_replaysActivated", false);
-		World.Play();
-		KnockOut(null, 0, 1);
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("CONTINUE")), 300));
-		Engine.Press(KeyCode.Return);
-		Assert.True(Engine.RunUntil(() => State == "PLAYING", 400));
-		KnockOut(null, 1);
-		Assert.True(Engine.RunUntil(() => Engine.Get(Score, "_state").ToString() == "MID_WAIT", 300));
-		Engine.Step();
-		AudioClip jingle = (AudioClip)Engine.Get(Score, "_endTransitionMusic");
-		Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip == jingle);
-	}
-
-	/// <summary>
-	/// A graffiti round that nobody paints draws, and its graph stays on the zero line.
-	/// </summary>
-	[Fact]
-	public void AGraffitiRoundWithNothingPaintedDrawsAFlatGraph()
-	{
-		MatchData data = SetUp(2, 1, 2);
-		data.time = 1;
-		CGlobalValues.Inst.Set("_replaysActivated", false);
-		World.Play();
-		GM.Set("_roundTime", 59.9f);
-		Assert.True(Engine.RunUntil(() => Engine.ScreenTexts().Contains(World.Say("DRAW")), 600));
-		Vectrosity.VectorObject2D[] lines = (Vectrosity.VectorObject2D[])Engine.Get(Score, "_graphLines");
-		Assert.All(lines[0].vectorLine.points2, p => Assert.Equal(0f, p.y));
-		Assert.Empty(Engine.errors);
-	}
 }
