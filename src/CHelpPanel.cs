@@ -70,6 +70,11 @@ public class CHelpPanel : CMenu {
 		case State.OFF:
 			break;
 		}
+		// Disables the panel once a state has lasted the whole show and fade time, so a fade
+		// longer than _showTime still runs to its end.
+		if( _stateTime >= _showTime + _fadeTime ) {
+			Disable();
+		}
 		_stateTime += Time.deltaTime;
 	}
 }

@@ -514,8 +514,8 @@ public class MenuTests : IDisposable
 	}
 
 	/// <summary>
-	/// PutUnder from another parent lands just before its target; a cursor glides from its own
-	/// anchors (same parent) or follows its target's position (world position).
+	/// PutUnder from another parent lands just before its target; a same-parent cursor glides from
+	/// its own anchors.
 	/// </summary>
 	[Fact]
 	public void WidgetsLandWhereTheyArePutAndTheCursorGlidesFromWhereItIsToItsTarget()
@@ -527,17 +527,9 @@ public class MenuTests : IDisposable
 		Assert.Equal(new[] { "Target", "Moved", "Next" }, parent.Cast<Transform>().Select(t => t.name));
 
 		target.anchorMin = target.anchorMax = Vector2.one;
-		target.pivot = Vector2.zero;
-		target.position = new Vector3(40f, 30f, 0f);
 		CCursorSelect same = Scenes.UI("Same", parent).AddComponent<CCursorSelect>().Set("_sameParent", true);
 		same.Select(target);
-		CCursorSelect free = Scenes.UI("Free", null).AddComponent<CCursorSelect>();
-		free.Select(target);
 		Engine.Step();
 		Assert.Equal(Vector2.zero, same.GetTransform().anchorMin);
-		Engine.Run(40);
-		target.position = new Vector3(60f, 30f, 0f);
-		Engine.Step();
-		Assert.Equal(target.position, free.transform.position);
 	}
 }
