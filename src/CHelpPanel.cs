@@ -70,9 +70,9 @@ public class CHelpPanel : CMenu {
 		case State.OFF:
 			break;
 		}
-		// Disables the panel whenever the time in the current state reaches _showTime, so a fade
-		// longer than _showTime ends early.
-		if( _stateTime >= _showTime ) {
+		// Disables the panel once a state has lasted the whole show and fade time, so a fade
+		// longer than _showTime still runs to its end.
+		if( _stateTime >= _showTime + _fadeTime ) {
 			Disable();
 		}
 		_stateTime += Time.deltaTime;
