@@ -51,6 +51,7 @@ public class CIntegration : MonoBehaviour
 		{ "brazilian", Lang.PT },
 		{ "portuguese", Lang.PT },
 		{ "german", Lang.DE },
+		{ "french", Lang.FR },
 		{ "english", Lang.EN },
 	};
 
@@ -345,8 +346,11 @@ public class CIntegration : MonoBehaviour
 			return ;
 		}
 
-		SteamUserStats.SetAchievement(aAchievement.idSteam);
-		SteamUserStats.StoreStats();
+		bool lOk = SteamUserStats.SetAchievement(aAchievement.idSteam) && SteamUserStats.StoreStats();
+		if (aCallback != null)
+		{
+			aCallback(lOk);
+		}
 	}
 
 	//WrappedFunction
@@ -411,13 +415,14 @@ public class CIntegration : MonoBehaviour
 		return _userStatsReceived;
 	}
 	
-	public static void SaveFile<T>(T aData, string aFilename)
+	public static bool SaveFile<T>(T aData, string aFilename)
 	{
 		// The same ".pgd" suffix is appended in LoadFile, so both methods must be given the bare
 		// name. For example, "save1" is stored as "save1.pgd".
 		string chip = aFilename + ".pgd";
 		byte[] bytes = CSaveLoad.Serialize(aData);
 		bool r = SteamRemoteStorage.FileWrite( chip, bytes, bytes.Length );
+		return r;
 	}
 
 	public static void LoadFile<T>(ref T aData, string aFilename)
@@ -428,7 +433,11 @@ public class CIntegration : MonoBehaviour
 		byte[] buf = new byte[bytes];
 
 		bool r = SteamRemoteStorage.FileRead( chip, buf, buf.Length );
-		aData = CSaveLoad.Deserialize<T>( buf );
+		// A failed read leaves aData as it was.
+		if (r)
+		{
+			aData = CSaveLoad.Deserialize<T>( buf );
+		}
 	}
 
 	//WrappedFunction

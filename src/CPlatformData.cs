@@ -115,15 +115,15 @@ public class CPlatformData
     }
 
     /// <summary>
-    /// Each slot takes the given list's entry, and the unlocked flag stored for that slot is
-    /// written onto the passed object.
+    /// Each slot the given list covers takes its entry, and the unlocked flag stored for that slot
+    /// is written onto the passed object; slots past the list's end stay as saved.
     /// </summary>
     public static void SyncAchievementList(CAchievement[] aAchievementList)
     {
         if (Inst.achievements.Length < aAchievementList.Length)
-            Inst.achievements = new CAchievement[aAchievementList.Length];
+            System.Array.Resize(ref Inst.achievements, aAchievementList.Length);
 
-        for (int i = 0; i < Inst.achievements.Length; i++)
+        for (int i = 0; i < aAchievementList.Length; i++)
         {
             CAchievement current = Inst.achievements[i];
             bool unlocked = false;

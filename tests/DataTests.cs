@@ -208,4 +208,44 @@ public class DataTests
 			SteamPlatform.Stop();
 		}
 	}
+
+	[Fact]
+	public void ASyncWithALongerOrShorterListKeepsTheSavedUnlocks()
+	{
+		Boot();
+		CAchievements.Inst.UnlockAchievement(BAD_LUCK);
+		int n = CPlatformData.Inst.achievements.Length;
+		foreach (int length in new[] { n + 1, BAD_LUCK + 1 })
+		{
+			CAchievement[] list = new CAchievement[length];
+			for (int i = 0; i < length; i++)
+				list[i] = new CAchievement();
+			CPlatformData.SyncAchievementList(list);
+			Assert.True(CPlatformData.GetAchievement(BAD_LUCK).unlocked);
+		}
+		CPlatformData.Load();
+		Assert.True(CPlatformData.GetAchievement(BAD_LUCK).unlocked);
+		Assert.Equal(n + 1, CPlatformData.Inst.achievements.Length);
+	}
+
+	[Fact]
+	public void CloudSavesTellAFailedWriteAndAFailedReadKeepsTheDataAndFrenchIsFound()
+	{
+		Boot();
+		COptions file = new COptions { fxVolume = 0.5f };
+		Assert.False(CIntegration.SaveFile(file, "cloud"));
+		SteamPlatform.Start("Ana", "french");
+		try
+		{
+			World.Boot();
+			Assert.Equal(CIntegration.Lang.FR, CGameOptions.Inst.language);
+			Assert.True(CIntegration.SaveFile(file, "cloud"));
+			CIntegration.LoadFile(ref file, "none");
+			Assert.Equal(0.5f, file.fxVolume);
+		}
+		finally
+		{
+			SteamPlatform.Stop();
+		}
+	}
 }
