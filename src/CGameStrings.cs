@@ -266,9 +266,9 @@ public class CGameStrings : MonoBehaviour
 			{
 				bool flag = true;
 				string text2 = directories[i];
-				// Names are upper-cased here, so SetLanguage must be given the upper-case form for
-				// HasOtherLang to match.
-				string text3 = Path.GetFileName(text2).ToUpper();
+				// Names keep the folder's own case, as GetFolder builds the path from them, so
+				// SetLanguage must be given that form for HasOtherLang to match.
+				string text3 = Path.GetFileName(text2);
 				// Folders starting with the ignore mark are never offered.
 				if (!text3.StartsWith("!"))
 				{

@@ -33,7 +33,7 @@ public class CLanguageOption : CGUIObject
 		for (int i=0; i<others.Length; i++)
 		{
 			Text label = (GameObject.Instantiate(_languagePrefab) as GameObject).GetComponent<Text>();
-			label.text = others[i];
+			label.text = others[i].ToUpper();
 			items[CGameStrings.LANGUAGES.Length + i] = label.GetComponent<RectTransform>();
 		}
 		

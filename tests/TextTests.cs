@@ -73,4 +73,17 @@ public class TextTests
 		ChooseLanguage(CIntegration.Lang.OTHER, "KLINGON");
 		Assert.Equal("PRESS START", text.GetText());
 	}
+
+	[Fact]
+	public void AUserLanguageInALowerCaseFolderLoadsByTheNameOffered()
+	{
+		string folder = Path.Combine(World.Boot(), "sync", "lang", "pirate");
+		Directory.CreateDirectory(folder);
+		foreach (string table in new[] { "general", "characters", "extrarules", "stages", "tips" })
+			File.WriteAllText(Path.Combine(folder, table + ".csv"), "PRESS_START,ARR\n");
+		CGameText text = MakeText("[PRESS_START]");
+		CGameStrings.Inst.FindOtherLanguages();
+		ChooseLanguage(CIntegration.Lang.OTHER, CGameStrings.Inst.GetOtherLanguages()[0]);
+		Assert.Equal("ARR", text.GetText());
+	}
 }
