@@ -168,12 +168,11 @@ public class CCharacterGameObject2D : CGameObject
             foreach (var col in _collisions)
             {
                 // Only the first qualifying hit while not already riding is taken; a hit on the
-                // platform layer without a CMovingPlatform2D leaves _movingPlatform null while
-                // _onMovingPlatform is true.
+                // platform layer without a CMovingPlatform2D is not ridden.
                 if (!col.NULL && !_onMovingPlatform && CMath.LayerInMask(col.gameObject.layer, _movingPlatformsMask))
                 {
-                    _onMovingPlatform = true;
                     _movingPlatform = col.gameObject.GetComponent<CMovingPlatform2D>();
+                    _onMovingPlatform = _movingPlatform != null;
                 }
             }
 
