@@ -229,7 +229,7 @@ public class CEnemy : CCharacterGameObject2D
                     _knockbackForce = Bounce(_knockbackForce, _bounceNormal);
                     // A mostly horizontal normal means a side wall, so the enemy also turns to
                     // face away from it.
-                    if (_bounceNormal.x > _bounceNormal.y)
+                    if (Mathf.Abs(_bounceNormal.x) > Mathf.Abs(_bounceNormal.y))
                     {
                         SetDirection(_direction * -1);
                         Turn(_direction);
@@ -525,7 +525,12 @@ public class CEnemy : CCharacterGameObject2D
                 float dif = aDamage.y * (CGlobalValues.KnockbackDeviation);
                 aDamage.y -= dif;
                 //lado do playerHit
-                if ((aAttacker.GetCenter() - GetCenter()).x < 0)
+                if (aAttacker == null)
+                {
+                    // With no attacker the side is picked at random.
+                    dif = ((UnityEngine.Random.value > 0.5f) ? 1 : -1) * dif;
+                }
+                else if ((aAttacker.GetCenter() - GetCenter()).x < 0)
                 {
                     dif = Mathf.Abs(dif);
                 }

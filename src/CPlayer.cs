@@ -827,9 +827,9 @@ public class CPlayer : CCharacterGameObject2D
                 SetVel(Bounce(GetVel(), _bounceNormal));
                 _knockbackForce = Bounce(_knockbackForce, _bounceNormal);
 
-                // The facing flips only when the normal's x exceeds its y, roughly on wall hits. A
-                // floor or ceiling bounce keeps the facing. A normal of (-1, 0) fails this test.
-                if (_bounceNormal.x > _bounceNormal.y)
+                // The facing flips only when the normal is more sideways than upright, on wall
+                // hits. A floor or ceiling bounce keeps the facing.
+                if (Mathf.Abs(_bounceNormal.x) > Mathf.Abs(_bounceNormal.y))
                 {
                     SetDirection(_direction * -1);
                     Turn(_direction);
@@ -2542,9 +2542,9 @@ public class CPlayer : CCharacterGameObject2D
 
     public float GetShieldCooldown()
     {
-        // This is the time since the last block divided by the cooldown. It passes 1 once the
-        // shield is ready.
-        return _shieldTimer / _shieldCooldown;
+        // This is the cooldown timer (the time since the last block, or near the cooldown after a
+        // reflect) divided by the cooldown. It passes 1 once the shield is ready.
+        return _shieldCooldownTimer / _shieldCooldown;
     }
 
     public Vector3 GetShieldPos()
