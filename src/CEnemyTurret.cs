@@ -88,6 +88,8 @@ public class CEnemyTurret : CEnemy
             SetAccelY(0);
             // Zeroing velocity in IDLE stops the upward push from BACK_AWAY.
             SetVelY(0);
+            // A volley cut short by a fall or a back-away ends its charge pose here.
+            _animator.SetBool(BOOL_CHARGE, false);
         }
         else if (_bState == BehaviourState.FALLING)
         {
@@ -109,7 +111,9 @@ public class CEnemyTurret : CEnemy
         }
         else if (_bState == BehaviourState.BACK_AWAY)
         {
-            // A constant upward velocity; it is cancelled only when IDLE is entered.
+            // A constant upward velocity; it is cancelled only when IDLE is entered. Only a top
+            // touch from now on ends the back-away.
+            _collidesTop = false;
             SetVelY(_upVel);
         }
     }

@@ -114,6 +114,7 @@ public class CEnemyTurtoise : CEnemyWalker
                 // Leaving the ground cancels the volley and returns control to walker logic.
                 if (!_controller.isGrounded)
                 {
+                    _animator.SetBool(BOOL_CHARGE, false);
                     _fireState = false;
                     return;
                 }
@@ -147,6 +148,7 @@ public class CEnemyTurtoise : CEnemyWalker
                 }
                 else if (!_controller.isGrounded)
                 {
+                    _animator.SetBool(BOOL_CHARGE, false);
                     _fireState = false;
                     return;                    
                 }
