@@ -48,14 +48,16 @@ public class CCharacter : CGameObject
     {
       print("STATE_IDLE");
 
-      SetVel(Vector3.zero);
+      // A downward speed keeps the controller pressed on the ground: after a move with no
+      // vertical part it would not report the character grounded.
+      SetVel(Vector3.down * _gravity);
       SetAccelY(0.0f);
     }
     else if (_state == STATE_WALKING)
     {
       print("STATE_WALKING");
 
-      SetVelY(0.0f);
+      SetVelY(-_gravity);
       SetAccelY(0.0f);
     }
     else if (_state == STATE_JUMPING)
