@@ -123,12 +123,11 @@ public class CSinItem : CSpecialItem
     {
         if (_state == State.FLYING)
         {
-            // Uses _stateTime here while BasicTranslate uses _flyTime. Reflect resets only
-            // _flyTime.
-            float displacement = _speed * _stateTime;
+            // Uses _flyTime as BasicTranslate does, so the phase also restarts on Reflect.
+            float displacement = _speed * _flyTime;
 
-            // Derivative of the path, leaving out the 2π/wavelength factor on the side term.
-            Vector3 vel = _xDir * _speed + _yDir * _amplitude * Mathf.Cos((2.0f * Mathf.PI) / _waveLength * displacement);
+            // Derivative of the path in time.
+            Vector3 vel = _xDir * _speed + _yDir * _amplitude * (2.0f * Mathf.PI) / _waveLength * _speed * Mathf.Cos((2.0f * Mathf.PI) / _waveLength * displacement);
 
             return vel / _speedFactor;
         }
