@@ -38,7 +38,7 @@ public class CFloorShadow : MonoBehaviour
 		RaycastHit hit;
 		Physics.Raycast(ray, out hit,_maxHeight, _layer);
 
-		// With no hit the shadow keeps its last position and state.
+		// With no floor within _maxHeight the shadow hides.
 		if(hit.collider != null)
 		{
 			// Raised a little above the surface so the shadow does not flicker against it.
@@ -58,6 +58,10 @@ public class CFloorShadow : MonoBehaviour
 			{
 				_shadow.SetActive(false);
 			}
+		}
+		else
+		{
+			_shadow.SetActive(false);
 		}
 	}
 }

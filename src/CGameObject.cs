@@ -113,7 +113,7 @@ public class CGameObject : MonoBehaviour
     _vel *= _friction;
 
     //Si la velocidad es menor que el umbral
-    if (_vel.sqrMagnitude < 0.01f)
+    if (_vel.sqrMagnitude < _threshold)
     {
       //Reinicia la velocidad
       _vel = Vector3.zero;

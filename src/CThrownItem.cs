@@ -162,7 +162,7 @@ public class CThrownItem : CCharacterGameObject2D {
 	public override void APIUpdate()
 	{
 		// Cleared at the start of every update, so the steal branch in Grab is only reachable by a
-		// second Grab within the same frame after this reset.
+		// second Grab within the same frame as the first.
 		_grabbedThisFrame = false;
 
 		if(_state == State.IN_BACKGROUND)
@@ -333,9 +333,8 @@ public class CThrownItem : CCharacterGameObject2D {
 		bool tGrabbed = _state == State.IN_BACKGROUND;
 		if(_grabbedThisFrame)
 		{
-			// Random.Range with two ints excludes the upper bound, so this always yields 0 and the
-			// comparison is always false.
-			tGrabbed = Random.Range(0, 1) > 0.5f;
+			// A second grab in the same frame takes the item on a coin flip.
+			tGrabbed = Random.value > 0.5f;
 		}
 		if(tGrabbed)
 		{
@@ -345,6 +344,7 @@ public class CThrownItem : CCharacterGameObject2D {
 			}
 			SetState(State.GRABBED);
 			SetPlayer(aPlayer);
+			_grabbedThisFrame = true;
 			return true;
 		}
 
