@@ -283,4 +283,74 @@ public class ArcadeTests
 		Assert.True(Engine.RunUntil(() => !(bool)Engine.Get(mole, "_isHiding") && Engine.Get(mole, "_bState").ToString() != "POPING", 240));
 		NoErrors();
 	}
+
+	static int Dir(CEnemy aEnemy)
+	{
+		return (int)Engine.Get(aEnemy, "_direction");
+	}
+
+	/// <summary>
+	/// Kills the enemies as they come until one of type T is in play.
+	/// </summary>
+	static T Next<T>() where T : CEnemy
+	{
+		T found = null;
+		Assert.True(Engine.RunUntil(() =>
+		{
+			foreach (CEnemy e in Enemies)
+			{
+				if (e.GetType() == typeof(T))
+					found = (T)e;
+				else
+					e.Kill();
+			}
+			return found != null && Engine.Get(found, "_state").ToString() == "BEHAVING";
+		}, 3000));
+		return found;
+	}
+
+	/// <summary>
+	/// Knocked into the left ledge's side, a walker turns there and not when it lands; a turtle
+	/// lifted off the ground while aiming drops its charge; a turret that backed away into a
+	/// ceiling backs away in full the next time it is too close to the floor.
+	/// </summary>
+	[Fact]
+	public void KnockedEnemiesTurnAtWallsAndCutVolleysAndBackAwaysEndClean()
+	{
+		SetUp(0);
+		CPlayer p1 = GM.GetPlayer(0);
+		CEnemyWalker walker = Next<CEnemyWalker>();
+		walker.SetPos(new Vector3(6f, -2.5f, 0f));
+		Engine.Run(10);
+		int dir = Dir(walker);
+		p1.SetPos(new Vector3(7f, -2.5f, 0f));
+		walker.MeleeHit(p1);
+		Assert.True(Engine.RunUntil(() => Dir(walker) != dir, 60));
+		Assert.Equal(0f, ((Vector3)Engine.Get(walker, "_bounceNormal")).y);
+		Assert.True(Engine.RunUntil(() => Engine.Get(walker, "_state").ToString() == "BEHAVING", 60));
+		Assert.Equal(-dir, Dir(walker));
+
+		CEnemyTurtoise turtle = Next<CEnemyTurtoise>();
+		turtle.SetPos(new Vector3(-5f, -2.5f, 0f));
+		Assert.True(Engine.RunUntil(() => { p1.SetPos(turtle.GetPos() + Vector3.up * 1.5f); return (bool)Engine.Get(turtle, "_fireState"); }, 120));
+		p1.SetPos(new Vector3(6f, -2.5f, 0f));
+		turtle.SetPos(turtle.GetPos() + Vector3.up);
+		Engine.Run(3);
+		Assert.False(((Animator)Engine.Get(turtle, "_animator")).GetBool("Charge"));
+
+		CEnemyTurret turret = Next<CEnemyTurret>();
+		p1.SetPos(new Vector3(-6f, 0.5f, 0f));
+		GM.GetPlayer(1).SetPos(new Vector3(-5.5f, 0.5f, 0f));
+		GameObject ceiling = Scenes.Node("Ceiling", null, typeof(BoxCollider2D));
+		ceiling.transform.position = new Vector3(-3f, -1.2f, 0f);
+		ceiling.GetComponent<BoxCollider2D>().size = new Vector2(2f, 0.2f);
+		turret.SetPos(new Vector3(-3f, -2.5f, 0f));
+		Engine.Run(20);
+		Assert.True((bool)Engine.Get(turret, "_collidesTop"));
+		turret.SetPos(new Vector3(4f, -2.5f, 0f));
+		Engine.Step();
+		Assert.True(Engine.RunUntil(() => Engine.Get(turret, "_bState").ToString() == "IDLE", 60));
+		Assert.True(turret.GetPosY() > -1.6f);
+		NoErrors();
+	}
 }

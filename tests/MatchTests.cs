@@ -479,4 +479,47 @@ public class MatchTests
 		Assert.Contains(World.Say("TEAM_SHORT") + " 2", Engine.ScreenTexts());
 		Assert.Empty(Engine.errors);
 	}
+
+	/// <summary>
+	/// A block on the moving-platform layer with no platform behind it is plain ground.
+	/// </summary>
+	[Fact]
+	public void AFighterLandsOnAStillBlockOfTheMovingPlatformLayer()
+	{
+		World.Match(1);
+		World.Play();
+		GameObject block = Scenes.Node("Block", null, typeof(BoxCollider2D));
+		block.layer = LayerMask.NameToLayer("MovingPlatform");
+		block.transform.position = new Vector3(0f, -1f, 0f);
+		block.GetComponent<BoxCollider2D>().size = new Vector2(2f, 0.5f);
+		CPlayer p1 = GM.GetPlayer(0);
+		p1.SetPos(Vector3.zero);
+		Engine.Run(30);
+		Assert.True(p1.IsGrounded());
+		Assert.Equal(-0.75f, p1.GetPosY(), 2);
+		Assert.Empty(Engine.errors);
+	}
+
+	/// <summary>
+	/// Under this seed the rooftop's spawner holds the sine item: thrown, its velocity (which its
+	/// hit and its mesh follow) points along the wave it flies.
+	/// </summary>
+	[Fact]
+	public void AThrownSineItemsVelocityPointsAlongItsPath()
+	{
+		World.Match(1);
+		Random.InitState(1);
+		World.Play();
+		CThrownItem sine = (CThrownItem)Engine.Get(Engine.Get(Object.FindObjectOfType<CSpecialItemSpawner>(), "_token"), "item");
+		Assert.IsType<CSinItem>(sine);
+		GM.GetPlayer(0).SetPos(new Vector3(-4.1f, 0.5f, 0f));
+		Engine.Run(5);
+		Engine.Press(KeyCode.Z);
+		Engine.Run(10);
+		Engine.Press(KeyCode.Z);
+		Assert.True(Engine.RunUntil(() => sine.IsFlying(), 10));
+		Vector3 from = sine.GetPos();
+		Engine.Step();
+		Assert.InRange(Vector3.Angle(sine.GetVel(), sine.GetPos() - from), 0f, 5f);
+	}
 }
