@@ -236,7 +236,7 @@ namespace UnityEngine
 		public static float dpi { get { return 96f; } }
 		public static Resolution[] resolutions { get { return (Resolution[])_resolutions.Clone(); } }
 		// Windowed, the desktop's (the largest listed), as Unity gives it.
-		public static Resolution currentResolution { get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : _resolutions[2]; } }
+		public static Resolution currentResolution { get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : _resolutions[_resolutions.Length - 1]; } }
 
 		public static void SetResolution(int w, int h, bool full)
 		{
