@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The arcade (issue 9): enemy waves on an arcade stage, the shared life pool, winning and losing,
+/// The arcade: enemy waves on an arcade stage, the shared life pool, winning and losing,
 /// and the medals and progress a clear leaves.
 /// </summary>
 public class ArcadeTests

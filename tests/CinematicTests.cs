@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The trailer camera (issue 11, J3) on a versus stage, in a match set up as the menus leave it.
+/// The trailer camera on a versus stage, in a match set up as the menus leave it.
 /// </summary>
 public class CinematicTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The raycast mover the fighters, enemies and items move with (issue 8's controller rules).
+/// The raycast mover the fighters, enemies and items move with.
 /// </summary>
 public class ControllerTests
 {

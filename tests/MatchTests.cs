@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The match (issue 8): the ready and team rooms, the rounds on a versus stage, fighting, the modes
+/// The match: the ready and team rooms, the rounds on a versus stage, fighting, the modes
 /// and pause, each set up as the menus leave it and started through LoadStage.
 /// </summary>
 public class MatchTests

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Results, replays and unlocks (issue 10): the victory cards and the podium, the kill replays
+/// Results, replays and unlocks: the victory cards and the podium, the kill replays
 /// between rounds and the unlocks the results reveal, each from a match set up as the menus leave
 /// it and started through LoadStage.
 /// </summary>
