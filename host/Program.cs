@@ -28,7 +28,7 @@ public static class Program
 				continue;
 			ButtonState[] buttons = new ButtonState[8];
 			for (int b = 0; b < buttons.Length; b++)
-				buttons[b] = Input.GetKey((KeyCode)((int)KeyCode.Joystick1Button0 + 20 * i + b)) ? ButtonState.Pressed : ButtonState.Released;
+				buttons[b] = Input.GetKey((KeyCode)((int)KeyCode.Joystick1Button0 + GartaLio.ObmeLio.CJoystick.UNITY_BUTTONS * i + b)) ? ButtonState.Pressed : ButtonState.Released;
 			GamePadState state = new GamePadState { IsConnected = true };
 			state.Buttons = new GamePadButtons { A = buttons[0], B = buttons[1], X = buttons[2], Y = buttons[3],
 				LeftShoulder = buttons[4], RightShoulder = buttons[5], Back = buttons[6], Start = buttons[7] };
