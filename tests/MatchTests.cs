@@ -79,7 +79,7 @@ public class MatchTests
 		Engine.Run(20);
 		Engine.Release(KeyCode.Space);
 		Assert.True(Engine.RunUntil(() => { top = Mathf.Max(top, p1.GetPosY()); return top > -3f && p1.IsGrounded(); }, 120));
-		Assert.Equal(-3.5f, p1.GetPosY(), 2);
+		Assert.Equal(FLOOR, p1.GetPosY(), 2);
 
 		Engine.Press(KeyCode.Z);
 		Engine.Run(10);
