@@ -29,8 +29,7 @@ namespace UnityEngine
 				object value = f.GetValue(target);
 				object copy = value is Delegate ? CopyDelegate((Delegate)value, aMap) : value is Object && aMap.TryGetValue(value, out mapped) ? mapped : value;
 				changed |= copy != value;
-				value = copy;
-				f.SetValue(closure, value);
+				f.SetValue(closure, copy);
 			}
 			return changed ? Delegate.CreateDelegate(aListener.GetType(), closure, aListener.Method) : aListener;
 		}

@@ -117,7 +117,7 @@ namespace UnityEngine
 
 		public static Collider2D[] OverlapAreaAll(Vector2 pointA, Vector2 pointB, int layerMask = DefaultRaycastLayers)
 		{
-			Vector2 min = Vector2.Scale(Vector2.one, new Vector2(Mathf.Min(pointA.x, pointB.x), Mathf.Min(pointA.y, pointB.y)));
+			Vector2 min = new Vector2(Mathf.Min(pointA.x, pointB.x), Mathf.Min(pointA.y, pointB.y));
 			Vector2 max = new Vector2(Mathf.Max(pointA.x, pointB.x), Mathf.Max(pointA.y, pointB.y));
 			List<Collider2D> r = new List<Collider2D>();
 			foreach (Collider2D c in All(layerMask))
