@@ -220,8 +220,7 @@ public static partial class Scenes
 			{
 				GameObject glass = Solid("Glass", stage, new Vector2(x, 2.5f), new Vector2(0.4f, 4f));
 				glass.tag = CGameConstants.TAG_GLASS;
-				glass.AddComponent<CGlassWall>();
-				CGlassWall wall = glass.GetComponent<CGlassWall>();
+				CGlassWall wall = glass.AddComponent<CGlassWall>();
 				wall._particles = Fx();
 				wall._meshHealthy = Node("Healthy", glass.transform, typeof(MeshRenderer));
 				wall._meshShattered = Node("Shattered", glass.transform, typeof(MeshRenderer));
