@@ -9,7 +9,7 @@ using Xunit;
 public class ArcadeTests
 {
 	/// <summary>
-	/// Two players on arcade stage k as the menus leave it: player 1 on the keyboard, player 2 on a
+	/// Two players on arcade stage aStage as the menus leave it: player 1 on the keyboard, player 2 on a
 	/// pad that presses nothing.
 	/// </summary>
 	static void SetUp(int aStage)
