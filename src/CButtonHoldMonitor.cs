@@ -158,8 +158,8 @@ public class CButtonHoldMonitor : MonoBehaviour
 		{
 			for (int i = 0; i < this._joysticks.Length; i++)
 			{
-				int num = this._joysticks[i];
-				if (num == -2)
+				int joystick = this._joysticks[i];
+				if (joystick == -2)
 				{
 					for (int j = 0; j < this._key.Length; j++)
 					{
@@ -173,7 +173,7 @@ public class CButtonHoldMonitor : MonoBehaviour
 				{
 					for (int k = 0; k < this._button.Length; k++)
 					{
-						if (CInputControl.GetButtonDown(num, this._button[k]))
+						if (CInputControl.GetButtonDown(joystick, this._button[k]))
 						{
 							return true;
 						}
@@ -211,8 +211,8 @@ public class CButtonHoldMonitor : MonoBehaviour
 		{
 			for (int i = 0; i < this._joysticks.Length; i++)
 			{
-				int num = this._joysticks[i];
-				if (num == -2)
+				int joystick = this._joysticks[i];
+				if (joystick == -2)
 				{
 					for (int j = 0; j < this._key.Length; j++)
 					{
@@ -226,7 +226,7 @@ public class CButtonHoldMonitor : MonoBehaviour
 				{
 					for (int k = 0; k < this._button.Length; k++)
 					{
-						if (CInputControl.GetButton(num, this._button[k]))
+						if (CInputControl.GetButton(joystick, this._button[k]))
 						{
 							return true;
 						}
