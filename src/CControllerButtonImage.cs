@@ -40,22 +40,22 @@ public class CControllerButtonImage : MonoBehaviour
         // The sprite is rebuilt only when the last used controller changes.
         if (_last != CInputControl.lastController)
         {
-            _image.sprite = GetLastController();
+            _image.sprite = GetLastControllerSprite();
         }
     }
 
-    private Sprite GetLastController()
+    private Sprite GetLastControllerSprite()
     {
-        Sprite aReturn = null;
-        CJoystick aJoystick = null;
+        Sprite sprite = null;
+        CJoystick joystick = null;
         if (CInputControl.lastController >= 0)
         {
-            aJoystick = CInputManager.Inst.GetJoystick(CInputControl.lastController);
+            joystick = CInputManager.Inst.GetJoystick(CInputControl.lastController);
         }
         _last = CInputControl.lastController;
-        if (aJoystick != null)
+        if (joystick != null)
         {
-            aReturn = aJoystick.GetSprite(_button);
+            sprite = joystick.GetSprite(_button);
             _layoutGroup.enabled = false;
             _sizeFitter.enabled = false;
             _text.gameObject.SetActive(false);
@@ -63,10 +63,10 @@ public class CControllerButtonImage : MonoBehaviour
         }
         else
         {
-            aReturn = CGlobalValues.GetKeySprite(_key);
-            if (aReturn == null)
+            sprite = CGlobalValues.GetKeySprite(_key);
+            if (sprite == null)
             {
-                aReturn = CGlobalValues.GetDefaultKeySprite();
+                sprite = CGlobalValues.GetDefaultKeySprite();
                 _layoutGroup.enabled = true;
                 _sizeFitter.enabled = true;
                 _text.gameObject.SetActive(true);
@@ -79,7 +79,7 @@ public class CControllerButtonImage : MonoBehaviour
                 _sizeFitter.enabled = false;
             }
         }
-        return aReturn;
+        return sprite;
     }
 
     /// <summary>
@@ -91,6 +91,6 @@ public class CControllerButtonImage : MonoBehaviour
         {
             yield return null;
         }
-        _image.sprite = GetLastController();
+        _image.sprite = GetLastControllerSprite();
     }
 }
