@@ -74,7 +74,7 @@ public class CReceiverGUI : MonoBehaviour
 					if ( c != null )
 					{
 						_controllers[i] = c.Address.ToString() + ":"+ c.Port.ToString();
-						var go = Instantiate<GameObject>(_itemPrefab) as GameObject;
+						var go = Instantiate<GameObject>(_itemPrefab);
 						go.transform.SetParent( _listRoot );
                         // Scale starts at zero, presumably for the layout's Fix call to set the
                         // final size.
