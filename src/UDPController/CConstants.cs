@@ -132,8 +132,8 @@ namespace UDPController {
 			byte[] values = BitConverter.GetBytes(aButton);
 			// Only the two low bytes are sent, little-endian on common hardware, so button numbers
 			// above 65535 get cut off.
-			for(int i = 0; i < Mathf.Min(values.Length, 2); i++){
-				aByteList[2+i] = values[i];
+			for(int i = 0; i < Mathf.Min(values.Length, LEN_AXIS_NUM); i++){
+				aByteList[IND_AXIS_NUM+i] = values[i];
 			}
 		}
 

@@ -77,7 +77,7 @@ namespace UDPController
             DontDestroyOnLoad(gameObject);
 
             _connection = GetComponent<CUDPConnection>();
-            _connection.SetPort(8051);
+            _connection.SetPort(CConstants.PORT_RECEIVE);
             _connection.SetAutoStart(false);
             _connection.AddInterpreter(Interpreter);
 
@@ -116,7 +116,7 @@ namespace UDPController
                         // A request only gets an offer of the first free slot; the slot is not
                         // reserved until the controller confirms, so two quick requests can be
                         // offered the same id.
-                        CConstants.SetHandshake(ref _message, 1, (byte)(emptyId + 2));
+                        CConstants.SetHandshake(ref _message, CConstants.ID_RECEIVER, (byte)(emptyId + 2));
                         _connection.SetIP(aEndPoint.Address);
                         _connection.SendData(_message, aEndPoint);
                     }
@@ -197,7 +197,7 @@ namespace UDPController
             // ten per second to each connected endpoint; one silent for _timeout is disconnected.
             if(_keepAliveTimer >= _broadcastFrequency)
             {
-                CConstants.SetKeepAlive(ref _message, 1);
+                CConstants.SetKeepAlive(ref _message, CConstants.ID_RECEIVER);
                 for (int i = 0; i < _connectedControllers.Length; i++)
                 {
                     var ip = _connectedControllers[i];
