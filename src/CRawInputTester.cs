@@ -97,7 +97,7 @@ public class CRawInputTester : MonoBehaviour {
 			rectHeader.y = 0;
 
 			// Show buttons
-			for (int i = 0; i < 20; i++){
+			for (int i = 0; i < CJoystick.UNITY_BUTTONS; i++){
 				GUI.Label(rectHeader, "Button " + i + ": " + Input.GetKey((CJoystick.JOYSTICK_BUTTONS[_joystickNum][i])));
 
 				rectHeader.y += LINE_HEIGHT;
@@ -113,7 +113,7 @@ public class CRawInputTester : MonoBehaviour {
 			rectHeader.y = 0;
 			// Axes start one column past the last button column so the two lists never overlap.
 			rectHeader.x += LINE_WIDTH;
-			for (int i = 0; i < 28; i++){
+			for (int i = 0; i < CJoystick.UNITY_AXES; i++){
 				GUI.Label(rectHeader, "Axis " + i + ": " + Input.GetAxis(CJoystick.JOYSTICK_AXES[_joystickNum][i].ToString()));
 
 				rectHeader.y += LINE_HEIGHT;
