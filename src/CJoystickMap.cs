@@ -208,7 +208,7 @@ public class CJoystickMap : ScriptableObject {
 	/// Writes every inspector list, including unassigned entries, keyed by enum name so the file
 	/// stays readable if enum numbering changes.
 	/// </summary>
-	public void SaveAsJSON(string aDir, string[] aNames = null){
+	public void SaveAsJSON(string aPath, string[] aNames = null){
 		JSONNode node = JSON.Parse("{}");
 		node[NAME] = mapName;
 		node[TAG_LIST] = new JSONArray();
@@ -265,15 +265,15 @@ public class CJoystickMap : ScriptableObject {
 			}
 		}
 
-		CTxtManager.Write(aDir, CPrettyJSON.FormatJson(node.ToString()));
+		CTxtManager.Write(aPath, CPrettyJSON.FormatJson(node.ToString()));
 	}
 
 	/// <summary>
 	/// Returns the parsed node even when it lacks a name, so callers can read extra keys such as
 	/// the tag list.
 	/// </summary>
-	public JSONNode LoadJSON(string aDir){
-		JSONNode node = CJSonReader.Load(aDir);
+	public JSONNode LoadJSON(string aPath){
+		JSONNode node = CJSonReader.Load(aPath);
 
 		if(node != null){
 			string name              = node[NAME];
@@ -286,11 +286,11 @@ public class CJoystickMap : ScriptableObject {
 			List<AxisAssign> buttonList = new List<AxisAssign>();
 			for(int i = 0; i < buttonArray.Count; i++){
 				AxisAssign assign = new AxisAssign();
-				JSONNode array    = buttonArray[i];
+				JSONNode entry    = buttonArray[i];
 				// Entries whose input text is not a known enum name are dropped rather than
 				// failing the whole load.
-				if(CEnumUtils.TryParse(array[INPUT], out assign.axis)){
-					assign.button = array[BUTTON].AsInt;
+				if(CEnumUtils.TryParse(entry[INPUT], out assign.axis)){
+					assign.button = entry[BUTTON].AsInt;
 					buttonList.Add(assign);
 				}
 			}
@@ -299,10 +299,10 @@ public class CJoystickMap : ScriptableObject {
 			List<AxisAssign> axisList = new List<AxisAssign>();
 			for(int i = 0; i < axisArray.Count; i++){
 				AxisAssign assign = new AxisAssign();
-				JSONNode array    = axisArray[i];
+				JSONNode entry    = axisArray[i];
 				
-				if(CEnumUtils.TryParse(array[INPUT], out assign.axis)){
-					assign.button = array[AXIS].AsInt;
+				if(CEnumUtils.TryParse(entry[INPUT], out assign.axis)){
+					assign.button = entry[AXIS].AsInt;
 					axisList.Add(assign);
 				}
 			}
@@ -311,10 +311,10 @@ public class CJoystickMap : ScriptableObject {
 			List<AxisMultiplier> multiplierList = new List<AxisMultiplier>();
 			for(int i = 0; i < multiplierArray.Count; i++){
 				AxisMultiplier assign = new AxisMultiplier();
-				JSONNode array    = multiplierArray[i];
+				JSONNode entry    = multiplierArray[i];
 				
-				if(CEnumUtils.TryParse(array[INPUT], out assign.axis)){
-					assign.multiplier = array[MULTIPLIER].AsFloat;
+				if(CEnumUtils.TryParse(entry[INPUT], out assign.axis)){
+					assign.multiplier = entry[MULTIPLIER].AsFloat;
 					multiplierList.Add(assign);
 				}
 			}
@@ -323,10 +323,10 @@ public class CJoystickMap : ScriptableObject {
 			List<AxisName> namesList = new List<AxisName>();
 			for(int i = 0; i < nameArray.Count; i++){
 				AxisName assign = new AxisName();
-				JSONNode array    = nameArray[i];
+				JSONNode entry    = nameArray[i];
 				
-				if(CEnumUtils.TryParse(array[INPUT], out assign.axis)){
-					assign.name = array[NAME];
+				if(CEnumUtils.TryParse(entry[INPUT], out assign.axis)){
+					assign.name = entry[NAME];
 					namesList.Add(assign);
 				}
 			}
