@@ -97,7 +97,7 @@ public class CJoystickMap : ScriptableObject {
 		List<CJoystick.Axis> axis = new List<CJoystick.Axis>();
 
 		for(int i=0;i<values.Length;i++){
-			CJoystick.Axis key = (CJoystick.Axis)values.GetValue(i);
+			CJoystick.Axis key = values[i];
 			int index = (int)key;
 			int buttonValue = GetValue(buttonList, key);
 			_buttonsMap[index] = buttonValue;
