@@ -273,8 +273,7 @@ public class CInputModule : BaseInputModule {
 		// Results go into the shared base-class cache, so the returned list is overwritten by the
 		// next raycast.
 		eventSystem.RaycastAll(tPointerData, m_RaycastResultCache);
-		List<RaycastResult> tList = m_RaycastResultCache;
-		return tList;
+		return m_RaycastResultCache;
 	}
 
 	private bool AcceptPressed() {
