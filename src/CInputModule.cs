@@ -9,7 +9,7 @@ public class CInputModule : BaseInputModule {
 
 	public const string MAIN_CANVAS_TAG = "MainCanvas";
 	public const int MOUSE_ID = -1;
-	public const int FAKE_TOUCHES_ID = -2;
+	public const int KEYBOARD_ID = -2;
 
 	[Header ("Mouse")]
 	[SerializeField]
@@ -278,7 +278,7 @@ public class CInputModule : BaseInputModule {
 
 	private bool AcceptPressed() {
 		if (_singleController) {
-			if (_controller != FAKE_TOUCHES_ID) {
+			if (_controller != KEYBOARD_ID) {
 				for(int i=0; i<acceptButton.Length; i++) {
 					if(CInputControl.GetButtonDown(_controller, acceptButton[i])) {
 						return true;
@@ -538,9 +538,9 @@ public class CInputModule : BaseInputModule {
 
 		bool tHold = false;
 		if(_singleController) {
-			// FAKE_TOUCHES_ID stands for the keyboard when input is restricted to one controller;
+			// KEYBOARD_ID stands for the keyboard when input is restricted to one controller;
 			// gamepad axes and buttons are then ignored.
-			if (_controller == FAKE_TOUCHES_ID) {
+			if (_controller == KEYBOARD_ID) {
 				//Controller is using keyboard
 				for(int i=0; i<_keys.Length; i++) {
 					if(Input.GetKeyDown(_keys[i]) && ResetHold(aDir)) {
@@ -594,9 +594,9 @@ public class CInputModule : BaseInputModule {
 			}
 			for(int i=0; i<_keys.Length; i++) {
 				if(Input.GetKeyDown(_keys[i]) && ResetHold(aDir)) {
-					// Keyboard input is reported as FAKE_TOUCHES_ID so SetSingleController can
+					// Keyboard input is reported as KEYBOARD_ID so SetSingleController can
 					// later restrict to it.
-					currentController = FAKE_TOUCHES_ID;
+					currentController = KEYBOARD_ID;
 					return true;
 				}
 				if(Input.GetKey(_keys[i])) {
