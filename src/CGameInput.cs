@@ -67,12 +67,12 @@ public class CGameInput : object {
         return pressed;
     }
 
-    public static bool AcceptFirstPress(int aNum)
+    public static bool AcceptFirstPress(int aJoystick)
     {
         // -2 stands for the keyboard player; any other value is passed to CInputControl as a
         // joystick number.
-        if (aNum == -2) return Input.GetKeyDown(KeyCode.Return);
-        else return CInputControl.GetButtonDown(aNum, CJoystick.Axis.BTN1);
+        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.Return);
+        else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.BTN1);
     }
 
     public static bool EndGameFirstPressed(int aJoystick)
@@ -82,10 +82,10 @@ public class CGameInput : object {
         else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.SELECT);
     }
 
-    public static bool BackFirstPress(int aNum)
+    public static bool BackFirstPress(int aJoystick)
     {
-        if (aNum == -2) return Input.GetKeyDown(KeyCode.Escape);
-        else return CInputControl.GetButtonDown(aNum, CJoystick.Axis.BTN2);
+        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.Escape);
+        else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.BTN2);
     }
     public static bool PauseFirstPress(int aJoystick)
     {
@@ -473,24 +473,24 @@ public class CGameInput : object {
     /// <summary>
     /// Drives motors 0 and 1 with identical settings.
     /// </summary>
-    public static void Vibrate(int aNum, float aIntensity, float aDecay, float aDelay)
+    public static void Vibrate(int aJoystick, float aIntensity, float aDecay, float aDelay)
     {
-        CInputControl.VibrateMotor(aNum, 0, aIntensity, aDecay, aDelay);
-        CInputControl.VibrateMotor(aNum, 1, aIntensity, aDecay, aDelay);
+        CInputControl.VibrateMotor(aJoystick, 0, aIntensity, aDecay, aDelay);
+        CInputControl.VibrateMotor(aJoystick, 1, aIntensity, aDecay, aDelay);
 	}
 
-	public static void Vibrate(int aNum, CVibration aData)
+	public static void Vibrate(int aJoystick, CVibration aData)
 	{
-        CInputControl.VibrateMotor(aNum, 0, aData);
-        CInputControl.VibrateMotor(aNum, 1, aData);
+        CInputControl.VibrateMotor(aJoystick, 0, aData);
+        CInputControl.VibrateMotor(aJoystick, 1, aData);
 	}
 
     /// <summary>
     /// Only motor 1 is driven.
     /// </summary>
-    public static void VibrateRight(int aNum, CVibration aData)
+    public static void VibrateRight(int aJoystick, CVibration aData)
     {
-        CInputControl.VibrateMotor(aNum, 1, aData);
+        CInputControl.VibrateMotor(aJoystick, 1, aData);
     }
 	
 }
