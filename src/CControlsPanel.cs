@@ -60,25 +60,25 @@ public class CControlsPanel : CGUIObject
                 GameObject.Destroy(_image);
             }
 
-            CTips.Tip _tTip;
+            CTips.Tip tTip;
             if (CGameManager.Inst.GetSpecial() == MatchData.Special.Arcade)
             {
-                _tTip = CGlobalValues.Inst.tips.GetRandomArcade();
+                tTip = CGlobalValues.Inst.tips.GetRandomArcade();
             } else
             {
-                _tTip = CGlobalValues.Inst.tips.GetRandomVersus();
+                tTip = CGlobalValues.Inst.tips.GetRandomVersus();
             }
-            _tipText.text = CGameStrings.Inst.GetTips(_tTip.text);
-            _image = GameObject.Instantiate(_tTip.image);
+            _tipText.text = CGameStrings.Inst.GetTips(tTip.text);
+            _image = GameObject.Instantiate(tTip.image);
             // Stretching the anchors from zero to one and setting the size delta to zero makes the
             // image fill _imageLocation.
-            RectTransform _tRect = _image.GetComponent<RectTransform>();
-            _tRect.SetParent(_imageLocation);
-            _tRect.localScale = Vector3.one;
-            _tRect.anchorMin = Vector2.zero;
-            _tRect.anchorMax = Vector2.one;
-            _tRect.anchoredPosition = Vector2.zero;
-            _tRect.sizeDelta = Vector2.zero;
+            RectTransform tRect = _image.GetComponent<RectTransform>();
+            tRect.SetParent(_imageLocation);
+            tRect.localScale = Vector3.one;
+            tRect.anchorMin = Vector2.zero;
+            tRect.anchorMax = Vector2.one;
+            tRect.anchoredPosition = Vector2.zero;
+            tRect.sizeDelta = Vector2.zero;
 
             _animator.Play(_enterAnimHash);
         }
