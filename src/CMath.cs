@@ -15,9 +15,9 @@ public static class CMath
 
     public static Vector3 Reflect(Vector3 aIncidenceVector, Vector3 aPlaneNormal, float aBounceCoeficient = 1)
     {
-        Vector3 vector3 = Vector3.Cross(aIncidenceVector, aPlaneNormal).normalized * aBounceCoeficient * (Vector3.Angle(aIncidenceVector, aPlaneNormal) - 90);
+        Vector3 bounceAngles = Vector3.Cross(aIncidenceVector, aPlaneNormal).normalized * aBounceCoeficient * (Vector3.Angle(aIncidenceVector, aPlaneNormal) - 90);
         Vector3 normal = aPlaneNormal.normalized;
-        Vector3 dir = Quaternion.Euler(vector3) * aIncidenceVector;
+        Vector3 dir = Quaternion.Euler(bounceAngles) * aIncidenceVector;
         // Mirrors dir about the normalised plane normal: d - 2(d·n)n.
         Vector3 reflection = (-2 * Vector3.Dot(dir, normal)) * normal + dir;
         return reflection;
@@ -87,20 +87,20 @@ public static class CMath
     /// </summary>
     public static Vector3 ClosestFromPointToSegment(Vector3 aPoint, Vector3 aBeginning, Vector3 aEnd)
     {
-        Vector3 vector3 = aEnd - aBeginning;
-        Vector3 vector3_2 = aPoint - aBeginning;
+        Vector3 segment = aEnd - aBeginning;
+        Vector3 toPoint = aPoint - aBeginning;
 
-        float num = Vector3.Dot(vector3_2, vector3);
+        float projection = Vector3.Dot(toPoint, segment);
 
-        if (num <= 0f)
+        if (projection <= 0f)
             return aBeginning;
 
-        float num2 = Vector3.Dot(vector3, vector3);
+        float segmentSquareLength = Vector3.Dot(segment, segment);
 
-        if (num2 <= num)
+        if (segmentSquareLength <= projection)
             return aEnd;
 
-        return aBeginning + (num / num2) * vector3;
+        return aBeginning + (projection / segmentSquareLength) * segment;
     }
 
     public enum Dir
@@ -134,9 +134,9 @@ public static class CMath
     /// </summary>
     public static float Round(float aVal)
     {
-        float vari = Mathf.Floor(aVal);
+        float floor = Mathf.Floor(aVal);
 
-        if (aVal - vari < 0.5f) return vari;
+        if (aVal - floor < 0.5f) return floor;
 
         return Mathf.Ceil(aVal);
     }
@@ -256,15 +256,15 @@ public static class CMath
     }
 
     public static float Mean(params float[] aNumbers) {
-        float num = 0;
+        float sum = 0;
 
         for (int i = 0; i < aNumbers.Length; i++)
         {
-            num += aNumbers[i];
+            sum += aNumbers[i];
         }
 
         // An empty call gives NaN, from 0 / 0.
-        return num / aNumbers.Length;
+        return sum / aNumbers.Length;
     }
 
     public static bool LayerInMask(int aLayer, LayerMask aMask)
