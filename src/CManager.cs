@@ -57,21 +57,21 @@ public class CManager
 
     void RemoveByIndex(int aIndex)
     {
-        CGameObject a = GetObject(aIndex);
+        CGameObject removed = GetObject(aIndex);
 
         // With destroyWhenDead true the entry is discarded for good.
         if (destroyWhenDead)
         {
-            if (a != null)
-                Object.Destroy(a.gameObject);
+            if (removed != null)
+                Object.Destroy(removed.gameObject);
         }
 
         _objects.RemoveAt(aIndex);
 
-        if (!destroyWhenDead && a != null)
+        if (!destroyWhenDead && removed != null)
         {
-            a.gameObject.SetActive(false);
-            _deadObjects.Add(a);
+            removed.gameObject.SetActive(false);
+            _deadObjects.Add(removed);
         }
     }
 
