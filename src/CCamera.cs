@@ -7,7 +7,7 @@ public class CCamera : MonoBehaviour
     private Transform _transform;
 
     private Moments.Recorder _recorder;
-    private GartaLio.CVibration _dummyCurve;
+    private GartaLio.CVibration _scaledShake;
 
     private static CCamera _inst;
 
@@ -68,13 +68,13 @@ public class CCamera : MonoBehaviour
     {
         // Scaling works on the result of Copy rather than on aShake, so the passed-in settings
         // keep their values.
-        _dummyCurve = aShake.Copy();
+        _scaledShake = aShake.Copy();
         // Intensity and decay scale by the same option. A setting of 0.5 halves both, and 0 zeroes
         // them.
-        _dummyCurve.intensity *= CGameOptions.Inst.screenShakeIntensity;
-        _dummyCurve.decay *= CGameOptions.Inst.screenShakeIntensity;
+        _scaledShake.intensity *= CGameOptions.Inst.screenShakeIntensity;
+        _scaledShake.decay *= CGameOptions.Inst.screenShakeIntensity;
 
-        _cameraShake.Shake(_dummyCurve, CGameOptions.Inst.chromaticAberration);
+        _cameraShake.Shake(_scaledShake, CGameOptions.Inst.chromaticAberration);
     }
 
     public void Stop()
@@ -111,12 +111,12 @@ public class CCamera : MonoBehaviour
     /// <returns></returns>
 	private Vector3 GetPlaneIntersection(Vector3 Pos, Vector2 screenPos)
 	{
-		Plane _plane = new Plane(Vector3.forward, Pos);
-		Ray _ray = _camera.ViewportPointToRay(screenPos);
-        float _dist;
-        if (_plane.Raycast(_ray, out _dist))
+		Plane plane = new Plane(Vector3.forward, Pos);
+		Ray ray = _camera.ViewportPointToRay(screenPos);
+        float dist;
+        if (plane.Raycast(ray, out dist))
         {
-            return _ray.GetPoint(_dist);
+            return ray.GetPoint(dist);
         }
 
         // Reached when the ray is parallel to the plane or the plane lies behind the camera.
