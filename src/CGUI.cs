@@ -91,7 +91,7 @@ static public class CGUI
 		}
 		
 		if (aState) {
-			Rect pos = new Rect(aPos.x, aPos.y + aPos.height, aPos.width, (float)aPos.height * (float)aListToUse.Length);
+			Rect pos = new Rect(aPos.x, aPos.y + aPos.height, aPos.width, aPos.height * (float)aListToUse.Length);
 			Rect itemPos = new Rect();
 			itemPos.height = aPos.height;
 			itemPos.width = pos.width;
@@ -100,7 +100,7 @@ static public class CGUI
 			
 			// Each item is as tall as the button, so 10 items under a 30 high button need 300;
 			// more than the max height switches to a scroll view.
-			float fullHeight = (float)aPos.height * (float)aListToUse.Length;
+			float fullHeight = aPos.height * (float)aListToUse.Length;
 			if( fullHeight > aMaxHeight){
 				pos.height = aMaxHeight;
 				GUI.Box(pos, string.Empty, aBoxStyle);
@@ -166,7 +166,7 @@ static public class CGUI
 		}
 		
         if (aState) {
-			Rect pos = new Rect(aPos.x, aPos.y + aPos.height, aPos.width, (float)aPos.height * (float)aListToUse.Length);
+			Rect pos = new Rect(aPos.x, aPos.y + aPos.height, aPos.width, aPos.height * (float)aListToUse.Length);
 			Rect itemPos = new Rect();
 			itemPos.height = aPos.height;
 			itemPos.width = pos.width;
@@ -174,7 +174,7 @@ static public class CGUI
 			itemPos.y = pos.y;
 			
 
-			float fullHeight = (float)aPos.height * (float)aListToUse.Length;
+			float fullHeight = aPos.height * (float)aListToUse.Length;
 			if( fullHeight > aMaxHeight){
 				pos.height = aMaxHeight;
 				GUI.Box(pos, string.Empty, aBoxStyle);

@@ -78,7 +78,7 @@ public class CObjectPool
         for (int i = 0; i < amount; i++)
         {
             // The prefab must carry a CGameObject component, or cgo is null below.
-            GameObject go = (GameObject)MonoBehaviour.Instantiate(_objectPrefab);
+            GameObject go = MonoBehaviour.Instantiate(_objectPrefab);
             // The suffix is the running instance count, giving names such as X_0 and X_1.
             go.name = _objectPrefab.name + "_" + _objectList.Count;
             go.SetActive(false);
