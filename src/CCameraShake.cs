@@ -134,7 +134,7 @@ public class CCameraShake : MonoBehaviour
     {
         // Intensity is treated as degrees for rotation and tenths of a unit for position: 10 gives
         // about 0.175 radians and 1 unit.
-        float rotationIntensity = _vibrationIntensity * (Mathf.PI / 180);
+        float rotationIntensity = _vibrationIntensity * Mathf.Deg2Rad;
         float positionIntensity = _vibrationIntensity/10;
 
         _transform.position = _originPosition + Random.insideUnitSphere * positionIntensity;
