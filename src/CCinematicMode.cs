@@ -61,10 +61,10 @@ public class CCinematicMode : MonoBehaviour
 			{
 				// FindObjectsOfTypeAll also finds inactive objects, so the canvas parent can be
 				// switched back on after being hidden.
-				Object[] cv = Resources.FindObjectsOfTypeAll(typeof(CGameCanvas));
-				if (cv.Length > 0)
+				Object[] canvases = Resources.FindObjectsOfTypeAll(typeof(CGameCanvas));
+				if (canvases.Length > 0)
 				{
-					GameObject go = (cv[0] as CGameCanvas).transform.parent.gameObject;
+					GameObject go = (canvases[0] as CGameCanvas).transform.parent.gameObject;
 					go.SetActive(!go.activeSelf);
 				}
 			}
@@ -82,10 +82,10 @@ public class CCinematicMode : MonoBehaviour
 					_camTransform.position = _initPos;
 				}
 
-				Object[] cv = Resources.FindObjectsOfTypeAll(typeof(CGameCanvas));
-				if (cv.Length > 0)
+				Object[] canvases = Resources.FindObjectsOfTypeAll(typeof(CGameCanvas));
+				if (canvases.Length > 0)
 				{
-					GameObject go = (cv[0] as CGameCanvas).transform.parent.gameObject;
+					GameObject go = (canvases[0] as CGameCanvas).transform.parent.gameObject;
 					go.SetActive(true);
 				}
 			}

@@ -72,8 +72,8 @@ public class CStringConstants
     private static string Replace(Match tMatch)
     {
         //We have to remove the '[' and ']' first of all
-        string str = tMatch.Value.Substring(1, tMatch.Value.Length - 2);
+        string key = tMatch.Value.Substring(1, tMatch.Value.Length - 2);
 
-        return CGameStrings.Inst.GetGeneral(str);
+        return CGameStrings.Inst.GetGeneral(key);
     }
 }
