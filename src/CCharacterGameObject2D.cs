@@ -297,14 +297,13 @@ public class CCollision2D
 
     public CCollision2D Copy()
     {
-        CCollision2D newTeam = new CCollision2D();
+        CCollision2D copy = new CCollision2D();
         // The copy is always marked not NULL, even if this collision was empty.
-        newTeam.NULL = false;
-        newTeam.collider = collider;
-        newTeam.hit = hit;
-        newTeam.gameObject = gameObject;
+        copy.NULL = false;
+        copy.collider = collider;
+        copy.hit = hit;
+        copy.gameObject = gameObject;
 
-        CCollision2D copy = newTeam;
         if(contacts != null)
         {
             copy.contacts = new List<CContact>();
