@@ -138,34 +138,34 @@ public class CCharacterGameObject2D : CGameObject
             // sends a single enter message holding every contact.
             List<CCollision2D> uniqueCollidings = new List<CCollision2D>();
 
-            CCollision2D[] _collisions;
+            CCollision2D[] sideCollisions;
 
             // Sides are handled in the order right, left, top, bottom; that order decides which
             // side's copy becomes the stored entry for a collider touched twice.
-            _collisions = _controller.GetCollisions(CCharacterController2D.Direction.RIGHT);
-            if (_collisionRightCallback != null) _collisionRightCallback(_collisions);
-            foreach (CCollision2D col in _collisions)
+            sideCollisions = _controller.GetCollisions(CCharacterController2D.Direction.RIGHT);
+            if (_collisionRightCallback != null) _collisionRightCallback(sideCollisions);
+            foreach (CCollision2D col in sideCollisions)
             {
                 AddUniqueCollision(ref uniqueCollidings, col);
             }
 
-            _collisions = _controller.GetCollisions(CCharacterController2D.Direction.LEFT);
-            if (_collisionLeftCallback != null) _collisionLeftCallback(_collisions);
-            foreach (CCollision2D col in _collisions)
+            sideCollisions = _controller.GetCollisions(CCharacterController2D.Direction.LEFT);
+            if (_collisionLeftCallback != null) _collisionLeftCallback(sideCollisions);
+            foreach (CCollision2D col in sideCollisions)
             {
                 AddUniqueCollision(ref uniqueCollidings, col);
             }
 
-            _collisions = _controller.GetCollisions(CCharacterController2D.Direction.TOP);
-            if (_collisionTopCallback != null) _collisionTopCallback(_collisions);
-            foreach (CCollision2D col in _collisions)
+            sideCollisions = _controller.GetCollisions(CCharacterController2D.Direction.TOP);
+            if (_collisionTopCallback != null) _collisionTopCallback(sideCollisions);
+            foreach (CCollision2D col in sideCollisions)
             {
                 AddUniqueCollision(ref uniqueCollidings, col);
             }
 
-            _collisions = _controller.GetCollisions(CCharacterController2D.Direction.BOTTOM);
+            sideCollisions = _controller.GetCollisions(CCharacterController2D.Direction.BOTTOM);
             // MOVING PLATFORM
-            foreach (var col in _collisions)
+            foreach (var col in sideCollisions)
             {
                 // Only the first qualifying hit while not already riding is taken; a hit on the
                 // platform layer without a CMovingPlatform2D is not ridden.
@@ -176,8 +176,8 @@ public class CCharacterGameObject2D : CGameObject
                 }
             }
 
-            if(_collisionBottomCallback != null) _collisionBottomCallback(_collisions);
-            foreach (CCollision2D col in _collisions)
+            if(_collisionBottomCallback != null) _collisionBottomCallback(sideCollisions);
+            foreach (CCollision2D col in sideCollisions)
             {
                 AddUniqueCollision(ref uniqueCollidings, col);
             }
