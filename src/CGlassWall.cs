@@ -47,12 +47,10 @@ public class CGlassWall : MonoBehaviour
 
 	public void WallBreak(Vector3 aDir, bool aCompletely)
 	{
-		// This local deliberately shadows the field; the field is reached through this._transform
-		// below.
-		Transform _transform = CFX_SpawnSystem.GetNextObject(_particles, true).transform;
-        _transform.rotation = Quaternion.LookRotation(aDir);
-        _transform.position = this._transform.position;
-        _transform.GetComponent <ParticleSystem>().Play();
+		Transform fx = CFX_SpawnSystem.GetNextObject(_particles, true).transform;
+        fx.rotation = Quaternion.LookRotation(aDir);
+        fx.position = this._transform.position;
+        fx.GetComponent <ParticleSystem>().Play();
         CAudioManager.Inst.PlayRandomFX(_audioClip);
 
 		// A wall that is already cracked, or a complete break, skips straight to the broken state,
