@@ -648,12 +648,12 @@ public class CEnemy : CCharacterGameObject2D
             CGlassWall wall = aCol.gameObject.GetComponent<CGlassWall>();
             // The wall decides whether it breaks; if it holds a knocked enemy bounces at once, if
             // it breaks the enemy keeps going at reduced speed.
-            bool hit = wall.Hit(this, aCol.contacts[0].normal);
-            if (hit == false && _state == State.HIT)
+            bool broke = wall.Hit(this, aCol.contacts[0].normal);
+            if (broke == false && _state == State.HIT)
             {
                 SetVel(Bounce(GetVel(), aCol.contacts));
             }
-            else if (hit == true)
+            else if (broke == true)
             {
                 SetVel(GetVel() * _throughGlassFactor);
             }

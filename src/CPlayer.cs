@@ -2065,11 +2065,11 @@ public class CPlayer : CCharacterGameObject2D
             var glass = aCol.gameObject.GetComponent<CGlassWall>();
             // The glass decides whether it breaks. An intact pane bounces a launched player at
             // once; a broken one lets the player through with reduced speed.
-            bool hit = glass.Hit(this, aCol.contacts[0].normal);
-            if (!hit && _state == State.HIT)
+            bool broke = glass.Hit(this, aCol.contacts[0].normal);
+            if (!broke && _state == State.HIT)
             {
                 SetVel(Bounce(GetVel(), aCol.contacts));                
-            } else if (hit)
+            } else if (broke)
             {
                 SetVel(GetVel() * _throughGlassFactor);
                 CGameInput.Vibrate(_joystick, CGlobalValues.GlassBreakShake);
