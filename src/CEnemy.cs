@@ -407,8 +407,8 @@ public class CEnemy : CCharacterGameObject2D
         }
         else if (aCol.gameObject.tag == "Enemy" && _state == State.HIT)
         {
-            CEnemy player = aCol.gameObject.GetComponent<CEnemy>();
-            player.MeleeHit(this);
+            CEnemy enemy = aCol.gameObject.GetComponent<CEnemy>();
+            enemy.MeleeHit(this);
         }
     }
 
@@ -428,54 +428,54 @@ public class CEnemy : CCharacterGameObject2D
     {
         SetDead(true);
         SetState(State.DYING);
-        // Screen corners in world space: corner1 is the top-right, corner2 the bottom-left.
-        Vector3 corner1 = CCamera.Inst.ScreenToWorld(Vector2.one, GetCenter());
-        Vector3 corner2 = CCamera.Inst.ScreenToWorld(Vector2.zero, GetCenter());
+        // Screen corners in world space.
+        Vector3 topRight = CCamera.Inst.ScreenToWorld(Vector2.one, GetCenter());
+        Vector3 bottomLeft = CCamera.Inst.ScreenToWorld(Vector2.zero, GetCenter());
         Quaternion rotation = Quaternion.identity;
         Vector3 pos = GetCenter();
 
         // The death particles are pulled back to the edge of the screen and turned to spray
         // inward, so a kill off screen stays visible.
-        if (pos.x > corner1.x)//I'm outside on right
+        if (pos.x > topRight.x)//I'm outside on right
         {
-            if (pos.y > corner2.y)//I'm the side?
+            if (pos.y > bottomLeft.y)//I'm the side?
             {
                 rotation *= Quaternion.Euler(Vector3.forward * CGameManager.Inst.GetDieParticlesSideAngle());
-                pos.x = corner1.x + CGameManager.Inst.GetDieDistanceFromBorderSide().x;
+                pos.x = topRight.x + CGameManager.Inst.GetDieDistanceFromBorderSide().x;
                 pos.y += CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             }
             else//I'm the corner!
             {
                 rotation *= Quaternion.Euler(Vector3.forward * CGameManager.Inst.GetDieParticlesCornerAngle());
-                pos.x = corner1.x + CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
+                pos.x = topRight.x + CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
                 pos.y += CGameManager.Inst.GetDieDistanceFromBorderCorner().y;
             }
         }
-        else if (pos.x < corner2.x)//I'm outside on left
+        else if (pos.x < bottomLeft.x)//I'm outside on left
         {
-            if (pos.y > corner2.y)//I'm the side?
+            if (pos.y > bottomLeft.y)//I'm the side?
             {
                 rotation *= Quaternion.Euler(Vector3.forward * -CGameManager.Inst.GetDieParticlesSideAngle());
-                pos.x = corner2.x - CGameManager.Inst.GetDieDistanceFromBorderSide().x;
+                pos.x = bottomLeft.x - CGameManager.Inst.GetDieDistanceFromBorderSide().x;
                 pos.y += CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             }
             else//I'm the corner!
             {
                 rotation *= Quaternion.Euler(Vector3.forward * -CGameManager.Inst.GetDieParticlesCornerAngle());
-                pos.x = corner2.x - CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
+                pos.x = bottomLeft.x - CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
                 pos.y += CGameManager.Inst.GetDieDistanceFromBorderCorner().y;
             }
         }
         // Applied after the side checks, so a top or bottom exit clamps y again and a top exit
         // flips the spray downward.
-        if (pos.y > corner1.y)
+        if (pos.y > topRight.y)
         {
-            pos.y = corner1.y + CGameManager.Inst.GetDieDistanceFromBorderSide().y;
+            pos.y = topRight.y + CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             rotation *= Quaternion.Euler(Vector3.forward * 180f);
         }
-        else if (pos.y < corner2.y)
+        else if (pos.y < bottomLeft.y)
         {
-            pos.y = corner2.y - CGameManager.Inst.GetDieDistanceFromBorderSide().y;
+            pos.y = bottomLeft.y - CGameManager.Inst.GetDieDistanceFromBorderSide().y;
         }
 
         Transform par = CFX_SpawnSystem.GetNextObject(CGameManager.Inst.GetDieParticles(), true).transform;
@@ -552,11 +552,11 @@ public class CEnemy : CCharacterGameObject2D
         aNormal.Normalize();
         Vector3 reflect = Vector3.Reflect(aVel, aNormal);
         Vector3 proj = aNormal * Vector3.Dot(reflect, aNormal);
-        Vector3 x = reflect - proj;
+        Vector3 tangent = reflect - proj;
         // The normal part of the reflected velocity is scaled by _vBounceFactor and the tangent
         // part by _hBounceFactor; with 0.7 and 0.3, a velocity of (0, -10) on a floor becomes (0,
         // 7).
-        reflect = proj * _vBounceFactor + x * _hBounceFactor;
+        reflect = proj * _vBounceFactor + tangent * _hBounceFactor;
         return reflect;
     }
     public Vector3 Bounce(Vector3 aVel, List<CContact> aContacts)
@@ -586,8 +586,8 @@ public class CEnemy : CCharacterGameObject2D
         }
         else if (aObject.transform.CompareTag("Enemy"))
         {
-            CEnemy aEnemy = aObject.GetComponent<CEnemy>();
-            _attacker = aEnemy.GetAttacker();
+            CEnemy enemy = aObject.GetComponent<CEnemy>();
+            _attacker = enemy.GetAttacker();
         }
     }
 
