@@ -1749,17 +1749,17 @@ public class CPlayer : CCharacterGameObject2D
                     }
                     else
                     {
-                        Vector3 tmp = Vector3.zero;
+                        Vector3 damage = Vector3.zero;
                         if (_isBlocking && isExplosion)
                         {
-                            tmp = aItem.GetDamage(this) * _shieldingExplosionFactor;
+                            damage = aItem.GetDamage(this) * _shieldingExplosionFactor;
                         }
                         else
                         {
-                            tmp = aItem.GetDamage(this);
+                            damage = aItem.GetDamage(this);
                         }
 
-                        HitForce(tmp, aItem.GetPlayer());
+                        HitForce(damage, aItem.GetPlayer());
                     }
                     // Whether an enemy owned the item is read before the item is killed.
                     _hitByEnemy = aItem.IsOwnedByEnemy();
@@ -2144,55 +2144,55 @@ public class CPlayer : CCharacterGameObject2D
         
         var center = GetCenter();
 
-        var topLimit = CCamera.Inst.ScreenToWorld(Vector2.one, center);
-        var downLimit = CCamera.Inst.ScreenToWorld(Vector2.zero, center);
+        var topRight = CCamera.Inst.ScreenToWorld(Vector2.one, center);
+        var bottomLeft = CCamera.Inst.ScreenToWorld(Vector2.zero, center);
 
         Quaternion deathRot = Quaternion.identity;
 
         // The death burst is pinned to the screen edge the player left, with a side or corner
-        // angle. topLimit and downLimit are the world points under screen coordinates one and zero
+        // angle. topRight and bottomLeft are the world points under screen coordinates one and zero
         // at the player's depth.
-        if (center.x > topLimit.x)
+        if (center.x > topRight.x)
         {
-            if (center.y > downLimit.y)
+            if (center.y > bottomLeft.y)
             {
                 deathRot *= Quaternion.Euler(Vector3.forward * CGameManager.Inst.GetDieParticlesSideAngle());
 
-                center.x = topLimit.x + CGameManager.Inst.GetDieDistanceFromBorderSide().x;
+                center.x = topRight.x + CGameManager.Inst.GetDieDistanceFromBorderSide().x;
                 center.y += CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             }
             else
             {
                 deathRot *= Quaternion.Euler(Vector3.forward * CGameManager.Inst.GetDieParticlesCornerAngle());
-                center.x = topLimit.x + CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
+                center.x = topRight.x + CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
                 center.y += CGameManager.Inst.GetDieDistanceFromBorderCorner().y;
             }
         }
-        else if (center.x < downLimit.x)
+        else if (center.x < bottomLeft.x)
         {
-            if (center.y > downLimit.y)
+            if (center.y > bottomLeft.y)
             {
                 deathRot *= Quaternion.Euler(Vector3.forward * -CGameManager.Inst.GetDieParticlesSideAngle());
-                center.x = downLimit.x - CGameManager.Inst.GetDieDistanceFromBorderSide().x;
+                center.x = bottomLeft.x - CGameManager.Inst.GetDieDistanceFromBorderSide().x;
                 center.y += CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             }
             else
             {
                 deathRot *= Quaternion.Euler(Vector3.forward * -CGameManager.Inst.GetDieParticlesCornerAngle());
-                center.x = downLimit.x - CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
+                center.x = bottomLeft.x - CGameManager.Inst.GetDieDistanceFromBorderCorner().x;
                 center.y += CGameManager.Inst.GetDieDistanceFromBorderCorner().y;
             }
         }
 
         // A player who left through the top gets the burst turned 180 degrees, so it points back
         // into the arena.
-        if (center.y > topLimit.y)
+        if (center.y > topRight.y)
         {
-            center.y = topLimit.y + CGameManager.Inst.GetDieDistanceFromBorderSide().y;
+            center.y = topRight.y + CGameManager.Inst.GetDieDistanceFromBorderSide().y;
             deathRot *= Quaternion.Euler(Vector3.forward * 180);
-        } else if (center.y < downLimit.y)
+        } else if (center.y < bottomLeft.y)
         {
-            center.y = downLimit.y - CGameManager.Inst.GetDieDistanceFromBorderSide().y;
+            center.y = bottomLeft.y - CGameManager.Inst.GetDieDistanceFromBorderSide().y;
         }
 
         var particles = CFX_SpawnSystem.GetNextObject(CGameManager.Inst.GetDieParticles(), true).transform;
