@@ -276,26 +276,26 @@ public class CEnemyBomber : CEnemy
         // Three upward rays at centre and both sides look for a ceiling just above the collider;
         // one touching means staying put.
         RaycastHit2D hit = Physics2D.Raycast(GetCenter(), Vector3.up, _collider.bounds.extents.y + 0.01f, _floorLayer);
-        bool flag = hit.collider != null;
+        bool touchesCeiling = hit.collider != null;
         
-        if (!flag)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() - Vector2.right * _collider.bounds.extents.x, Vector3.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                flag = true;
+                touchesCeiling = true;
             }
         }
-        if (!flag)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() + Vector2.right * _collider.bounds.extents.x, Vector3.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                flag = true;
+                touchesCeiling = true;
             }
         }
 
-        if (!flag)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast(GetCenter(), Vector2.down, _minDistanceToFloor, _floorLayer);
             if (hit.collider != null)

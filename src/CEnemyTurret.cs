@@ -306,27 +306,27 @@ public class CEnemyTurret : CEnemy
         // Three upward rays (centre, left edge, right edge), each just past half the height,
         // detect contact with the floor layer above.
         RaycastHit2D hit = Physics2D.Raycast(GetCenter(), Vector2.up, _collider.bounds.extents.y + 0.01f, _floorLayer);
-        bool aHitFloor = hit.collider != null;
+        bool touchesCeiling = hit.collider != null;
 
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() - Vector2.right * _collider.bounds.extents.x, 
                 Vector2.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                aHitFloor = true;
+                touchesCeiling = true;
             }
         }
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() + Vector2.right * _collider.bounds.extents.x, 
                 Vector2.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                aHitFloor = true;
+                touchesCeiling = true;
             }
         }
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             // Three downward rays of length _minDistanceToFloor; any hit means the turret is too
             // close.
