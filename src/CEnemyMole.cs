@@ -130,10 +130,10 @@ public class CEnemyMole : CEnemy
 
             // Only players in the horizontal band of height _range are aimed at; the nearest one
             // wins.
-            CPlayer aPlayerInRange = GetInRange(false);
-            if(aPlayerInRange != null)
+            CPlayer playerInRange = GetInRange(false);
+            if(playerInRange != null)
             {
-                _target = aPlayerInRange;
+                _target = playerInRange;
                 SetBState(BehaviourState.AIMING);
                 return;
             }
@@ -281,16 +281,16 @@ public class CEnemyMole : CEnemy
             if (GetInRange(true) == null)
             {
                 // Looks for a thrown item in a box 80 wide and 5 high, centred on the mole.
-                Collider2D aItemInRange = Physics2D.OverlapArea(new Vector2(transform.position.x - 40, transform.position.y + 2.5f),
+                Collider2D itemInRange = Physics2D.OverlapArea(new Vector2(transform.position.x - 40, transform.position.y + 2.5f),
                     new Vector2(transform.position.x + 40, transform.position.y - 2.5f),
                     _itemLayer);
 
-                if(aItemInRange != null)
+                if(itemInRange != null)
                 {
                     // An item moving toward the mole keeps it hidden. Anything on _itemLayer must
                     // carry CThrownItem, or this dereference fails.
-                    if (transform.position.x > aItemInRange.transform.position.x && aItemInRange.GetComponent<CThrownItem>().GetVelX() > 0
-                        || transform.position.x < aItemInRange.transform.position.x && aItemInRange.GetComponent<CThrownItem>().GetVelX() < 0)
+                    if (transform.position.x > itemInRange.transform.position.x && itemInRange.GetComponent<CThrownItem>().GetVelX() > 0
+                        || transform.position.x < itemInRange.transform.position.x && itemInRange.GetComponent<CThrownItem>().GetVelX() < 0)
                     { }
                     else
                     {                        
@@ -342,8 +342,8 @@ public class CEnemyMole : CEnemy
     public bool CheckEnemiesToHide()
     {
 
-        CPlayer aPlayerInRange = GetInRange(true);
-        if (aPlayerInRange != null)
+        CPlayer playerInRange = GetInRange(true);
+        if (playerInRange != null)
         {
             _animator.SetBool(BOOL_HIDE, true);
             SetBState(BehaviourState.HIDING);
@@ -394,48 +394,48 @@ public class CEnemyMole : CEnemy
         // match is a grabbing player in the y band at any x, or any player inside a box of x
         // ±_range/2 and y from -_range/2 to +_range. For _range = 4 the box spans x ±2 and y from
         // -2 to +4.
-        CPlayer aPlayer = null;
-        float min = CMath.INFINITY;
+        CPlayer closestPlayer = null;
+        float closestDistance = CMath.INFINITY;
         float halfRange = _range * 0.5f;
 
         for (int i = 0; i < CGameManager.Inst.GetAmountOfPlayers(); i++)
         {
-            CPlayer aPlayerAux = CGameManager.Inst.GetPlayer(i);
-            Vector3 aPlayerCenter = aPlayerAux.GetCenter();
-            Vector3 aCenter = GetCenter();
+            CPlayer player = CGameManager.Inst.GetPlayer(i);
+            Vector3 playerCenter = player.GetCenter();
+            Vector3 center = GetCenter();
 
-            if (aPlayerCenter.y >= aCenter.y - halfRange
-            &&  aPlayerCenter.y <= aCenter.y + halfRange)
+            if (playerCenter.y >= center.y - halfRange
+            &&  playerCenter.y <= center.y + halfRange)
             {
                 if (!pDefend)
                 {
-                    float dist = (aPlayerCenter - aCenter).sqrMagnitude;
-                    if (dist < min)
+                    float dist = (playerCenter - center).sqrMagnitude;
+                    if (dist < closestDistance)
                     {
-                        aPlayer = aPlayerAux;
-                        min = dist;
+                        closestPlayer = player;
+                        closestDistance = dist;
                     }
                 }
                 else
                 {
-                    if (aPlayerAux.IsGrabbing())
+                    if (player.IsGrabbing())
                     {
-                        return aPlayerAux;
+                        return player;
                     }
                 }
             }
             if (pDefend
-            && aPlayerCenter.x >= aCenter.x - halfRange
-            && aPlayerCenter.x <= aCenter.x + halfRange
-            && aPlayerCenter.y >= aCenter.y - halfRange)
+            && playerCenter.x >= center.x - halfRange
+            && playerCenter.x <= center.x + halfRange
+            && playerCenter.y >= center.y - halfRange)
             {
-                if (aPlayerAux.IsGrabbing())
+                if (player.IsGrabbing())
                 {
-                    return aPlayerAux;
+                    return player;
                 }
-                else if (aPlayerCenter.y <= aCenter.y + _range)
+                else if (playerCenter.y <= center.y + _range)
                 {
-                    return aPlayerAux;
+                    return player;
                 }
             }
         }
@@ -443,7 +443,7 @@ public class CEnemyMole : CEnemy
         // Defend queries that reach here found no one, so they return null.
         if (!pDefend)
         {
-            return aPlayer;
+            return closestPlayer;
         }
         return null;
     }

@@ -140,10 +140,10 @@ public class CEnemyTurret : CEnemy
                 return;
             }
 
-            CPlayer aPlayerInRange = GetInRange();
-            if (aPlayerInRange != null)
+            CPlayer playerInRange = GetInRange();
+            if (playerInRange != null)
             {
-                _target = aPlayerInRange;
+                _target = playerInRange;
                 SetBState(BehaviourState.AIMING);
                 return;
             }
@@ -279,8 +279,8 @@ public class CEnemyTurret : CEnemy
         // Any non-null collision in the batch counts as touching the top.
         for(int i = 0; i < aCollisions.Length; i++)
         {
-            CCollision2D aCollision = aCollisions[i];
-            if(!aCollision.NULL)
+            CCollision2D col = aCollisions[i];
+            if(!col.NULL)
             {
                 _collidesTop = true;
             }
@@ -367,29 +367,29 @@ public class CEnemyTurret : CEnemy
     //-------------------------------------------------------------------------------------------
     private CPlayer GetInRange()
     {
-        CPlayer aPlayer = null;
-        float min = CMath.INFINITY;
+        CPlayer closestPlayer = null;
+        float closestDistance = CMath.INFINITY;
         float halfRange = _range * 0.5f;
 
         for (int i = 0; i < CGameManager.Inst.GetAmountOfPlayers(); i++)
         {
-            CPlayer aPlayerAux = CGameManager.Inst.GetPlayer(i);
-            Vector3 aPlayerCenter = aPlayerAux.GetCenter();
-            Vector3 aCenter = GetCenter();
+            CPlayer player = CGameManager.Inst.GetPlayer(i);
+            Vector3 playerCenter = player.GetCenter();
+            Vector3 center = GetCenter();
 
-            if (aPlayerCenter.y >= aCenter.y - halfRange
-                  && aPlayerCenter.y <= aCenter.y + halfRange)
+            if (playerCenter.y >= center.y - halfRange
+                  && playerCenter.y <= center.y + halfRange)
             {
-                float dist = (aPlayerCenter - aCenter).sqrMagnitude;
-                if (dist < min)
+                float dist = (playerCenter - center).sqrMagnitude;
+                if (dist < closestDistance)
                 {
-                    aPlayer = aPlayerAux;
-                    min = dist;
+                    closestPlayer = player;
+                    closestDistance = dist;
                 }
             }
         }
         
-        return aPlayer;
+        return closestPlayer;
     }
     //-------------------------------------------------------------------------------------------
     protected override void OnBehaviour()

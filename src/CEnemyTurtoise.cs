@@ -96,8 +96,8 @@ public class CEnemyTurtoise : CEnemyWalker
                 return;
             }
 
-            CPlayer aPlayerInRange = GetInRange();
-            if (aPlayerInRange != null)
+            CPlayer playerInRange = GetInRange();
+            if (playerInRange != null)
             {
                 SetFireState(FireState.AIMING);
             }
@@ -162,30 +162,30 @@ public class CEnemyTurtoise : CEnemyWalker
     //-------------------------------------------------------------------------------------------
     private CPlayer GetInRange()
     {
-        CPlayer aPlayer = null;
-        float min = CMath.INFINITY;
+        CPlayer closestPlayer = null;
+        float closestDistance = CMath.INFINITY;
         float halfRange = _range * 0.5f;
 
         for (int i = 0; i < CGameManager.Inst.GetAmountOfPlayers(); i++)
         {
-            CPlayer aPlayerAux = CGameManager.Inst.GetPlayer(i);
-            Vector3 aPlayerCenter = aPlayerAux.GetCenter();
-            Vector3 aCenter = GetCenter();
+            CPlayer player = CGameManager.Inst.GetPlayer(i);
+            Vector3 playerCenter = player.GetCenter();
+            Vector3 center = GetCenter();
 
-            if (aPlayerCenter.y > aCenter.y + _aboveFactor
-            && aPlayerCenter.x >= aCenter.x - halfRange
-            && aPlayerCenter.x <= aCenter.x + halfRange)
+            if (playerCenter.y > center.y + _aboveFactor
+            && playerCenter.x >= center.x - halfRange
+            && playerCenter.x <= center.x + halfRange)
             {
-                float dist = (aPlayerCenter - aCenter).sqrMagnitude;
-                if (dist < min)
+                float dist = (playerCenter - center).sqrMagnitude;
+                if (dist < closestDistance)
                 {
-                    aPlayer = aPlayerAux;
-                    min = dist;
+                    closestPlayer = player;
+                    closestDistance = dist;
                 }
             }
         }
 
-        return aPlayer;
+        return closestPlayer;
     }
 
     //-------------------------------------------------------------------------------------------
