@@ -158,9 +158,9 @@ public class CEnemyWalker : CEnemy
         StopFX(ref _jumpSound);
         _collisionsLeft = null;
         _collisionsRight = null;
-        var _tCurrent = _animator.GetCurrentAnimatorStateInfo(0);
+        var tStateInfo = _animator.GetCurrentAnimatorStateInfo(0);
         // Siempre que no se haya volteado ya.
-        if (!_tCurrent.IsName(ANIM_TURN))
+        if (!tStateInfo.IsName(ANIM_TURN))
         {
             Turn(_direction);
         }
@@ -182,8 +182,8 @@ public class CEnemyWalker : CEnemy
             // The horizontal jump speed follows the current facing, so a walker that jumps at a
             // border leaves the ledge moving forwards.
             SetVelX(_jumpSpeedX * _direction);
-            Transform _tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-            _tFX.position = GetPos();
+            Transform tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+            tFX.position = GetPos();
 
             _jumpSound = CAudioManager.Inst.PlayRandomFX(_fxJump);
 
@@ -223,11 +223,11 @@ public class CEnemyWalker : CEnemy
         } // WALKING
         else if (_bState == BehaviourState.WALKING)
         {
-            float _tX = HorizontalMovement();
+            float tSpeed = HorizontalMovement();
             // When _enemyWalkSpeed is zero the velocity is zero, and the walker goes straight back
             // to IDLE.
-            SetVelX(_tX);
-            if (_tX == 0.0f)
+            SetVelX(tSpeed);
+            if (tSpeed == 0.0f)
             {
                 SetBehaviourState(BehaviourState.IDLE);
                 return;
@@ -283,14 +283,14 @@ public class CEnemyWalker : CEnemy
                 }
 
                 // Si es un char alíado lo atraviesa.
-                RaycastHit2D _tEnemyHit = Physics2D.Raycast(GetCenter(), Vector2.right, _collider.bounds.extents.x + 0.5f, _collidesWith);
+                RaycastHit2D tHit = Physics2D.Raycast(GetCenter(), Vector2.right, _collider.bounds.extents.x + 0.5f, _collidesWith);
                 // Comprobar siempre
-                if (_tEnemyHit.collider != null)
+                if (tHit.collider != null)
                 {
                     #region se atraviesa
-                    if (_tEnemyHit.collider.CompareTag(CTags.Enemy))
+                    if (tHit.collider.CompareTag(CTags.Enemy))
                     {
-                        if (_tEnemyHit.collider.GetComponent<CEnemy>().IsObstacle())
+                        if (tHit.collider.GetComponent<CEnemy>().IsObstacle())
                         {
                             SetBehaviourState(BehaviourState.TURNING);
                             return;
@@ -358,14 +358,14 @@ public class CEnemyWalker : CEnemy
                 }
 
                 // Si es un char alíado lo atraviesa.
-                RaycastHit2D _tEnemyHit = Physics2D.Raycast(GetCenter(), Vector2.left, _collider.bounds.extents.x + 0.5f, _collidesWith);
+                RaycastHit2D tHit = Physics2D.Raycast(GetCenter(), Vector2.left, _collider.bounds.extents.x + 0.5f, _collidesWith);
                 // Comprobar siempre
-                if (_tEnemyHit.collider != null)
+                if (tHit.collider != null)
                 {
                     #region se atraviesa
-                    if (_tEnemyHit.collider.CompareTag(CTags.Enemy))
+                    if (tHit.collider.CompareTag(CTags.Enemy))
                     {
-                        if (_tEnemyHit.collider.GetComponent<CEnemy>().IsObstacle())
+                        if (tHit.collider.GetComponent<CEnemy>().IsObstacle())
                         {
                             SetBehaviourState(BehaviourState.TURNING);
                             return;
@@ -398,8 +398,8 @@ public class CEnemyWalker : CEnemy
             if (_controller.isGrounded)
             {
                 // Efecto de aterrizaje.
-                Transform _tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                _tFX.position = GetPos();
+                Transform tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                tFX.position = GetPos();
 
                 CAudioManager.Inst.PlayFX(_fxLand);
 
@@ -425,8 +425,8 @@ public class CEnemyWalker : CEnemy
             if (GetVelY() < 0.0f && _controller.isGrounded)
             {
                 // Efecto de aterrizaje.
-                Transform _tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                _tFX.position = GetPos();
+                Transform tFX = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                tFX.position = GetPos();
 
                 CAudioManager.Inst.PlayFX(_fxLand);
                 
@@ -539,17 +539,17 @@ public class CEnemyWalker : CEnemy
 	{
         // The speed's sign decides _direction. A negative _enemyWalkSpeed reverses the facing
         // every time this runs, and a speed of zero leaves it unchanged.
-        float _tMax = _direction * _enemyWalkSpeed;
-        if (_tMax < 0)
+        float tSpeed = _direction * _enemyWalkSpeed;
+        if (tSpeed < 0)
         {
             _direction = -1;
         }
-        else if (_tMax > 0)
+        else if (tSpeed > 0)
         {
             _direction = 1;
         }
 
-        return _tMax;
+        return tSpeed;
 	}
 
     #region turning
@@ -583,14 +583,14 @@ public class CEnemyWalker : CEnemy
     /// <summary>
     /// Reacciones al recibir un golpe cuerpo a cuerpo.
     /// </summary>
-    public override void MeleeHit(CGameObject aPlayer)
+    public override void MeleeHit(CGameObject aObject)
     {
         if (_bState == BehaviourState.TURNING)
         {
             TurnExit();
         }
         
-        base.MeleeHit(aPlayer);
+        base.MeleeHit(aObject);
     }
 
     /// <summary>
