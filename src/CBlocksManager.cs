@@ -85,18 +85,18 @@ public class CBlocksManager : MonoBehaviour
         for (int i = 0; i < _totalBlocks; i++)
         {
             // Creando un bloque ubicado en (0,0,0).
-            GameObject _block = (GameObject)Instantiate(_blockAsset, Vector3.zero, Quaternion.identity);
+            GameObject block = (GameObject)Instantiate(_blockAsset, Vector3.zero, Quaternion.identity);
             // Estableciendo su padre.
-            _block.transform.SetParent(gameObject.transform);
+            block.transform.SetParent(gameObject.transform);
             // Añadiéndolo a la lista.
-            _blockList.Add(_block.transform);
+            _blockList.Add(block.transform);
             // Asignando tamaño del bloque.
-            Vector2 _aux = _blockList[i].GetComponent<SpriteRenderer>().sprite.rect.size;
-            Vector2 _blockSize = _aux / _blockList[i].GetComponent<SpriteRenderer>().sprite.pixelsPerUnit;
+            Vector2 spriteSize = _blockList[i].GetComponent<SpriteRenderer>().sprite.rect.size;
+            Vector2 blockSize = spriteSize / _blockList[i].GetComponent<SpriteRenderer>().sprite.pixelsPerUnit;
             // The width is the last block's sprite size in world units times its scale. Every
             // block is assumed to share it, because the wrap step moves blocks by _blocksSize *
             // count.
-            _blocksSize = _blockSize.x * _blockList[i].localScale.x;
+            _blocksSize = blockSize.x * _blockList[i].localScale.x;
             // Estableciendo posición.
             _blockList[i].position = border + Vector3.right * _blocksSize * i;
         }
@@ -135,15 +135,15 @@ public class CBlocksManager : MonoBehaviour
     {
         // _moveRightOrLeft has to match the sign of _moveSpeed; otherwise the wrap check is made
         // on the wrong edge and blocks never get recycled.
-        float borderLeft = _camera.ScreenToWorldPoint(new Vector3(Screen.width, 0)).x + _createMargin;
-        Transform _lastBlock = _blockList[_lastBlockIndex];
-        float blockLeft = _lastBlock.position.x - _blocksSize / 2;
+        float borderRight = _camera.ScreenToWorldPoint(new Vector3(Screen.width, 0)).x + _createMargin;
+        Transform lastBlock = _blockList[_lastBlockIndex];
+        float blockLeft = lastBlock.position.x - _blocksSize / 2;
 
-        if (blockLeft > borderLeft)
+        if (blockLeft > borderRight)
         {
             // Shifting a block back by the total width of the strip puts it just in front of the
             // first one. With 5 blocks of width 2, that is 10 units.
-            _lastBlock.position = new Vector3(_lastBlock.position.x - _blocksSize * _blockList.Count, _lastBlock.position.y, _lastBlock.position.z);
+            lastBlock.position = new Vector3(lastBlock.position.x - _blocksSize * _blockList.Count, lastBlock.position.y, lastBlock.position.z);
             if (_lastBlockIndex - 1 < 0)
             {
                 // The index wraps around, so the block to the left of the one just moved becomes
@@ -163,15 +163,15 @@ public class CBlocksManager : MonoBehaviour
     /// </summary>
     private void CheckBlockMoveToLeft()
     {
-        float borderRight = _camera.ScreenToWorldPoint(new Vector3(0, 0)).x - _createMargin;
-        Transform _firstBlock = _blockList[_firstBlockIndex];
-        float blockRight = _firstBlock.position.x + _blocksSize / 2;
+        float borderLeft = _camera.ScreenToWorldPoint(new Vector3(0, 0)).x - _createMargin;
+        Transform firstBlock = _blockList[_firstBlockIndex];
+        float blockRight = firstBlock.position.x + _blocksSize / 2;
 
-        if (blockRight < borderRight)
+        if (blockRight < borderLeft)
         {
             // Sending the first block forward by the total width of the strip puts it after the
             // last one, and then the index moves on in a circle.
-            _firstBlock.position = new Vector3(_firstBlock.position.x + _blocksSize * _blockList.Count, _firstBlock.position.y, _firstBlock.position.z);
+            firstBlock.position = new Vector3(firstBlock.position.x + _blocksSize * _blockList.Count, firstBlock.position.y, firstBlock.position.z);
 
             if (_firstBlockIndex + 1 == _blockList.Count)
             {
