@@ -145,8 +145,8 @@ public class CPlayerSimple : CCharacterGameObject2D {
 
             _animator.SetTrigger(ANIM_VAR_JUMP);
 
-            Transform obj = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-            obj.position = this.GetPos();
+            Transform fx = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+            fx.position = this.GetPos();
 
             CAudioManager.Inst.PlayRandomFX(_jumpSounds, false , new Vector3());
             
@@ -227,8 +227,8 @@ public class CPlayerSimple : CCharacterGameObject2D {
             //Indication of impact with a platform
             else if(GetVelY() < 0f && _controller.isGrounded)
             {
-                Transform obj = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                obj.position = this.GetPos();
+                Transform fx = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                fx.position = this.GetPos();
 
                 CAudioManager.Inst.PlayFX(_fallSound, false, new Vector3());
 
@@ -252,14 +252,14 @@ public class CPlayerSimple : CCharacterGameObject2D {
                 if(GetVelX() != 0){
                     SetState(State.WALKING);
                     
-                    Transform obj = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                    obj.position = this.GetPos();
+                    Transform fx = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                    fx.position = this.GetPos();
 
                 }else{
                     SetState(State.IDLE);
 
-                    Transform obj = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                    obj.position = this.GetPos();
+                    Transform fx = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                    fx.position = this.GetPos();
                 }
                 return;
             }
@@ -270,8 +270,8 @@ public class CPlayerSimple : CCharacterGameObject2D {
                 SetAccelY(-CGlobalValues.Gravity);
             }else{
                 SetAccelY(0);
-                Transform obj = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
-                obj.position = this.GetPos();
+                Transform fx = CFX_SpawnSystem.GetNextObject(_parJump, true).transform;
+                fx.position = this.GetPos();
             }
 
         }else if(_state == State.TAUNT)
