@@ -61,7 +61,7 @@ public class CExplosiveItem : CSpecialItem
         // Every collider in the mask within the radius is hit once, whatever its distance.
         Collider2D[] list = Physics2D.OverlapCircleAll(GetCenter(), _explodingRadious, _hitMask);
 
-        int c = 0;
+        int playersHit = 0;
 
         for (int i = 0; i < list.Length; i++)
         {
@@ -69,13 +69,13 @@ public class CExplosiveItem : CSpecialItem
 
             if (Collide(col))
             {
-                c++;
+                playersHit++;
             }
         }
 
         // Hitting three or more players in one blast unlocks the achievement; glass walls do not
         // count.
-        if (c >= 3)
+        if (playersHit >= 3)
         {
             CAchievements.Inst.UnlockAchievement(4, null);
         }
