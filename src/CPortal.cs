@@ -19,8 +19,8 @@ public class CPortal : CGameObject
 
 	void OnTriggerEnter2D(Collider2D aCol)
 	{
-        CGameObject obj = GetObject(aCol);
-		if (obj != null)
+        CGameObject traveller = GetObject(aCol);
+		if (traveller != null)
 		{
 			// The token marks an object that has just arrived, so the destination portal does not
 			// bounce it straight back.
@@ -33,10 +33,10 @@ public class CPortal : CGameObject
 
 			if (token.CanTeleport)
 			{
-				obj.SetPos(_node.Next.GetPos());
+				traveller.SetPos(_node.Next.GetPos());
 				// The velocity is rotated by the difference between the two portals' rotations, so
 				// direction relative to the portal is kept.
-				obj.SetVel(Quaternion.Inverse(GetRotation()) * _node.Next.GetRotation() * obj.GetVel());
+				traveller.SetVel(Quaternion.Inverse(GetRotation()) * _node.Next.GetRotation() * traveller.GetVel());
 
 				token.CanTeleport = false;
 			}
