@@ -28,11 +28,11 @@ public class CSpecialItem : CThrownItem
         // Registered with the game manager's purge list.
         CGameManager.Inst.AddObjectToPurge(_trailParticles.gameObject);
 
-        CParticleTinter col = _trailParticles.GetComponent<CParticleTinter>();
+        CParticleTinter tint = _trailParticles.GetComponent<CParticleTinter>();
 
-        if (col != null)
+        if (tint != null)
         {
-            col.TintParticle(aColor);
+            tint.TintParticle(aColor);
         }
 
 
