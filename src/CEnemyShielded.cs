@@ -70,14 +70,14 @@ public class CEnemyShielded : CEnemyWalker
                 {
                     _animator.SetTrigger(TRIGGER_PROTECT);
 
-                    Transform aVfx = CFX_SpawnSystem.GetNextObject(_parMeleeHitWeak, true).transform;
-                    CPlayer aPlayer = aObject.GetComponent<CPlayer>();
-                    aVfx.position = aPlayer.GetCenter();
+                    Transform vfx = CFX_SpawnSystem.GetNextObject(_parMeleeHitWeak, true).transform;
+                    CPlayer player = aObject.GetComponent<CPlayer>();
+                    vfx.position = player.GetCenter();
                     CAudioManager.Inst.PlayFX(_fxMeleeShield);
 
                     StartMeleeShieldCooldown(_meleeShieldCooldown);
                     EndTurn();
-                    aPlayer.MeleeEnemyHit(this);
+                    player.MeleeEnemyHit(this);
                 }
                 // Frontal melee never reaches base.MeleeHit, even during the cooldown.
                 return;
