@@ -24,35 +24,35 @@ public class CAsignRandomFlags : MonoBehaviour{
 		
 		int randomValue = 0;
 
-		bool _loop;
+		bool loop;
 		
-		List<int> _occupied = new List<int> ();
+		List<int> occupied = new List<int> ();
 		
 		for(int i = 0; i< pPlayers.Length; i++)
 		{
-			_loop = true;
-			while(_loop)
+			loop = true;
+			while(loop)
 			{
 				// The upper bound is exclusive, so this draws 0 to Length-1 and redraws while the
 				// value is already taken.
 				randomValue = Random.Range(0, _flags.Length);
-				if(_occupied.Count == 0)
+				if(occupied.Count == 0)
 				{
-					_loop = false;
+					loop = false;
 				}
                 else
                 {
-					_loop = false;
-					for(int j = 0; j< _occupied.Count; j++)
+					loop = false;
+					for(int j = 0; j< occupied.Count; j++)
 					{
-						if(randomValue == _occupied[j])
+						if(randomValue == occupied[j])
 						{
-							_loop = true;
+							loop = true;
 						}
 					}
 				}
 			}
-			_occupied.Add(randomValue);
+			occupied.Add(randomValue);
 			_flags[randomValue].SetActive(true);
 			_banners[randomValue].GetComponent<SpriteRenderer>().color = pPlayers[i].GetColor();
 			_icons[randomValue].sprite = pPlayers[i].GetCharacter().portrait;
