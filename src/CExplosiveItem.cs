@@ -77,7 +77,7 @@ public class CExplosiveItem : CSpecialItem
         // count.
         if (playersHit >= 3)
         {
-            CAchievements.Inst.UnlockAchievement(4, null);
+            CAchievements.Inst.UnlockAchievement((int)CGameConstants.Achievement.BIG_BANG, null);
         }
 
         ResetSpeed();
