@@ -416,8 +416,8 @@ public class CThrownItem : CCharacterGameObject2D {
 		// The probe box spans both previous and current position plus the bound, so a fast item
 		// cannot skip a thin collider between frames. The contact used is the box centre.
 		Vector3 tDisplacement = GetPos() - GetPrevPos();
-		float tMag = tDisplacement.sqrMagnitude;
-		if(tMag > 0)
+		float tSqrMag = tDisplacement.sqrMagnitude;
+		if(tSqrMag > 0)
 		{
 			Vector3 tMin;
 			Vector3 tMax;
@@ -746,9 +746,9 @@ public class CThrownItem : CCharacterGameObject2D {
 		return GetPos() + _center;
 	}
 
-	public void SlerpTo(Vector3 aDestiny, float aPower)
+	public void SlerpTo(Vector3 aDestination, float aPower)
 	{
-		SetPos(Vector3.Slerp(GetPos(), aDestiny - _center, aPower));
+		SetPos(Vector3.Slerp(GetPos(), aDestination - _center, aPower));
 	}
 
 	public virtual void Reflect(float aSpeedIncrease, CPlayer aPlayer)
