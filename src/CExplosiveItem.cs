@@ -53,9 +53,9 @@ public class CExplosiveItem : CSpecialItem
     {
         CCamera.Inst.Shake(CGlobalValues.ItemExplosionShake);
 
-        GameObject obj = CFX_SpawnSystem.GetNextObject(_explosionParticles, GetCenter());
+        GameObject fx = CFX_SpawnSystem.GetNextObject(_explosionParticles, GetCenter());
 
-        ParticleSystem par = obj.GetComponent<ParticleSystem>();
+        ParticleSystem par = fx.GetComponent<ParticleSystem>();
 
         par.Play();
         // Every collider in the mask within the radius is hit once, whatever its distance.
