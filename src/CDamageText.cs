@@ -49,10 +49,10 @@ public class CDamageText : CText{
 
         // Converts a 0..1 viewport point to canvas units centred on the middle, e.g. on a
         // 1920-wide canvas viewport x 0.75 gives 1440 - 960 = 480.
-        Vector2 pivot = new Vector2(
+        Vector2 canvasPos = new Vector2(
             viewport.x * CGameCanvas.Inst.GetRectTransform().sizeDelta.x - CGameCanvas.Inst.GetRectTransform().sizeDelta.x * 0.5f,
             viewport.y * CGameCanvas.Inst.GetRectTransform().sizeDelta.y - CGameCanvas.Inst.GetRectTransform().sizeDelta.y * 0.5f);
-        _transform.anchoredPosition = pivot;
+        _transform.anchoredPosition = canvasPos;
     }
 
     public override void SetParent(Transform aParent)
