@@ -140,10 +140,10 @@ public class CEnemyTurret : CEnemy
                 return;
             }
 
-            CPlayer aPlayerInRange = GetInRange();
-            if (aPlayerInRange != null)
+            CPlayer playerInRange = GetInRange();
+            if (playerInRange != null)
             {
-                _target = aPlayerInRange;
+                _target = playerInRange;
                 SetBState(BehaviourState.AIMING);
                 return;
             }
@@ -279,8 +279,8 @@ public class CEnemyTurret : CEnemy
         // Any non-null collision in the batch counts as touching the top.
         for(int i = 0; i < aCollisions.Length; i++)
         {
-            CCollision2D aCollision = aCollisions[i];
-            if(!aCollision.NULL)
+            CCollision2D col = aCollisions[i];
+            if(!col.NULL)
             {
                 _collidesTop = true;
             }
@@ -306,27 +306,27 @@ public class CEnemyTurret : CEnemy
         // Three upward rays (centre, left edge, right edge), each just past half the height,
         // detect contact with the floor layer above.
         RaycastHit2D hit = Physics2D.Raycast(GetCenter(), Vector2.up, _collider.bounds.extents.y + 0.01f, _floorLayer);
-        bool aHitFloor = hit.collider != null;
+        bool touchesCeiling = hit.collider != null;
 
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() - Vector2.right * _collider.bounds.extents.x, 
                 Vector2.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                aHitFloor = true;
+                touchesCeiling = true;
             }
         }
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             hit = Physics2D.Raycast((Vector2)GetCenter() + Vector2.right * _collider.bounds.extents.x, 
                 Vector2.up, 0.01f + _collider.bounds.extents.y, _floorLayer);
             if (hit.collider != null)
             {
-                aHitFloor = true;
+                touchesCeiling = true;
             }
         }
-        if (!aHitFloor)
+        if (!touchesCeiling)
         {
             // Three downward rays of length _minDistanceToFloor; any hit means the turret is too
             // close.
@@ -367,29 +367,29 @@ public class CEnemyTurret : CEnemy
     //-------------------------------------------------------------------------------------------
     private CPlayer GetInRange()
     {
-        CPlayer aPlayer = null;
-        float min = CMath.INFINITY;
+        CPlayer closestPlayer = null;
+        float closestDistance = CMath.INFINITY;
         float halfRange = _range * 0.5f;
 
         for (int i = 0; i < CGameManager.Inst.GetAmountOfPlayers(); i++)
         {
-            CPlayer aPlayerAux = CGameManager.Inst.GetPlayer(i);
-            Vector3 aPlayerCenter = aPlayerAux.GetCenter();
-            Vector3 aCenter = GetCenter();
+            CPlayer player = CGameManager.Inst.GetPlayer(i);
+            Vector3 playerCenter = player.GetCenter();
+            Vector3 center = GetCenter();
 
-            if (aPlayerCenter.y >= aCenter.y - halfRange
-                  && aPlayerCenter.y <= aCenter.y + halfRange)
+            if (playerCenter.y >= center.y - halfRange
+                  && playerCenter.y <= center.y + halfRange)
             {
-                float dist = (aPlayerCenter - aCenter).sqrMagnitude;
-                if (dist < min)
+                float dist = (playerCenter - center).sqrMagnitude;
+                if (dist < closestDistance)
                 {
-                    aPlayer = aPlayerAux;
-                    min = dist;
+                    closestPlayer = player;
+                    closestDistance = dist;
                 }
             }
         }
         
-        return aPlayer;
+        return closestPlayer;
     }
     //-------------------------------------------------------------------------------------------
     protected override void OnBehaviour()

@@ -53,15 +53,15 @@ public class CExplosiveItem : CSpecialItem
     {
         CCamera.Inst.Shake(CGlobalValues.ItemExplosionShake);
 
-        GameObject obj = CFX_SpawnSystem.GetNextObject(_explosionParticles, GetCenter());
+        GameObject fx = CFX_SpawnSystem.GetNextObject(_explosionParticles, GetCenter());
 
-        ParticleSystem par = obj.GetComponent<ParticleSystem>();
+        ParticleSystem par = fx.GetComponent<ParticleSystem>();
 
         par.Play();
         // Every collider in the mask within the radius is hit once, whatever its distance.
         Collider2D[] list = Physics2D.OverlapCircleAll(GetCenter(), _explodingRadious, _hitMask);
 
-        int c = 0;
+        int playersHit = 0;
 
         for (int i = 0; i < list.Length; i++)
         {
@@ -69,15 +69,15 @@ public class CExplosiveItem : CSpecialItem
 
             if (Collide(col))
             {
-                c++;
+                playersHit++;
             }
         }
 
         // Hitting three or more players in one blast unlocks the achievement; glass walls do not
         // count.
-        if (c >= 3)
+        if (playersHit >= 3)
         {
-            CAchievements.Inst.UnlockAchievement(4, null);
+            CAchievements.Inst.UnlockAchievement((int)CGameConstants.Achievement.BIG_BANG, null);
         }
 
         ResetSpeed();
