@@ -33,34 +33,34 @@ public class CArcadeManager : CGameManager{
     {
 		// Existing match data is reused, but every rule below is overwritten with the arcade
 		// defaults.
-		MatchData _dummyMatch = CGlobalValues.Inst.GetMatchData ();
+		MatchData lMatch = CGlobalValues.Inst.GetMatchData ();
 		CMode arcadeMode = CGlobalValues.ArcadeMode;
-		if(_dummyMatch == null)
+		if(lMatch == null)
         {
-			_dummyMatch = new MatchData ();
+			lMatch = new MatchData ();
 		}
-		_dummyMatch.lives = arcadeMode.defaultLives;
+		lMatch.lives = arcadeMode.defaultLives;
 		_currentLives = arcadeMode.defaultLives;		
-		_dummyMatch.useLives = arcadeMode.useLives;
+		lMatch.useLives = arcadeMode.useLives;
 
-		_dummyMatch.useTime = arcadeMode.useTime;
-		_dummyMatch.time = arcadeMode.defaultTime;
+		lMatch.useTime = arcadeMode.useTime;
+		lMatch.time = arcadeMode.defaultTime;
 
-		_dummyMatch.wins = arcadeMode.defaultWins;
+		lMatch.wins = arcadeMode.defaultWins;
 
-		_dummyMatch.suddenDeath = arcadeMode.suddenDeath;
+		lMatch.suddenDeath = arcadeMode.suddenDeath;
 
-		_dummyMatch.timeActivatedSuddenDeath = arcadeMode.timeActivatedSuddenDeath;
-		_dummyMatch.timeToSuddenDeath = arcadeMode.timeToSuddenDeath;
+		lMatch.timeActivatedSuddenDeath = arcadeMode.timeActivatedSuddenDeath;
+		lMatch.timeToSuddenDeath = arcadeMode.timeToSuddenDeath;
 
-        _dummyMatch.special = arcadeMode.special;
+        lMatch.special = arcadeMode.special;
 
         // All players go on a single team, so victory and placing are shared.
-        _dummyMatch.team = MatchData.TeamType.TEAM;
-        _dummyMatch.numberOfTeams = 1;
-        CGlobalValues.GetTeamColors(out _dummyMatch.teamColors);
+        lMatch.team = MatchData.TeamType.TEAM;
+        lMatch.numberOfTeams = 1;
+        CGlobalValues.GetTeamColors(out lMatch.teamColors);
 
-		CGlobalValues.Inst.SetMatchData (_dummyMatch);
+		CGlobalValues.Inst.SetMatchData (lMatch);
         
        
         CGlobalValues.ArcadeModeOn = true;
@@ -80,12 +80,12 @@ public class CArcadeManager : CGameManager{
                 lPlayerAssignment.team = 0;
                 // teamColors is indexed by player index, so it needs at least _amountOfPlayers
                 // entries.
-                lPlayerAssignment.color = _dummyMatch.teamColors[i];
+                lPlayerAssignment.color = lMatch.teamColors[i];
                 lPlayerAssignment.scheme = CControllerScheme.DefaultController;
                 lPlayerAssigns[i] = lPlayerAssignment;
             }
             CGlobalValues.Inst.SetPlayers(lPlayerAssigns);
-            _dummyMatch.extraRules = CGlobalValues.DefaultExtraRules.Copy();
+            lMatch.extraRules = CGlobalValues.DefaultExtraRules.Copy();
         }
       
 		
@@ -178,8 +178,8 @@ public class CArcadeManager : CGameManager{
                 // have an entry for this level.
                 if (CGlobalValues.currentArcadeLevel >= 0)
                 {
-                    CProgress.Challenge _challenge= CGlobalValues.ArcadeChallenges[CGlobalValues.currentArcadeLevel];
-                    if (_challenge == CProgress.Challenge.NO_DEATHS)
+                    CProgress.Challenge lChallenge= CGlobalValues.ArcadeChallenges[CGlobalValues.currentArcadeLevel];
+                    if (lChallenge == CProgress.Challenge.NO_DEATHS)
                     {
                         // _noDeath is cleared by any KillPlayer during the match.
                         if (_noDeath)
@@ -320,20 +320,20 @@ public class CArcadeManager : CGameManager{
             Vector3 lExtents = lPosTopRight - lCenter;
 
 
-            Vector3 lRalativVertCenter = lCenter - new Vector3(lExtents.x, 0);
-            lRalativVertCenter += new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceTop));
-            Vector3 lRalativHorCCenter = lCenter + new Vector3(lExtents.x, 0);
-            lRalativHorCCenter += new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceTop));
+            Vector3 lTopLineLeft = lCenter - new Vector3(lExtents.x, 0);
+            lTopLineLeft += new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceTop));
+            Vector3 lTopLineRight = lCenter + new Vector3(lExtents.x, 0);
+            lTopLineRight += new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceTop));
 
 
-            Vector3 lRalativVertCenter2 = lCenter - new Vector3(lExtents.x, 0);
-            lRalativVertCenter2 -= new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceBottom));
-            Vector3 lRalativHorCCenter2 = lCenter + new Vector3(lExtents.x, 0);
-            lRalativHorCCenter2 -= new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceBottom));
+            Vector3 lBottomLineLeft = lCenter - new Vector3(lExtents.x, 0);
+            lBottomLineLeft -= new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceBottom));
+            Vector3 lBottomLineRight = lCenter + new Vector3(lExtents.x, 0);
+            lBottomLineRight -= new Vector3(0, (lExtents.y - CGlobalValues.SpawnDistanceBottom));
 
 
-            Debug.DrawLine(lRalativVertCenter, lRalativHorCCenter, Color.cyan);
-            Debug.DrawLine(lRalativVertCenter2, lRalativHorCCenter2, Color.cyan);
+            Debug.DrawLine(lTopLineLeft, lTopLineRight, Color.cyan);
+            Debug.DrawLine(lBottomLineLeft, lBottomLineRight, Color.cyan);
         }
     }
 
