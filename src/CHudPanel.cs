@@ -83,9 +83,9 @@ public class CHudPanel : CMenu {
 			Transform hudT = CGameCanvas.Inst.GetHudTransform();
 			_texts = new CDamageText[CGlobalValues.MaxPlayers];
 			for (int i = 0; i < CGlobalValues.MaxPlayers; i++) {
-				CDamageText info = Instantiate(_damageTextPref).GetComponent<CDamageText>();
-				_texts[i] = info;
-				info.SetParent(hudT);
+				CDamageText damageText = Instantiate(_damageTextPref).GetComponent<CDamageText>();
+				_texts[i] = damageText;
+				damageText.SetParent(hudT);
 			}
 		}
 		int players = CGameManager.Inst.GetAmountOfPlayers();
@@ -98,10 +98,10 @@ public class CHudPanel : CMenu {
 		}
 
 		for (int i = 0; i < CGlobalValues.extrarulesData.Count; i++) {
-			CExtraRuleDescription aux = CGlobalValues.extrarulesData[i];
-			if (CGameManager.Inst.GetRule(aux.rule)) {
+			CExtraRuleDescription ruleData = CGlobalValues.extrarulesData[i];
+			if (CGameManager.Inst.GetRule(ruleData.rule)) {
 				Image img = Instantiate(_extrRulePrefab).GetComponent<Image>();
-				img.sprite = aux.icon;
+				img.sprite = ruleData.icon;
 				img.transform.SetParent(_extraRulesContainer);
 				img.transform.localScale = Vector3.one;
 			}
@@ -116,9 +116,9 @@ public class CHudPanel : CMenu {
 		// Only the head of the queue is on screen. When it finishes it is retired and the next one
 		// is sent, so kills play back in order.
 		if (_messages.Count > 0) {
-			CKillMessage aux = _messages[0];
-			if (aux.IsDone()) {
-				aux.SetDead(true);
+			CKillMessage message = _messages[0];
+			if (message.IsDone()) {
+				message.SetDead(true);
 				_messages.RemoveAt(0);
 				if (_messages.Count > 0) {
 					_messages[0].Send(_messageStartPoint.position, CGameCanvas.Inst.GetCamera());

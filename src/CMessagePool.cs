@@ -43,9 +43,9 @@ public class CMessagePool : MonoBehaviour {
     {
 		for (int i = _active.Count - 1; i >= 0; i--)		// iterate backwards because of array resizing
         {
-			CKillMessage obj = _active[i];
-		    obj.APIUpdate();
-		    if (obj.IsDead())
+			CKillMessage message = _active[i];
+		    message.APIUpdate();
+		    if (message.IsDead())
 		    {
 		        // Dead messages are moved back to the available list but stay active in the scene;
 		        // Get activates them again.
@@ -57,10 +57,10 @@ public class CMessagePool : MonoBehaviour {
     void Preload (int aAmount) {
 		for (int i = 0; i < aAmount; i++)
         {
-			CKillMessage obj = Instantiate(_killMessagePref).GetComponent<CKillMessage>();    // create new object and add it to the pool
-			_objects.Add(obj);
-			_available.Add(obj);
-			obj.gameObject.SetActive(false);
+			CKillMessage message = Instantiate(_killMessagePref).GetComponent<CKillMessage>();    // create new object and add it to the pool
+			_objects.Add(message);
+			_available.Add(message);
+			message.gameObject.SetActive(false);
 		}
 	}
 	
@@ -79,15 +79,15 @@ public class CMessagePool : MonoBehaviour {
             Preload(_increment);
 		}
 		
-        CKillMessage obj = _available[0];									// pull the first available object
+        CKillMessage message = _available[0];									// pull the first available object
 		_available.RemoveAt(0);									// remove it from the available pool
-		_active.Add(obj);											// add to the active list
-		obj.gameObject.SetActive(true);
+		_active.Add(message);											// add to the active list
+		message.gameObject.SetActive(true);
 	    // Clears the dead flag left from the previous use so the message is not returned to the
 	    // pool on the next update.
-	    obj.SetDead(false);
-        obj.PutOnTop();
-		return obj;												// send the object back to the function that called this function
+	    message.SetDead(false);
+        message.PutOnTop();
+		return message;												// send the object back to the function that called this function
 	}
 
     /// <summary>
@@ -97,8 +97,8 @@ public class CMessagePool : MonoBehaviour {
     {
         for (int i = _active.Count - 1; i >= 0; i--)                 // iterate backwards because of array resizing
         {
-            CKillMessage obj = _active[i];
-            obj.Hide();
+            CKillMessage message = _active[i];
+            message.Hide();
             Deactivate(i);
         }
     }
