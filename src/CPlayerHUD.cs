@@ -32,7 +32,7 @@ public class CPlayerHUD : CGUIObject{
     State _state;
 
     Color _lowDamageColor = Color.green;
-    Color _highgDamageColor = Color.red;
+    Color _highDamageColor = Color.red;
     
 
 
@@ -69,7 +69,7 @@ public class CPlayerHUD : CGUIObject{
         _playerNum = aPlayer;
         Debug.Log("Player: " + (_playerNum + 1));
         _lowDamageColor = aLowColor;
-        _highgDamageColor = aHighColor;
+        _highDamageColor = aHighColor;
         _playerNumber.SetText((_playerNum + 1).ToString());
     }
 
@@ -99,7 +99,7 @@ public class CPlayerHUD : CGUIObject{
             float damage = _player.GetDamage();
             // Damage is used directly as the blend factor, so the tint reaches the high colour at
             // 1 and holds there above it.
-            _damagePanel.SetColor(Color.Lerp(_lowDamageColor, _highgDamageColor, damage));
+            _damagePanel.SetColor(Color.Lerp(_lowDamageColor, _highDamageColor, damage));
 
             if (_player.IsDead())
             {
