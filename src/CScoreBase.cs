@@ -46,7 +46,7 @@ public class CScoreBase : CMenu {
         if( _portraits == null ) {
             _portraits = new List<GameObject>();
         }
-        GameObject portraitObject = Instantiate( _portraitPref ) as GameObject;
+        GameObject portraitObject = Instantiate( _portraitPref );
         CPortrait portrait = portraitObject.GetComponent<CPortrait>();
         portrait.SetPortrait( aSprite );
         portrait.SetColor( _color );
