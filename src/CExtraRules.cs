@@ -33,8 +33,7 @@ public class RulesDict
         else
         {
             // Clears only aKey's bits, e.g. a mask of 0b101 cleared with 0b001 leaves 0b100.
-            CExtraRules.Rules invMask = ~aKey;
-            rulesMask &= invMask;
+            rulesMask &= ~aKey;
         }
     }
 }

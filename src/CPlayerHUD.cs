@@ -50,8 +50,7 @@ public class CPlayerHUD : CGUIObject{
         // The player number must have been set through SetPlayer before init, because it selects
         // the player and the event subscriptions.
         _player = CGameManager.Inst.GetPlayer(_playerNum);
-        Color color = _player.GetColor();
-        SetColor(color);
+        SetColor(_player.GetColor());
         CGameManager.Inst.RegisterDamageEvent(_playerNum, OnDamage);
         CGameManager.Inst.RegisterDeathEvent(_playerNum, OnDeath);
 

@@ -59,15 +59,13 @@ public class CPlayerShieldUI : CGUIObject {
         }
         else if (_state == State.SHOWN)
         {
-            Vector3 point = _player.GetShieldPos();
-            Vector2 viewport = _camera.WorldToViewportPoint(point);
+            Vector2 viewport = _camera.WorldToViewportPoint(_player.GetShieldPos());
 
             // Same centre-relative viewport-to-canvas conversion as the damage text, so this
             // object also needs centre anchors.
-            Vector2 pivot = new Vector2(
+            _transform.anchoredPosition = new Vector2(
                 viewport.x * CGameCanvas.Inst.GetRectTransform().sizeDelta.x - CGameCanvas.Inst.GetRectTransform().sizeDelta.x * 0.5f,
                 viewport.y * CGameCanvas.Inst.GetRectTransform().sizeDelta.y - CGameCanvas.Inst.GetRectTransform().sizeDelta.y * 0.5f);
-            _transform.anchoredPosition = pivot;
 
             float cooldown = _player.GetShieldCooldown();
             // A cooldown of 1 or more counts as finished and hides the bar.

@@ -65,8 +65,7 @@ public class CPlayersManager
             CObjectsPool.StopAll();
 
             // Needs SetTransform first; every particle system under that transform is destroyed.
-            ParticleSystem[] particles = _transform.GetComponentsInChildren<ParticleSystem>();
-            foreach (ParticleSystem p in particles)
+            foreach (ParticleSystem p in _transform.GetComponentsInChildren<ParticleSystem>())
             {
                 if (p != null)
                     GameObject.Destroy(p.gameObject);
