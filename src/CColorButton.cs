@@ -47,11 +47,11 @@ public class CColorButton : CGUIObject
         var aLength = CGlobalValues.OptionalColors.Length;
         for (int i = 0; i < aLength; i++)
         {
-            var a = Instantiate(_colorElement).GetComponent<CColorElement>();
-            a.SetColor(CGlobalValues.OptionalColors[i]);
-            a.transform.SetParent(_colorContainer);
-            a.transform.localScale = Vector3.one;
-            _buttons[i] = a;
+            var aElement = Instantiate(_colorElement).GetComponent<CColorElement>();
+            aElement.SetColor(CGlobalValues.OptionalColors[i]);
+            aElement.transform.SetParent(_colorContainer);
+            aElement.transform.localScale = Vector3.one;
+            _buttons[i] = aElement;
         }
         var aConstraint = _colorGrid.constraintCount;
         // Rounded up, so a partial last row counts as a row.
