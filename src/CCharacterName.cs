@@ -343,10 +343,10 @@ public class CCharacterName : CGUIObject
             }
             else if (_state == State.READY_TRANSITION)
             {
-                var aInfo = _readyTransition.GetCurrentAnimatorStateInfo(0);
+                var stateInfo = _readyTransition.GetCurrentAnimatorStateInfo(0);
                 // The slot stays in READY_TRANSITION until the ready animation on layer 0 finishes
                 // once (normalizedTime reaches 1).
-                if (aInfo.normalizedTime >= 1)
+                if (stateInfo.normalizedTime >= 1)
                 {
                     SetState(State.READY);
                     return;
@@ -484,7 +484,7 @@ public class CCharacterName : CGUIObject
         // WAITING or DISABLED.
         if (_state != State.READY_TRANSITION)
         {
-            bool aActive = _portrait.gameObject.activeSelf;
+            bool wasActive = _portrait.gameObject.activeSelf;
             _portrait.gameObject.SetActive(false);
             if (CCharacterSelect.Inst.CharAvailable(_charNum))
             {
@@ -495,13 +495,13 @@ public class CCharacterName : CGUIObject
             }
             else
             {
-                var _col = Color.white;
-                _col.a = _disabledOpacity;
-                _portrait.material.color = _col;
+                var color = Color.white;
+                color.a = _disabledOpacity;
+                _portrait.material.color = color;
                 _portrait.material.SetFloat(PARAM_VALUE, 1);
                 _readyTransition.Play(ANIM_DISABLED);
             }
-            _portrait.gameObject.SetActive(aActive);
+            _portrait.gameObject.SetActive(wasActive);
         }
     }
 
