@@ -144,8 +144,7 @@ public class CCharacterName : CGUIObject
         _readyTransition = _readyTransitionObj.GetComponent<Animator>();
         // The material is cloned because CheckAvailable changes its colour and effect value, and a
         // shared material would grey out every slot at once.
-        var a = Instantiate(_portrait.material);
-        _portrait.material = a;
+        _portrait.material = Instantiate(_portrait.material);
 
         // Each slot renders its character through its own copy of the render texture, since a
         // shared one would show the same image in all slots.
@@ -488,8 +487,7 @@ public class CCharacterName : CGUIObject
             _portrait.gameObject.SetActive(false);
             if (CCharacterSelect.Inst.CharAvailable(_charNum))
             {
-                var _col = Color.white;
-                _portrait.material.color = _col;
+                _portrait.material.color = Color.white;
                 _portrait.material.SetFloat(PARAM_VALUE, 0);
                 _readyTransition.Play(ANIM_WAITING);
             }
