@@ -171,12 +171,12 @@ public class CCharacterSelect : CMenu {
 				// Packs occupied slots in slot order into an array sized by player count; gaps
 				// left by players who left are skipped.
 				CPlayerAssign[] players = new CPlayerAssign[_numOfPlayers];
-				int cont = 0;
+				int playerIndex = 0;
 				for( int j = 0; j < _names.Length; j++ ) {
 					CCharacterName name = _names[j];
 					if( !name.IsEmpty() ) {
-						players[cont] = name.GetAssign();
-						cont++;
+						players[playerIndex] = name.GetAssign();
+						playerIndex++;
 					}
 				}
 				CGlobalValues.Inst.SetPlayers( players );
@@ -254,8 +254,8 @@ public class CCharacterSelect : CMenu {
 	/// </summary>
 	private int ButtonDown( CJoystick.Axis[] aButton, KeyCode[] aKey ) {
 		for( int i = 0; i < aButton.Length; i++ ) {
-			int temp = CInputControl.GetJoystickDown( aButton[i] );
-			if( temp >= 0 ) return temp;
+			int joystickNum = CInputControl.GetJoystickDown( aButton[i] );
+			if( joystickNum >= 0 ) return joystickNum;
 		}
 		for( int i = 0; i < aKey.Length; i++ ) {
 			if( Input.GetKeyDown(aKey[i]) ) return -2;
