@@ -120,20 +120,20 @@ public class CModeSelectPanel : CMenu {
 	}
 
 	private void ShowOptions() {
-		CMode aux = CGlobalValues.Modes[CGlobalValues.ModesOrder[_gameModeScroll.value]];
+		CMode mode = CGlobalValues.Modes[CGlobalValues.ModesOrder[_gameModeScroll.value]];
 		
-		_livesObj.SetActive(aux.editLives);
+		_livesObj.SetActive(mode.editLives);
 		// Switching mode resets every value to the mode's defaults, discarding any edits.
-		_livesSelect.value = aux.defaultLives;
-		_winsObj.SetActive(aux.editWins);
-		_winsSelect.value = aux.defaultWins;
-		_timeObj.SetActive(aux.editTime);
-		_timeSelect.value = aux.defaultTime;
+		_livesSelect.value = mode.defaultLives;
+		_winsObj.SetActive(mode.editWins);
+		_winsSelect.value = mode.defaultWins;
+		_timeObj.SetActive(mode.editTime);
+		_timeSelect.value = mode.defaultTime;
 
 		// The icon is toggled off and on around the controller swap so the new animation starts
 		// from the beginning.
 		_gameModeIcon.gameObject.SetActive(false);
-		_gameModeIcon.runtimeAnimatorController = aux.icon;
+		_gameModeIcon.runtimeAnimatorController = mode.icon;
 		_gameModeIcon.gameObject.SetActive(true);
 	}
 
@@ -143,10 +143,10 @@ public class CModeSelectPanel : CMenu {
 		CGlobalValues.Inst.GetMatchData().extraRules = CGameSaveData.Inst.GetRules(CGlobalValues.ModesOrder[_gameModeScroll.value]).Copy();
 		Vector2 iconSize = Vector2.zero;
 		for (int i = 0; i < CGlobalValues.extrarulesData.Count; i++) {
-			CExtraRuleDescription aux = CGlobalValues.extrarulesData[i];
-			if (CGlobalValues.Inst.GetMatchData().extraRules.rules.Get(aux.rule)) {
+			CExtraRuleDescription ruleData = CGlobalValues.extrarulesData[i];
+			if (CGlobalValues.Inst.GetMatchData().extraRules.rules.Get(ruleData.rule)) {
 				Image img = Instantiate(_extrRulePrefab).GetComponent<Image>();
-				img.sprite = aux.icon;
+				img.sprite = ruleData.icon;
 				img.transform.SetParent(_extraRulesContainer);
 				img.transform.localScale = Vector3.one;
 				img.SetNativeSize();
