@@ -52,9 +52,9 @@ public class CDemoMenu : CGameMenuManager {
       // picked.
       CCharacterData chr = CGlobalValues.Characters[CGlobalValues.CharactersOrder[
         Random.Range(0, CGlobalValues.CharactersOrder.Length)]];
-      Animator aAnim = _characterImage.GetComponent<Animator>();
-      aAnim.runtimeAnimatorController = null;
-      aAnim.runtimeAnimatorController = chr.controllerUI;
+      Animator animator = _characterImage.GetComponent<Animator>();
+      animator.runtimeAnimatorController = null;
+      animator.runtimeAnimatorController = chr.controllerUI;
       _characterImage.sprite = chr.outline[0];
       _characterImage.GetComponentInChildren<CReskinWithReference>().SetSpriteSheet(chr.outline);
       _characterImage.SetNativeSize();
