@@ -66,7 +66,7 @@ public class CMenu : CGUIObject {
 		return _previous;
 	}
 
-	public void SetManager(CMenuManager aManger) {
-		_manager = aManger;
+	public void SetManager(CMenuManager aManager) {
+		_manager = aManager;
 	}
 }

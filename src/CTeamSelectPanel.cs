@@ -161,9 +161,9 @@ public class CTeamSelectPanel : CMenu
 	        	break;
 	        case State.COUNTDOWN:
 	        	UpdatePlayers();
-	        	AnimatorStateInfo tANimState = _countDown.GetCurrentAnimatorStateInfo(0);
+	        	AnimatorStateInfo tAnimState = _countDown.GetCurrentAnimatorStateInfo(0);
 	        	// normalizedTime reaches 1 once the countdown clip has played through once.
-	        	if(tANimState.normalizedTime >= 1f)
+	        	if(tAnimState.normalizedTime >= 1f)
 	        	{
 	        		for(int i = 0; i < CPlayersManager.Inst.GetNumberOfPlayers(); i++)
 	        		{
