@@ -62,8 +62,7 @@ public class CResolutionOption : CGUIObject
 	
 	public Resolution GetValue()
 	{
-		Resolution res = Screen.resolutions[_list.value];
-		return res;
+		return Screen.resolutions[_list.value];
 	}
 	#endregion
 }
