@@ -26,13 +26,13 @@ public class CLanguageOption : CGUIObject
 		RectTransform[] items = new RectTransform[CGameStrings.LANGUAGES.Length + others.Length];
 		for (int i=0; i<CGameStrings.LANGUAGES.Length; i++)
 		{
-			Text label = (GameObject.Instantiate(_languagePrefab) as GameObject).GetComponent<Text>();
+			Text label = GameObject.Instantiate(_languagePrefab).GetComponent<Text>();
 			label.text = CGameStrings.LANG_NAME[CGameStrings.LANGUAGES[i]];
 			items[i] = label.GetComponent<RectTransform>();
 		}
 		for (int i=0; i<others.Length; i++)
 		{
-			Text label = (GameObject.Instantiate(_languagePrefab) as GameObject).GetComponent<Text>();
+			Text label = GameObject.Instantiate(_languagePrefab).GetComponent<Text>();
 			label.text = others[i].ToUpper();
 			items[CGameStrings.LANGUAGES.Length + i] = label.GetComponent<RectTransform>();
 		}

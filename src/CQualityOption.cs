@@ -30,7 +30,7 @@ public class CQualityOption : CGUIObject
 		_names = new Text[QualitySettings.names.Length];
 		for (int i=0; i<QualitySettings.names.Length; i++)
 		{
-			Text label = (GameObject.Instantiate(_itemPrefab) as GameObject).GetComponent<Text>();
+			Text label = GameObject.Instantiate(_itemPrefab).GetComponent<Text>();
 			label.text = CGameStrings.Inst.GetGeneral(QualitySettings.names[i]);
 			items[i] = label.GetComponent<RectTransform>();
 			_names[i] = label;

@@ -29,7 +29,7 @@ public class CResolutionOption : CGUIObject
 		for (int i=0; i<Screen.resolutions.Length; i++)
 		{
 			Resolution r = Screen.resolutions[i];
-			Text label = (GameObject.Instantiate(_itemPrefab) as GameObject).GetComponent<Text>();
+			Text label = GameObject.Instantiate(_itemPrefab).GetComponent<Text>();
 			label.text = r.width.ToString() + " x " + r.height.ToString();
 			items[i] = label.GetComponent<RectTransform>();
 		}
