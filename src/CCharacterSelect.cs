@@ -375,9 +375,9 @@ public class CCharacterSelect : CMenu {
 	/// </summary>
 	public int GetPalette( int aChar, int aPalette ) {
 		if( aPalette >= 0 && aChar >= 0 && aChar < _palettes.Count ) {
-			List<int> palletteList = _palettes[aChar];
-			if( aPalette < palletteList.Count ) {
-				return palletteList[aPalette];
+			List<int> paletteList = _palettes[aChar];
+			if( aPalette < paletteList.Count ) {
+				return paletteList[aPalette];
 			}
 		}
 		return -1;

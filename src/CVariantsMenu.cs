@@ -52,7 +52,7 @@ public class CVariantsMenu : CMenu
     {
         base.APIInit();
 
-        List<CExtraRulesToggle> tTogles = new List<CExtraRulesToggle>();
+        List<CExtraRulesToggle> tToggles = new List<CExtraRulesToggle>();
 
         _toggles = new CExtraRulesToggle[_rules.Length];
 
@@ -71,7 +71,7 @@ public class CVariantsMenu : CMenu
                 tToggle.APIInit();
 				tToggle.SetParent(tCategory.GetContentPanel());
                 tToggle.SetScale(Vector3.one);
-                tTogles.Add(tToggle);
+                tToggles.Add(tToggle);
                 tCategory.GetTitle().text = CGameStrings.Inst.GetGeneral(tRuleCategory.name);
                 
             }
@@ -79,7 +79,7 @@ public class CVariantsMenu : CMenu
         _extraRulesPanel.GetComponent<CInLineLayout>().Fix();
         // Holds one toggle per rule across all categories, replacing the per-category size
         // allocated earlier.
-        _toggles = tTogles.ToArray();
+        _toggles = tToggles.ToArray();
 
         _scrollViewController.Init();
     }
