@@ -144,8 +144,7 @@ public class CCharacterName : CGUIObject
         _readyTransition = _readyTransitionObj.GetComponent<Animator>();
         // The material is cloned because CheckAvailable changes its colour and effect value, and a
         // shared material would grey out every slot at once.
-        var a = Instantiate(_portrait.material);
-        _portrait.material = a;
+        _portrait.material = Instantiate(_portrait.material);
 
         // Each slot renders its character through its own copy of the render texture, since a
         // shared one would show the same image in all slots.
@@ -343,10 +342,10 @@ public class CCharacterName : CGUIObject
             }
             else if (_state == State.READY_TRANSITION)
             {
-                var aInfo = _readyTransition.GetCurrentAnimatorStateInfo(0);
+                var stateInfo = _readyTransition.GetCurrentAnimatorStateInfo(0);
                 // The slot stays in READY_TRANSITION until the ready animation on layer 0 finishes
                 // once (normalizedTime reaches 1).
-                if (aInfo.normalizedTime >= 1)
+                if (stateInfo.normalizedTime >= 1)
                 {
                     SetState(State.READY);
                     return;
@@ -484,24 +483,23 @@ public class CCharacterName : CGUIObject
         // WAITING or DISABLED.
         if (_state != State.READY_TRANSITION)
         {
-            bool aActive = _portrait.gameObject.activeSelf;
+            bool wasActive = _portrait.gameObject.activeSelf;
             _portrait.gameObject.SetActive(false);
             if (CCharacterSelect.Inst.CharAvailable(_charNum))
             {
-                var _col = Color.white;
-                _portrait.material.color = _col;
+                _portrait.material.color = Color.white;
                 _portrait.material.SetFloat(PARAM_VALUE, 0);
                 _readyTransition.Play(ANIM_WAITING);
             }
             else
             {
-                var _col = Color.white;
-                _col.a = _disabledOpacity;
-                _portrait.material.color = _col;
+                var color = Color.white;
+                color.a = _disabledOpacity;
+                _portrait.material.color = color;
                 _portrait.material.SetFloat(PARAM_VALUE, 1);
                 _readyTransition.Play(ANIM_DISABLED);
             }
-            _portrait.gameObject.SetActive(aActive);
+            _portrait.gameObject.SetActive(wasActive);
         }
     }
 
