@@ -27,30 +27,30 @@ public class CCrossCursorSelect : CCursorSelect
 
 	private void OnGUI()
 	{
-		Vector2 vector = this.GetPos();
+		Vector2 screenPoint = this.GetPos();
 		// _offset is a fraction of the rect size measured from its lower-left corner, so (0.5,
 		// 0.5) is the centre. scaleFactor turns canvas units into pixels.
-		vector = (Vector2)this._camera.WorldToScreenPoint(vector) + (Vector2.Scale(this._transform.rect.size, this._offset) - this._transform.rect.size * 0.5f) * CInputModule.Inst.canvas.scaleFactor;
-		float num = (float)this._width * CInputModule.Inst.canvas.scaleFactor;
-		float num2 = num * 0.5f;
+		screenPoint = (Vector2)this._camera.WorldToScreenPoint(screenPoint) + (Vector2.Scale(this._transform.rect.size, this._offset) - this._transform.rect.size * 0.5f) * CInputModule.Inst.canvas.scaleFactor;
+		float barWidth = (float)this._width * CInputModule.Inst.canvas.scaleFactor;
+		float halfBarWidth = barWidth * 0.5f;
 		// Rounding keeps bar edges on whole pixels.
-		vector.x = Mathf.Round(vector.x);
-		vector.y = Mathf.Round(vector.y);
-		num = Mathf.Round(num);
-		num2 = Mathf.Round(num2);
-		this._rect1.x = vector.x - num2;
+		screenPoint.x = Mathf.Round(screenPoint.x);
+		screenPoint.y = Mathf.Round(screenPoint.y);
+		barWidth = Mathf.Round(barWidth);
+		halfBarWidth = Mathf.Round(halfBarWidth);
+		this._rect1.x = screenPoint.x - halfBarWidth;
 		this._rect1.y = 0f;
-		this._rect1.width = num;
+		this._rect1.width = barWidth;
 		this._rect1.height = (float)Screen.height;
 		this._rect2.x = 0f;
 		// GUI rects count y from the top and screen points from the bottom, hence the flip.
-		this._rect2.y = (float)Screen.height - vector.y - num2;
-		this._rect2.width = vector.x - num2;
-		this._rect2.height = num;
-		this._rect3.x = vector.x + num2;
-		this._rect3.y = (float)Screen.height - vector.y - num2;
+		this._rect2.y = (float)Screen.height - screenPoint.y - halfBarWidth;
+		this._rect2.width = screenPoint.x - halfBarWidth;
+		this._rect2.height = barWidth;
+		this._rect3.x = screenPoint.x + halfBarWidth;
+		this._rect3.y = (float)Screen.height - screenPoint.y - halfBarWidth;
 		this._rect3.width = (float)Screen.width;
-		this._rect3.height = num;
+		this._rect3.height = barWidth;
 		CGUI.DrawRect(this._rect1, this._color);
 		CGUI.DrawRect(this._rect2, this._color);
 		CGUI.DrawRect(this._rect3, this._color);

@@ -59,59 +59,59 @@ public class CCustomCrossSelect : CCursorSelect
 
 	private void OnGUI()
 	{
-		Vector2 vector = this.GetPos();
-		vector = this._camera.WorldToScreenPoint(vector);
-		Vector2 vector2 = Vector2.Lerp(this._originSize, this._transform.sizeDelta, this._normalizedTime);
-		float num = (float)this._width * CInputModule.Inst.canvas.scaleFactor;
-		float num2 = (float)this._hookLength * CInputModule.Inst.canvas.scaleFactor;
-		float num3 = num * 0.5f;
+		Vector2 screenPoint = this.GetPos();
+		screenPoint = this._camera.WorldToScreenPoint(screenPoint);
+		Vector2 size = Vector2.Lerp(this._originSize, this._transform.sizeDelta, this._normalizedTime);
+		float barWidth = (float)this._width * CInputModule.Inst.canvas.scaleFactor;
+		float hookLength = (float)this._hookLength * CInputModule.Inst.canvas.scaleFactor;
+		float halfBarWidth = barWidth * 0.5f;
 		// Half width and full height in pixels. For example, size (200, 80) at scaleFactor 1.5
 		// gives 150 and 120, and half the height is 60.
-		float num4 = vector2.x * 0.5f * CInputModule.Inst.canvas.scaleFactor;
-		float num5 = vector2.y * CInputModule.Inst.canvas.scaleFactor;
-		float num6 = num5 * 0.5f;
-		vector.x = Mathf.Round(vector.x);
-		vector.y = Mathf.Round(vector.y);
-		num = Mathf.Round(num);
-		num3 = Mathf.Round(num3);
-		num4 = Mathf.Round(num4);
+		float halfWidth = size.x * 0.5f * CInputModule.Inst.canvas.scaleFactor;
+		float height = size.y * CInputModule.Inst.canvas.scaleFactor;
+		float halfHeight = height * 0.5f;
+		screenPoint.x = Mathf.Round(screenPoint.x);
+		screenPoint.y = Mathf.Round(screenPoint.y);
+		barWidth = Mathf.Round(barWidth);
+		halfBarWidth = Mathf.Round(halfBarWidth);
+		halfWidth = Mathf.Round(halfWidth);
 		this._rect1.x = 0f;
 		// GUI y counts from the top, so the screen point's y is flipped.
-		this._rect1.y = (float)Screen.height - vector.y - num3;
+		this._rect1.y = (float)Screen.height - screenPoint.y - halfBarWidth;
 		// The horizontal line ends where the left side bar begins, one bar width outside the
 		// frame.
-		this._rect1.width = vector.x - num4 - num;
-		this._rect1.height = num;
-		this._rect2.x = vector.x + num4 + num;
-		this._rect2.y = (float)Screen.height - vector.y - num3;
-		this._rect2.width = (float)Screen.width - (vector.x + num4 + num);
-		this._rect2.height = num;
-		this._rect3.x = vector.x - num4 - num;
-		this._rect3.y = (float)Screen.height - vector.y - num6 - num;
-		this._rect3.width = num;
+		this._rect1.width = screenPoint.x - halfWidth - barWidth;
+		this._rect1.height = barWidth;
+		this._rect2.x = screenPoint.x + halfWidth + barWidth;
+		this._rect2.y = (float)Screen.height - screenPoint.y - halfBarWidth;
+		this._rect2.width = (float)Screen.width - (screenPoint.x + halfWidth + barWidth);
+		this._rect2.height = barWidth;
+		this._rect3.x = screenPoint.x - halfWidth - barWidth;
+		this._rect3.y = (float)Screen.height - screenPoint.y - halfHeight - barWidth;
+		this._rect3.width = barWidth;
 		// The side bars extend one width above and below, so they close the corners with the top
 		// and bottom hooks.
-		this._rect3.height = num5 + num * 2f;
-		this._rect4.x = vector.x + num4;
-		this._rect4.y = (float)Screen.height - vector.y - num6 - num;
-		this._rect4.width = num;
-		this._rect4.height = num5 + num * 2f;
-		this._rect5.x = vector.x - num4;
-		this._rect5.y = (float)Screen.height - vector.y - num6 - num;
-		this._rect5.width = num2;
-		this._rect5.height = num;
-		this._rect6.x = vector.x - num4;
-		this._rect6.y = (float)Screen.height - vector.y + num6;
-		this._rect6.width = num2;
-		this._rect6.height = num;
-		this._rect7.x = vector.x + num4 - num2;
-		this._rect7.y = (float)Screen.height - vector.y - num6 - num;
-		this._rect7.width = num2;
-		this._rect7.height = num;
-		this._rect8.x = vector.x + num4 - num2;
-		this._rect8.y = (float)Screen.height - vector.y + num6;
-		this._rect8.width = num2;
-		this._rect8.height = num;
+		this._rect3.height = height + barWidth * 2f;
+		this._rect4.x = screenPoint.x + halfWidth;
+		this._rect4.y = (float)Screen.height - screenPoint.y - halfHeight - barWidth;
+		this._rect4.width = barWidth;
+		this._rect4.height = height + barWidth * 2f;
+		this._rect5.x = screenPoint.x - halfWidth;
+		this._rect5.y = (float)Screen.height - screenPoint.y - halfHeight - barWidth;
+		this._rect5.width = hookLength;
+		this._rect5.height = barWidth;
+		this._rect6.x = screenPoint.x - halfWidth;
+		this._rect6.y = (float)Screen.height - screenPoint.y + halfHeight;
+		this._rect6.width = hookLength;
+		this._rect6.height = barWidth;
+		this._rect7.x = screenPoint.x + halfWidth - hookLength;
+		this._rect7.y = (float)Screen.height - screenPoint.y - halfHeight - barWidth;
+		this._rect7.width = hookLength;
+		this._rect7.height = barWidth;
+		this._rect8.x = screenPoint.x + halfWidth - hookLength;
+		this._rect8.y = (float)Screen.height - screenPoint.y + halfHeight;
+		this._rect8.width = hookLength;
+		this._rect8.height = barWidth;
 		// A lower GUI.depth draws in front of IMGUI from scripts with higher depth values.
 		GUI.depth = this._drawDepth;
 		CGUI.DrawRect(this._rect1, this._color);
