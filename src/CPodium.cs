@@ -139,14 +139,14 @@ public class CPodium : MonoBehaviour {
 
         _camera.GetComponent<Camera>().targetTexture = Resources.Load<RenderTexture>("tex_PodiumCamera");
 
-        bool timeTrialSuccess = false;
+        bool arcadeWin = false;
 
         if(CGameManager.Inst.GetSpecial() == MatchData.Special.Arcade){
 
             // Arcade mode assumes the game manager is a CArcadeManager.
-            timeTrialSuccess = (CGameManager.Inst as CArcadeManager).Win();
+            arcadeWin = (CGameManager.Inst as CArcadeManager).Win();
 
-            if(timeTrialSuccess){
+            if(arcadeWin){
                 _onVictory.Invoke();
                 // Each arcade icon lights only if its goal was met, and only on a win.
                 _timeTrialIcon.Play(CGlobalValues.arcadeTime ? _iconEnterHash : _iconOffHash);
@@ -180,7 +180,7 @@ public class CPodium : MonoBehaviour {
                 // In arcade everyone stands on the slot set for the player count and all share one
                 // outcome.
                 player.SetOnPodium(_podium.GetPlacePositions(CGameManager.Inst.GetAmountOfPlayers() -1)[i].GetPos());
-                if(timeTrialSuccess){
+                if(arcadeWin){
                     player.SetVictory();
                     victory.Add(player);
                 }else{
