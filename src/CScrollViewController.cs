@@ -10,7 +10,7 @@ using UnityEngine.EventSystems;
 public class CScrollViewController : MonoBehaviour
 {
   private ScrollRect _scrollRect;  
-  private RectTransform _transform;
+  private RectTransform _canvasTransform;
   private Camera _cam; 
   private float _origin;
   private float _targetPos;
@@ -38,7 +38,7 @@ public class CScrollViewController : MonoBehaviour
       Canvas lCanvas = GetComponentInParent<Canvas>();
 
       _cam = lCanvas.worldCamera;
-      _transform = lCanvas.GetComponent<RectTransform>();
+      _canvasTransform = lCanvas.GetComponent<RectTransform>();
 
       Selectable[] lSelectables = GetComponentsInChildren<Selectable>();
 
@@ -69,7 +69,7 @@ public class CScrollViewController : MonoBehaviour
     // Viewport distance between content top and item, scaled by the canvas height to canvas units,
     // then shifted by half the viewport so the item lands in the centre.
     float lDist = (_cam.WorldToViewportPoint(_scrollRect.content.position) - _cam.WorldToViewportPoint(aItem.transform.position)).y;
-    lDist *= _transform.sizeDelta.y;
+    lDist *= _canvasTransform.sizeDelta.y;
     float lViewCenter = _scrollRect.viewport.rect.height * 0.5f;
     lDist -= lViewCenter;
     // Clamped so the content never scrolls past either end.
