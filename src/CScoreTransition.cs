@@ -103,49 +103,49 @@ public class CScoreTransition : CMenu
         _color = new Color[CGameManager.Inst.GetNumberOfTeams()];
 
         // Create the player list
-        string s;
+        string prefix;
         // If the team type is neither SINGLE nor TEAM, no scores or columns are added, and the
         // later indexing by team would fail.
         if (CGameManager.Inst.TeamTypeIs(MatchData.TeamType.SINGLE))
         {
-            s = CGameStrings.Inst.GetGeneral("PLAYER_SHORT");
+            prefix = CGameStrings.Inst.GetGeneral("PLAYER_SHORT");
             for (int i = 0; i < CGameManager.Inst.GetNumberOfTeams(); i++)
             {
                 _scores.Add(0);
                 _scoreCounters.Add(new List<CScoreCounter>());
 
                 // Setup the base
-                CScoreBase set = _bases[i];
+                CScoreBase scoreBase = _bases[i];
                 CPlayer player = CGameManager.Inst.GetPlayer(i);
-                set.SetColor(player.GetColor());
-                set.SetText(s + " " + (i + 1).ToString());
+                scoreBase.SetColor(player.GetColor());
+                scoreBase.SetText(prefix + " " + (i + 1).ToString());
 
                 // Set portraits
-                set.ClearPortraits();
-                set.AddPortrait(player.GetCharacter().portrait);
+                scoreBase.ClearPortraits();
+                scoreBase.AddPortrait(player.GetCharacter().portrait);
 
                 _color[i] = player.GetColor();
             }
         }
         else if (CGameManager.Inst.TeamTypeIs(MatchData.TeamType.TEAM))
         {
-            s = CGameStrings.Inst.GetGeneral("TEAM_SHORT");
+            prefix = CGameStrings.Inst.GetGeneral("TEAM_SHORT");
             for (int i = 0; i < CGameManager.Inst.GetNumberOfTeams(); i++)
             {
                 _scores.Add(0);
                 _scoreCounters.Add(new List<CScoreCounter>());
 
                 // Setup the base
-                CScoreBase set = _bases[i];
-                set.SetColor(CGameManager.Inst.GetTeamColor(i));
-                set.SetText(s + " " + (i + 1).ToString());
+                CScoreBase scoreBase = _bases[i];
+                scoreBase.SetColor(CGameManager.Inst.GetTeamColor(i));
+                scoreBase.SetText(prefix + " " + (i + 1).ToString());
 
                 // Set portraits
                 List<CPlayer> players = CGameManager.Inst.GetPlayersInTeam(i);
-                set.ClearPortraits();
+                scoreBase.ClearPortraits();
                 for (int j = 0; j < players.Count; j++)
                 {
-                    set.AddPortrait(players[j].GetCharacter().portrait);
+                    scoreBase.AddPortrait(players[j].GetCharacter().portrait);
                 }
 
                 // Color
