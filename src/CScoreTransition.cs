@@ -550,8 +550,7 @@ public class CScoreTransition : CMenu
                 {
                     list = _scoreCounters[_player];
                 }
-                int i = list.Count;
-                _curCounter.SetText(i.ToString());
+                _curCounter.SetText(list.Count.ToString());
                 // Only the newest counter in a column stays active, so the one below it is turned
                 // off.
                 if (list.Count > 1)
