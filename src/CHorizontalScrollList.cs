@@ -43,17 +43,17 @@ public class CHorizontalScrollList : CSelectableObject {
         }
         set
         {
-            int temp = value;
-            if (temp >= _length)
+            int newValue = value;
+            if (newValue >= _length)
             {
-                temp = 0;
+                newValue = 0;
             }
-            else if(temp < 0)
+            else if(newValue < 0)
             {
-                temp = _length - 1;
+                newValue = _length - 1;
             }
-            bool changed = temp != _value;
-            _value = temp;
+            bool changed = newValue != _value;
+            _value = newValue;
             if(changed)
             {
                 // Fires only on a real change, before the slide begins.
