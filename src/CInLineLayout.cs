@@ -90,7 +90,7 @@ public class CInLineLayout : MonoBehaviour
 
     public void Fix()
     {
-        Vector2 anchors = Vector2.zero;
+        Vector2 anchorsMax = Vector2.zero;
         Vector2 anchorsMin = Vector2.zero;
         Vector2 pivot = Vector2.zero;
         Vector2 direction = Vector2.one;
@@ -107,7 +107,7 @@ public class CInLineLayout : MonoBehaviour
 
         if(_alignment == TextAnchor.UpperRight)
         {
-            anchors = Vector2.one;
+            anchorsMax = Vector2.one;
             anchorsMin = Vector2.one;
             pivot = Vector2.one;
             direction *= -1;
@@ -115,7 +115,7 @@ public class CInLineLayout : MonoBehaviour
         }
         else if (_alignment == TextAnchor.LowerRight)
         {
-            anchors = Vector2.right;
+            anchorsMax = Vector2.right;
             anchorsMin = Vector2.right;
             pivot = Vector2.right;
 
@@ -131,14 +131,14 @@ public class CInLineLayout : MonoBehaviour
             // Middle alignments force the direction, overwriting the serialized _horizontal value.
             _horizontal = true;
             direction = -Vector2.right;
-            anchors = Vector2.up * 0.5f + Vector2.right;
+            anchorsMax = Vector2.up * 0.5f + Vector2.right;
             anchorsMin = Vector2.up * 0.5f + Vector2.right;
             pivot = Vector2.up * 0.5f + Vector2.right;
             start = -Vector2.right * _padding.right;
         }
         else if (_alignment == TextAnchor.UpperLeft)
         {
-            anchors = Vector2.up;
+            anchorsMax = Vector2.up;
             anchorsMin = Vector2.up;
             pivot = Vector2.up;
             if (!_horizontal)
@@ -156,7 +156,7 @@ public class CInLineLayout : MonoBehaviour
         {
             _horizontal = true;
             direction = Vector2.right;
-            anchors = Vector2.up * 0.5f;
+            anchorsMax = Vector2.up * 0.5f;
             anchorsMin = Vector2.up * 0.5f;
             pivot = Vector2.up * 0.5f;
             start = Vector2.right * _padding.left;
@@ -165,7 +165,7 @@ public class CInLineLayout : MonoBehaviour
         {
             _horizontal = false;
             direction = -Vector2.up;
-            anchors = Vector2.right * 0.5f + Vector2.up;
+            anchorsMax = Vector2.right * 0.5f + Vector2.up;
             anchorsMin = Vector2.right * 0.5f + Vector2.up;
             pivot = Vector2.right * 0.5f + Vector2.up;
             start = -Vector2.up * _padding.top;
@@ -174,7 +174,7 @@ public class CInLineLayout : MonoBehaviour
         {
             _horizontal = false;
             direction = Vector2.up;
-            anchors = Vector2.right * 0.5f;
+            anchorsMax = Vector2.right * 0.5f;
             anchorsMin = Vector2.right * 0.5f;
             pivot = Vector2.right * 0.5f;
             start = Vector2.up * _padding.bottom;
@@ -183,7 +183,7 @@ public class CInLineLayout : MonoBehaviour
         {
             _horizontal = true;
             direction = -Vector2.right;
-            anchors = Vector2.up * 0.5f + Vector2.right;
+            anchorsMax = Vector2.up * 0.5f + Vector2.right;
             anchorsMin = Vector2.up * 0.5f + Vector2.right;
             pivot = Vector2.one * 0.5f;
             start = -Vector2.right * _padding.right;
@@ -199,7 +199,7 @@ public class CInLineLayout : MonoBehaviour
             if (child.gameObject.activeSelf)
             {
                 activeCount++;
-                child.anchorMax = anchors;
+                child.anchorMax = anchorsMax;
                 child.anchorMin = anchorsMin;
                 child.pivot = pivot;
 
@@ -228,47 +228,47 @@ public class CInLineLayout : MonoBehaviour
             _positions[i] = child.anchoredPosition;
         }
 
-        Vector2 tempDelta = Vector2.zero;
+        Vector2 fittedSize = Vector2.zero;
 
         if (_horizontal)
         {
             for (int i = 0; i < _sizes.Length; i++ )
             {
                 Vector2 size = _sizes[i];
-                if(size.y > tempDelta.y)
+                if(size.y > fittedSize.y)
                 {
-                    tempDelta.y = size.y;
+                    fittedSize.y = size.y;
                 }
-                tempDelta.x += size.x;
+                fittedSize.x += size.x;
             }
             // Spacing is added between active neighbours only, e.g. 3 children of 50 with 10 spacing
             // give 170; with no active children it subtracts one spacing.
-            tempDelta.x += _spacing * (activeCount - 1);
+            fittedSize.x += _spacing * (activeCount - 1);
         }
         else
         {
             for (int i = 0; i < _sizes.Length; i++)
             {
                 Vector2 size = _sizes[i];
-                if (size.x > tempDelta.x)
+                if (size.x > fittedSize.x)
                 {
-                    tempDelta.x = size.x;
+                    fittedSize.x = size.x;
                 }
-                tempDelta.y += size.y;
+                fittedSize.y += size.y;
             }
-            tempDelta.y += _spacing * (activeCount - 1);
+            fittedSize.y += _spacing * (activeCount - 1);
         }
 
         // When expansion is off on an axis, that axis keeps the rect's current size.
         if (!_forceExpandHeight)
         {
-            tempDelta.y = _transform.sizeDelta.y;
+            fittedSize.y = _transform.sizeDelta.y;
         }
         if (!_forceExpandWidth)
         {
-            tempDelta.x = _transform.sizeDelta.x;
+            fittedSize.x = _transform.sizeDelta.x;
         }
 
-        _transform.sizeDelta = tempDelta;
+        _transform.sizeDelta = fittedSize;
     }
 }
