@@ -161,12 +161,12 @@ public class CGameStrings : MonoBehaviour
 
 	public void LoadLang()
 	{
-		string aPath = this.GetFolder(this._language);
-		this.LoadFile(ref this._general, aPath + "general");
-		this.LoadFile(ref this._extraRules, aPath + "extrarules");
-		this.LoadFile(ref this._characters, aPath + "characters");
-		this.LoadFile(ref this._stages, aPath + "stages");
-		this.LoadFile(ref this._tips, aPath + "tips");
+		string folder = this.GetFolder(this._language);
+		this.LoadFile(ref this._general, folder + "general");
+		this.LoadFile(ref this._extraRules, folder + "extrarules");
+		this.LoadFile(ref this._characters, folder + "characters");
+		this.LoadFile(ref this._stages, folder + "stages");
+		this.LoadFile(ref this._tips, folder + "tips");
 	}
 
 	private void LoadFile(ref Dictionary<string, string> aDict, string aPath)
@@ -183,17 +183,17 @@ public class CGameStrings : MonoBehaviour
 		aDict = new Dictionary<string, string>();
 		// Splits on any line-ending style, so tables saved with CRLF, LF or CR all load; blank
 		// lines give fewer than two fields and are skipped.
-		string[] array = Regex.Split(text, "\\r\\n|\\n\\r|\\n|\\r");
-		for (int i = 0; i < array.Length; i++)
+		string[] lines = Regex.Split(text, "\\r\\n|\\n\\r|\\n|\\r");
+		for (int i = 0; i < lines.Length; i++)
 		{
 			// Splits only on commas followed by an even number of quotes, so commas inside quoted
 			// text stay in the value.
-			string[] array2 = Regex.Split(array[i], ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
-			if (array2.Length >= 2)
+			string[] fields = Regex.Split(lines[i], ",(?=(?:[^\"]*\"[^\"]*\")*(?![^\"]*\"))");
+			if (fields.Length >= 2)
 			{
 				// Add throws on a repeated key, so each key may appear only once per table; fields
 				// past the second are ignored.
-				aDict.Add(array2[0].TrimStart(CSVReader.TRIM_CHARS).TrimEnd(CSVReader.TRIM_CHARS).Replace("\\", string.Empty), array2[1].TrimStart(CSVReader.TRIM_CHARS).TrimEnd(CSVReader.TRIM_CHARS).Replace("\\", string.Empty));
+				aDict.Add(fields[0].TrimStart(CSVReader.TRIM_CHARS).TrimEnd(CSVReader.TRIM_CHARS).Replace("\\", string.Empty), fields[1].TrimStart(CSVReader.TRIM_CHARS).TrimEnd(CSVReader.TRIM_CHARS).Replace("\\", string.Empty));
 			}
 		}
 	}
@@ -240,21 +240,21 @@ public class CGameStrings : MonoBehaviour
 		this.LoadLang();
 		// Every on-screen text is refilled after the tables are replaced, so it shows the new
 		// language at once.
-		CGameText[] array = UnityEngine.Object.FindObjectsOfType<CGameText>();
-		for (int i = 0; i < array.Length; i++)
+		CGameText[] texts = UnityEngine.Object.FindObjectsOfType<CGameText>();
+		for (int i = 0; i < texts.Length; i++)
 		{
-			array[i].FillText();
+			texts[i].FillText();
 		}
 	}
 
 	public void FindOtherLanguages()
 	{
-		string text = Application.persistentDataPath + "/sync/lang/";
-		if (Directory.Exists(text))
+		string langPath = Application.persistentDataPath + "/sync/lang/";
+		if (Directory.Exists(langPath))
 		{
-			string[] directories = Directory.GetDirectories(text);
-			List<string> list = new List<string>();
-			string[] array = new string[]
+			string[] directories = Directory.GetDirectories(langPath);
+			List<string> languages = new List<string>();
+			string[] tableFiles = new string[]
 			{
 				"general.csv",
 				"characters.csv",
@@ -264,30 +264,30 @@ public class CGameStrings : MonoBehaviour
 			};
 			for (int i = 0; i < directories.Length; i++)
 			{
-				bool flag = true;
-				string text2 = directories[i];
+				bool complete = true;
+				string directory = directories[i];
 				// Names keep the folder's own case, as GetFolder builds the path from them, so
 				// SetLanguage must be given that form for HasOtherLang to match.
-				string text3 = Path.GetFileName(text2);
+				string folderName = Path.GetFileName(directory);
 				// Folders starting with the ignore mark are never offered.
-				if (!text3.StartsWith("!"))
+				if (!folderName.StartsWith("!"))
 				{
-					for (int j = 0; j < array.Length; j++)
+					for (int j = 0; j < tableFiles.Length; j++)
 					{
-						if (!File.Exists(text2 + "/" + array[j]))
+						if (!File.Exists(directory + "/" + tableFiles[j]))
 						{
-							flag = false;
+							complete = false;
 						}
 					}
 					// A folder counts only when all five tables exist, so LoadLang never reads a
 					// missing file.
-					if (flag)
+					if (complete)
 					{
-						list.Add(text3);
+						languages.Add(folderName);
 					}
 				}
 			}
-			this._otherLanguages = list.ToArray();
+			this._otherLanguages = languages.ToArray();
 		}
 		else
 		{
