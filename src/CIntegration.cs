@@ -296,9 +296,9 @@ public class CIntegration : MonoBehaviour
 			return ;
 		}
 		
-		int num = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
-		Inst._steamFriendsList	= new CSteamID[num];
-		for (int i = 0; i < num; i++)
+		int friendCount = SteamFriends.GetFriendCount(EFriendFlags.k_EFriendFlagImmediate);
+		Inst._steamFriendsList	= new CSteamID[friendCount];
+		for (int i = 0; i < friendCount; i++)
 		{
 			Inst._steamFriendsList[i] = SteamFriends.GetFriendByIndex(i, EFriendFlags.k_EFriendFlagImmediate);
 		}
@@ -365,14 +365,14 @@ public class CIntegration : MonoBehaviour
 		bool achieved;
 		SteamUserStats.GetAchievement(aAchievement.idSteam, out achieved);
 
-		CAchievement a = new CAchievement();
-		a.CopyFrom(aAchievement);
+		CAchievement achievement = new CAchievement();
+		achievement.CopyFrom(aAchievement);
 
-		a.unlocked = achieved;
+		achievement.unlocked = achieved;
 
 		if (aCallback != null)
 		{
-			aCallback(a);
+			aCallback(achievement);
 		}
 	}
 
@@ -419,22 +419,22 @@ public class CIntegration : MonoBehaviour
 	{
 		// The same ".pgd" suffix is appended in LoadFile, so both methods must be given the bare
 		// name. For example, "save1" is stored as "save1.pgd".
-		string chip = aFilename + ".pgd";
+		string fileName = aFilename + ".pgd";
 		byte[] bytes = CSaveLoad.Serialize(aData);
-		bool r = SteamRemoteStorage.FileWrite( chip, bytes, bytes.Length );
+		bool r = SteamRemoteStorage.FileWrite( fileName, bytes, bytes.Length );
 		return r;
 	}
 
 	public static void LoadFile<T>(ref T aData, string aFilename)
 	{
-		string chip = aFilename + ".pgd";
+		string fileName = aFilename + ".pgd";
 		// The buffer is sized to the stored file so FileRead can fill it in one call.
-		int bytes = SteamRemoteStorage.GetFileSize (chip);
-		byte[] buf = new byte[bytes];
+		int size = SteamRemoteStorage.GetFileSize (fileName);
+		byte[] buf = new byte[size];
 
-		bool r = SteamRemoteStorage.FileRead( chip, buf, buf.Length );
+		bool read = SteamRemoteStorage.FileRead( fileName, buf, buf.Length );
 		// A failed read leaves aData as it was.
-		if (r)
+		if (read)
 		{
 			aData = CSaveLoad.Deserialize<T>( buf );
 		}
