@@ -421,8 +421,7 @@ public class CIntegration : MonoBehaviour
 		// name. For example, "save1" is stored as "save1.pgd".
 		string fileName = aFilename + ".pgd";
 		byte[] bytes = CSaveLoad.Serialize(aData);
-		bool r = SteamRemoteStorage.FileWrite( fileName, bytes, bytes.Length );
-		return r;
+		return SteamRemoteStorage.FileWrite( fileName, bytes, bytes.Length );
 	}
 
 	public static void LoadFile<T>(ref T aData, string aFilename)
