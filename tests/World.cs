@@ -15,6 +15,7 @@ public static class World
 	public static string Boot(bool aLoadBootScene = true)
 	{
 		Engine.Reset();
+		UnityEngine.Random.InitState(0);
 		Engine.logToConsole = false;
 		Engine.persistentDataPath = Path.Combine(Path.GetTempPath(), "arena-tests", Guid.NewGuid().ToString("N"));
 		CSaveLoad.options = new COptions();
