@@ -159,7 +159,7 @@ public class CButtonHoldMonitor : MonoBehaviour
 			for (int i = 0; i < this._joysticks.Length; i++)
 			{
 				int joystick = this._joysticks[i];
-				if (joystick == -2)
+				if (joystick == CInputModule.KEYBOARD_ID)
 				{
 					for (int j = 0; j < this._key.Length; j++)
 					{
@@ -212,7 +212,7 @@ public class CButtonHoldMonitor : MonoBehaviour
 			for (int i = 0; i < this._joysticks.Length; i++)
 			{
 				int joystick = this._joysticks[i];
-				if (joystick == -2)
+				if (joystick == CInputModule.KEYBOARD_ID)
 				{
 					for (int j = 0; j < this._key.Length; j++)
 					{

@@ -71,25 +71,25 @@ public class CGameInput : object {
     {
         // -2 stands for the keyboard player; any other value is passed to CInputControl as a
         // joystick number.
-        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.Return);
+        if (aJoystick == CInputModule.KEYBOARD_ID) return Input.GetKeyDown(KeyCode.Return);
         else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.BTN1);
     }
 
     public static bool EndGameFirstPressed(int aJoystick)
     {
         // Keyboard uses Left Shift where a pad uses SELECT.
-        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.LeftShift);
+        if (aJoystick == CInputModule.KEYBOARD_ID) return Input.GetKeyDown(KeyCode.LeftShift);
         else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.SELECT);
     }
 
     public static bool BackFirstPress(int aJoystick)
     {
-        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.Escape);
+        if (aJoystick == CInputModule.KEYBOARD_ID) return Input.GetKeyDown(KeyCode.Escape);
         else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.BTN2);
     }
     public static bool PauseFirstPress(int aJoystick)
     {
-        if (aJoystick == -2) return Input.GetKeyDown(KeyCode.Escape);
+        if (aJoystick == CInputModule.KEYBOARD_ID) return Input.GetKeyDown(KeyCode.Escape);
         else return CInputControl.GetButtonDown(aJoystick, CJoystick.Axis.START);
     }
 
@@ -134,7 +134,7 @@ public class CGameInput : object {
     /// </summary>
     private static bool ButtonPressed(int aJoystick, CJoystick.Axis[] aButtons, KeyCode[] aKeys)
     {
-        if(aJoystick == -2)
+        if(aJoystick == CInputModule.KEYBOARD_ID)
         {
             for (int i = 0; i < aKeys.Length; i++)
             {
@@ -178,7 +178,7 @@ public class CGameInput : object {
     /// </summary>
     private static bool ButtonFirstPress(int aJoystick, CJoystick.Axis[] aButtons, KeyCode[] aKeys)
     {
-        if(aJoystick == -2)
+        if(aJoystick == CInputModule.KEYBOARD_ID)
         {
             for (int i = 0; i < aKeys.Length; i++)
             {
@@ -250,7 +250,7 @@ public class CGameInput : object {
     /// </summary>
     public static bool LeftFirstPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.leftKeyboard.Length; i++)
             {
@@ -276,7 +276,7 @@ public class CGameInput : object {
     }
     public static bool RightFirstPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.rightKeyboard.Length; i++)
             {
@@ -306,7 +306,7 @@ public class CGameInput : object {
     /// </summary>
     public static bool UpFirstPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.upKeyboard.Length; i++)
             {
@@ -333,7 +333,7 @@ public class CGameInput : object {
 
     public static bool UpPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.upKeyboard.Length; i++)
             {
@@ -361,7 +361,7 @@ public class CGameInput : object {
 
     public static bool DownFirstPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.downKeyboard.Length; i++)
             {
@@ -388,7 +388,7 @@ public class CGameInput : object {
 
     public static bool DownPress(int aJoystick, CControllerScheme aScheme)
     {
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.downKeyboard.Length; i++)
             {
@@ -422,7 +422,7 @@ public class CGameInput : object {
     {
         float value = 0;
 
-        if (aJoystick == -2) 
+        if (aJoystick == CInputModule.KEYBOARD_ID) 
         {
             for (int i = 0; i < aScheme.leftKeyboard.Length; i++)
             {
