@@ -572,7 +572,7 @@ public class CCharacterName : CGUIObject
         if (_player.isKeyboard)
         {
             // The keyboard is matched by the device id -2.
-            return aDevice == -2;
+            return aDevice == CInputModule.KEYBOARD_ID;
         }
         return _player.joystickNum == aDevice;
     }

@@ -140,7 +140,7 @@ public class CCharacterSelect : CMenu {
 				assign.isKeyboard = false;
 				assign.joystickNum = joystickNum;
 				assign.color = _colors[0];
-				if( joystickNum == -2 )
+				if( joystickNum == CInputModule.KEYBOARD_ID )
 					assign.isKeyboard = true;
 				_colors.RemoveAt( 0 );
 				CAudioManager.Inst.PlayFX( _joinFX );
@@ -258,7 +258,7 @@ public class CCharacterSelect : CMenu {
 			if( joystickNum >= 0 ) return joystickNum;
 		}
 		for( int i = 0; i < aKey.Length; i++ ) {
-			if( Input.GetKeyDown(aKey[i]) ) return -2;
+			if( Input.GetKeyDown(aKey[i]) ) return CInputModule.KEYBOARD_ID;
 		}
 		return -1; 
 	}
@@ -269,7 +269,7 @@ public class CCharacterSelect : CMenu {
 		for( int i = 0; i < _names.Length; i++ ) {
 			CCharacterName name = _names[i];
 			if( name.IsReady() ) {
-				if( name.GetJoystick() == -2 ) {
+				if( name.GetJoystick() == CInputModule.KEYBOARD_ID ) {
 					for( int j = 0; j < _startKey.Length; j++ ) {
 						if( Input.GetKeyDown(_startKey[j]) ) return true;
 					}
@@ -287,7 +287,7 @@ public class CCharacterSelect : CMenu {
 	/// aNum of -2 reads the keys, any other value reads that joystick's buttons.
 	/// </summary>
 	public bool GetButtonDown( int aNum, CJoystick.Axis[] aButtons, KeyCode[] aKeys ) {
-		if( aNum == -2 ) {
+		if( aNum == CInputModule.KEYBOARD_ID ) {
 			for( int i = 0; i < aKeys.Length; i++ ) {
 				if( Input.GetKeyDown( aKeys[i] ) ) return true;
 			}
@@ -300,7 +300,7 @@ public class CCharacterSelect : CMenu {
 		return false;
 	}
 	private bool GetAxisPositiveDown( int aNum, CJoystick.Axis[] aAxis, KeyCode[] aKeys ) {
-		if( aNum == -2 ) {
+		if( aNum == CInputModule.KEYBOARD_ID ) {
 			for( int i = 0; i < aKeys.Length; i++ ) {
 				if( Input.GetKeyDown( aKeys[i] ) ) return true;
 			}
@@ -314,7 +314,7 @@ public class CCharacterSelect : CMenu {
 		return false;
 	}
 	private bool GetAxisNegativeDown( int aNum, CJoystick.Axis[] aAxis, KeyCode[] aKeys ) {
-		if( aNum == -2 ) {
+		if( aNum == CInputModule.KEYBOARD_ID ) {
 			for( int i = 0; i < aKeys.Length; i++ ) {
 				if( Input.GetKeyDown( aKeys[i] ) ) return true;
 			}

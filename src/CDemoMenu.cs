@@ -117,7 +117,7 @@ public class CDemoMenu : CGameMenuManager {
       // controller icon for the keyboard.
       CPlayerAssign keyControl = playerAssigns[playerAssigns.Length - 1];
       keyControl.isKeyboard = true;
-      keyControl.joystickNum = -2;
+      keyControl.joystickNum = CInputModule.KEYBOARD_ID;
     }
 
     CGlobalValues.Inst.SetPlayers(playerAssigns);
