@@ -43,9 +43,9 @@ public class CToggleCategory : CGUIObject
 		// Columns that fit in the width: padding is removed and one spacing added, because n cells
 		// use only n-1 gaps. For example, width 500, padding 0, cell 100 and spacing 20 give
 		// 520/120, so 4 columns.
-		int rectInCol = Mathf.FloorToInt((_contentPanel.sizeDelta.x - _grid.padding.left - _grid.padding.right + _grid.spacing.x) / (_grid.cellSize.x + _grid.spacing.x));
+		int columns = Mathf.FloorToInt((_contentPanel.sizeDelta.x - _grid.padding.left - _grid.padding.right + _grid.spacing.x) / (_grid.cellSize.x + _grid.spacing.x));
 		// Divides by zero if no column fits. No rows take no height and no spacing.
-		int rows = Mathf.CeilToInt((float)activeChildCount / (float)rectInCol);
+		int rows = Mathf.CeilToInt((float)activeChildCount / (float)columns);
 		return rows*_grid.cellSize.y + _grid.spacing.y * Mathf.Max(rows-1, 0);
 	}
 	
