@@ -85,7 +85,7 @@ public class CBlocksManager : MonoBehaviour
         for (int i = 0; i < _totalBlocks; i++)
         {
             // Creando un bloque ubicado en (0,0,0).
-            GameObject block = (GameObject)Instantiate(_blockAsset, Vector3.zero, Quaternion.identity);
+            GameObject block = Instantiate(_blockAsset, Vector3.zero, Quaternion.identity);
             // Estableciendo su padre.
             block.transform.SetParent(gameObject.transform);
             // Añadiéndolo a la lista.

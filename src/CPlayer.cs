@@ -898,7 +898,7 @@ public class CPlayer : CCharacterGameObject2D
             if (_trailTimer >= _trailInterval)
             {
                 _trailTimer = 0;
-                GameObject trail = Instantiate(_trailPrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), Quaternion.identity) as GameObject;
+                GameObject trail = Instantiate(_trailPrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), Quaternion.identity);
 
                 SpriteRenderer sr = trail.GetComponent<SpriteRenderer>();
                 sr.sprite = _sprite.sprite;
@@ -919,7 +919,7 @@ public class CPlayer : CCharacterGameObject2D
             if (_bombcloneTimer >= _bombcloneInterval)
             {
                 _bombcloneTimer = 0;
-                GameObject bombClone = Instantiate(_bombclonePrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), Quaternion.identity) as GameObject;
+                GameObject bombClone = Instantiate(_bombclonePrefab, new Vector3(transform.position.x, transform.position.y, transform.position.z + 1), Quaternion.identity);
 
                 SpriteRenderer sr = bombClone.GetComponent<SpriteRenderer>();
                 sr.sprite = _sprite.sprite;

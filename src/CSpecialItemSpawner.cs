@@ -21,7 +21,7 @@ public class CSpecialItemSpawner : MonoBehaviour
 		_items = new CThrownItem[CGlobalValues.SpecialItems.Length];
 		for(int i = 0; i < CGlobalValues.SpecialItems.Length; i++)
 		{
-			GameObject tObj = Instantiate(CGlobalValues.SpecialItems[i]) as GameObject;
+			GameObject tObj = Instantiate(CGlobalValues.SpecialItems[i]);
 			CThrownItem tItem = tObj.GetComponent<CThrownItem>();
 			_items[i] = tItem;
 			tItem.SetDead(true);

@@ -623,7 +623,7 @@ public class CThrownItem : CCharacterGameObject2D {
 			Destroy(_trailParticles.gameObject);
 		}
 
-		_trailParticles = (Instantiate(aTrail) as GameObject).GetComponent<ParticleSystem>();
+		_trailParticles = Instantiate(aTrail).GetComponent<ParticleSystem>();
 		_trailParticles.Play();
 		_trailParticles.GetComponent<CParticleTinter>().TintParticle(aColor);
 		
@@ -657,7 +657,7 @@ public class CThrownItem : CCharacterGameObject2D {
 				}
 				Destroy(_crashParticles.gameObject);
 			}
-			_crashParticles = (Instantiate(aCrash) as GameObject).GetComponent<ParticleSystem>();
+			_crashParticles = Instantiate(aCrash).GetComponent<ParticleSystem>();
 			if(!_uiMode)
 			{
 				CGameManager.Inst.AddObjectToPurge(_crashParticles.gameObject);
